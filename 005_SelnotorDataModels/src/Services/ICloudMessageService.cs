@@ -1,0 +1,16 @@
+using System;
+
+namespace Selnotor.DataModels.Services
+{
+    public interface ICloudMessageService
+    {
+        /// <summary>
+        /// Raised for each push message received.
+        /// </summary>
+        event EventHandler<CloudMessage> MessageRecieved;
+
+        bool Initialize();
+        void RefreshDeviceRegistration();
+        void CancelDeviceRegistration();
+    }
+}
