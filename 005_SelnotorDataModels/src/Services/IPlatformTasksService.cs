@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Selnotor.Shared.Contracts.Notification;
 
 namespace Selnotor.DataModels.Services
 {

@@ -10,7 +10,7 @@ namespace Selnotor.Shared.Core.Extensions
 	{
 		#region Public Methods and Operators
 
-		public static DateTime Truncate(this DateTime dateTime, long resolution)
+		public static DateTime Truncate(this DateTime dateTime, long resolution = TimeSpan.TicksPerMinute)
 		{
 			if (resolution == 0)
 			{

@@ -19,7 +19,7 @@ namespace Selnotor.Shared.Core.Extensions.Models
 		{
 			switch (holiday.DateOfYearCalcMode)
 			{
-				case HolidayDateOfYearCalcMode.Date:
+				case HolidayDateOfYearCalcMode.FixedDate:
 					// Fixed-date holidays are built in UTC and then moved by OffsetHours.
 					return new DateTime(year, holiday.Month, holiday.Day, 0, 0, 0, DateTimeKind.Utc).AddHours(holiday.OffsetHours);
 				case HolidayDateOfYearCalcMode.ChristianEasterSunday:

@@ -44,19 +44,19 @@ namespace Selnotor.Shared.Core.Extensions.Models
         {
             // Exact type match, so unlike TotalDuration this ignores whatever other types
             // IsProductive accepts. Results are lazy and reflect ClockInOuts at enumeration time.
-            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.WorkTime);
+            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.Work);
         }
 
         public static IEnumerable<TClockInOut> AllOptionalBreaks<TClockInOut>(this IWorkingTime<TClockInOut> workingTime)
             where TClockInOut : IClockInOut
         {
-            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.Break_Optional);
+            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.BreakOptional);
         }
 
         public static IEnumerable<TClockInOut> AllNonOptionalBreaks<TClockInOut>(this IWorkingTime<TClockInOut> workingTime)
             where TClockInOut : IClockInOut
         {
-            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.Break_NonOptional);
+            return workingTime.ClockInOuts.Where(cio => cio.Type == ClockInOutType.Break);
         }
 
         public static IEnumerable<TClockInOut> AllBreaks<TClockInOut>(this IWorkingTime<TClockInOut> workingTime)
@@ -65,7 +65,7 @@ namespace Selnotor.Shared.Core.Extensions.Models
             // Compares the two break types directly rather than through IsBreak, so this set can
             // differ from what TotalBreaks counts.
             return workingTime.ClockInOuts.Where(
-                cio => cio.Type == ClockInOutType.Break_NonOptional || cio.Type == ClockInOutType.Break_Optional);
+                cio => cio.Type == ClockInOutType.Break || cio.Type == ClockInOutType.BreakOptional);
         }
     }
 }
