@@ -37,8 +37,9 @@ namespace SelnotorServer
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             // The messages keep the contracts' own property names.
             builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
-            var app = builder.Build();
             var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
 
             app.MapPost("/{domain}/token", async (string domain, HttpRequest request) =>
             {
@@ -137,7 +138,7 @@ namespace SelnotorServer
                 }
             });
 
-            api.MapPost("/file", async (HttpContext http) => await StoreFile(store, Caller(http), await http.Request.ReadFormAsync()));
+            api.MapPost("/file", async (HttpContext http, HttpRequest request) => await StoreFile(store, Caller(http), await request.ReadFormAsync()));
             api.MapGet("/file/{id:guid}/data", (HttpContext http, Guid id) =>
             {
                 lock (store)
