@@ -1,29 +1,10 @@
-using Newtonsoft.Json;
-
 namespace Selnotor.WebBackend.RestMessages
 {
     /// <summary>
-    /// Answer of the /token endpoint to a refresh token grant; JsonProperty names match the OAuth2
-    /// response field names.
+    /// Answer of the /token endpoint to a refresh token grant; the same fields as to a password
+    /// grant.
     /// </summary>
-    internal sealed class OAuth2RefreshTokenResponse
+    internal sealed class OAuth2RefreshTokenResponse : OAuth2TokenResponse
     {
-        [JsonProperty("access_token")]
-        public string AccessToken { get; set; }
-
-        [JsonProperty("token_type")]
-        public string TokenType { get; set; }
-
-        /// <summary>
-        /// Lifetime of the access token in seconds.
-        /// </summary>
-        [JsonProperty("expires_in")]
-        public int ExpiresIn { get; set; }
-
-        [JsonProperty("refresh_token")]
-        public string RefreshToken { get; set; }
-
-        [JsonProperty("userName")]
-        public string UserName { get; set; }
     }
 }

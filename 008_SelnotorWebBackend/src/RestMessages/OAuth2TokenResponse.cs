@@ -6,7 +6,7 @@ namespace Selnotor.WebBackend.RestMessages
     /// Answer of the /token endpoint to a password grant; JsonProperty names match the OAuth2
     /// response field names.
     /// </summary>
-    internal sealed class OAuth2TokenResponse
+    internal class OAuth2TokenResponse
     {
         [JsonProperty("access_token")]
         public string AccessToken { get; set; }

@@ -111,7 +111,7 @@ namespace Selnotor.Tests.WebBackend
             var repository = fixture.Resolve<IWebRepository<Amendment>>();
             var amendment = Assert.Single(await repository.RequestData());
             Assert.Equal(AmendmentStatus.Open, amendment.Status);
-            Assert.Same(entries.Single(e => e.Id == amendment.TimeEntry.Id), amendment.TimeEntry);
+            Assert.Equal(entries.Single(e => e.Comment == "Bewehrung Decke"), amendment.TimeEntry);
 
             amendment.Status = AmendmentStatus.Rejected;
             amendment.Messages.Add(new AmendmentMessage { Id = Guid.NewGuid(), Date = DateTime.Now, Text = "Beginn war 07:30", Direction = MessageDirection.UserToController });
