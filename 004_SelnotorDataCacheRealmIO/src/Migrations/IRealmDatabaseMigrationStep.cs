@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Extensions.Logging;
 using Realms;
-using Selnotor.DataCache.RealmIO.Migrations.Utilities;
 using Selnotor.DataCache.RealmIO.Models;
 
 namespace Selnotor.DataCache.RealmIO.Migrations

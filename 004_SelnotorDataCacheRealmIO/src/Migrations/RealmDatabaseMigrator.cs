@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using MvvmCross;
 using Realms;
 using System;
 using System.Linq;
@@ -72,7 +73,7 @@ namespace Selnotor.DataCache.RealmIO.Migrations
 			// Instantiate all classes of this assembly that implement the interface IRealmDatabaseMigrationStep into a list
 			this.migrations = typeof(RealmDatabaseMigrator).Assembly.DefinedTypes
 				.Where(info => info.ImplementedInterfaces.Contains(typeof(IRealmDatabaseMigrationStep)))
-				.Select(mst => Activator.CreateInstance(mst.AsType()))
+				.Select(mst => Mvx.IoCProvider.IoCConstruct(mst.AsType()))
 				.OfType<IRealmDatabaseMigrationStep>().ToList();
 
 			log?.LogInformation("Found {0} migration steps.", this.migrations.Count);

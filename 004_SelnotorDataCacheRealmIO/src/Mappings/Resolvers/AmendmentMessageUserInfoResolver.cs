@@ -1,6 +1,5 @@
 using AutoMapper;
 using MvvmCross;
-using Selnotor.DataCache.RealmIO.Impl;
 using Selnotor.DataCache.RealmIO.Models;
 using Selnotor.DataModels.Models;
 
