@@ -67,7 +67,10 @@ namespace Realms
             lock (Opened)
             {
                 Opened.Remove(path);
-                File.Delete(path);
+                if (File.Exists(path))
+                {
+                    File.Delete(path);
+                }
             }
         }
 

@@ -54,6 +54,8 @@ namespace Selnotor.Tests.DataCache
                 {
                     mapCreator.CreateMap(cfg);
                 }
+                // AutoMapper 10.1.1 on this runtime would otherwise try Enumerable's private generic
+                // extension methods on DateTime and DateTimeOffset and throw; App needs the same.
                 cfg.ShouldMapMethod = m => m.IsPublic && !m.IsSpecialName;
                 cfg.ForAllPropertyMaps(n => n.SourceMember == null && (n.DestinationMember as PropertyInfo)?.SetMethod == null, (info, expression) => expression.Ignore());
             });
