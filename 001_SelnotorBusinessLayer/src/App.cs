@@ -116,11 +116,11 @@ namespace Selnotor.BusinessLayer
             {
                 foreach(var mapCreator in mapCreators)
                 {
-                    mapCreator.AddMap(cfg);
+                    mapCreator.CreateMap(cfg);
                 }
                 // Destination properties with no matching source member and no setter are ignored,
                 // so configuration validation does not fail on them.
-                cfg.ForAllPropertyMaps(n => n.SourceMember == null && n.DestinationProperty.SetMethod == null, (info, expression) => expression.Ignore());
+                cfg.ForAllPropertyMaps(n => n.SourceMember == null && n.DestinationMember is PropertyInfo property && property.SetMethod == null, (info, expression) => expression.Ignore());
             });
 
             Mvx.IoCProvider.RegisterSingleton(mapConfig.CreateMapper());
@@ -232,12 +232,12 @@ namespace Selnotor.BusinessLayer
                 var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
                 switch (state)
                 {
-                    case UserState.Login:
+                    case UserState.LoggedIn:
                         messenger.Publish(new ResetClient(userService, ResetClientReason.Login));
                         break;
-                    case UserState.None:
+                    case UserState.LoggedInAndAuthenticated:
                         break;
-                    case UserState.Logout:
+                    case UserState.LoggedOut:
                         messenger.Publish(new ResetClient(userService, ResetClientReason.Logout));
                         break;
                     case UserState.Unknown:
@@ -264,7 +264,7 @@ namespace Selnotor.BusinessLayer
 
             userService.StateChanged += (sender, state) =>
             {
-                if (state == UserState.Login)
+                if (state == UserState.LoggedIn)
                 {
                     if (networkService.IsDataConnected && !userService.LoggedInAuthenticated)
                     {
@@ -326,7 +326,7 @@ namespace Selnotor.BusinessLayer
                     }, null, TimeSpan.FromMinutes(settings.SyncAgainOnlyAfterMinutes),
                         TimeSpan.FromMinutes(settings.SyncAgainOnlyAfterMinutes));
                 }
-                else if (state == UserState.None)
+                else if (state == UserState.LoggedInAndAuthenticated)
                 {
                     DateTime lastSyncOlderThanToday =
                         DateTime.UtcNow.AddMinutes(
@@ -341,7 +341,7 @@ namespace Selnotor.BusinessLayer
                         SyncTaskHelper.SyncWithServer();
                     }
                 }
-                else if (state == UserState.Logout)
+                else if (state == UserState.LoggedOut)
                 {
                     if (syncTimer != null)
                     {

@@ -41,7 +41,7 @@ namespace Selnotor.BusinessLayer
                         return NavigationService.Navigate<LoginViewModel>();
                     }
                     
-                case PlatformOS.Ios:
+                case PlatformOS.iOS:
                     if(userService.TryLogin())
                     {
                         return NavigationService.Navigate<CalendarViewModel>();
@@ -52,7 +52,6 @@ namespace Selnotor.BusinessLayer
                     }
                     
                 // Unknown platforms, and any other platform value, take the same route as iOS.
-                case PlatformOS.Unknown:
                 default:
                     if(userService.TryLogin())
                     {

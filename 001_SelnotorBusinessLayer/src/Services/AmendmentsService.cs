@@ -36,7 +36,7 @@ namespace Selnotor.BusinessLayer.Services
         public async Task<List<Amendment>> GetOpen()
         {
             var filter = MvvmCross.Mvx.IoCProvider.Resolve<IFilterAmendment>();
-            filter.Status = AmendmentStatus.Requested;
+            filter.Status = AmendmentStatus.Open;
             return amendmentsRepository.Get(filter);
         }
 
@@ -64,7 +64,7 @@ namespace Selnotor.BusinessLayer.Services
         public async Task<int> OpenCount()
         {
             var filter = MvvmCross.Mvx.IoCProvider.Resolve<IFilterAmendment>();
-            filter.Status = AmendmentStatus.Requested;
+            filter.Status = AmendmentStatus.Open;
             return amendmentsRepository.Count(filter);
         }
     }

@@ -67,12 +67,12 @@ namespace Selnotor.BusinessLayer.Services
             // Formats other than Jpeg and Png leave the mime type and original file name null.
             switch (format)
             {
-                case ImageFormat.Jpeg:
+                case ImageFormat.JPEG:
                     mimetype = "image/jpeg";
                     originalFileName = $"{id}.jpg";
                     break;
                     
-                case ImageFormat.Png:
+                case ImageFormat.PNG:
                     mimetype = "image/png";
                     originalFileName = $"{id}.png";
                     break;                    

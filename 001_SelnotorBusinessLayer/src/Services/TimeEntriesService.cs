@@ -96,7 +96,7 @@ namespace Selnotor.BusinessLayer.Services
                             ? (entryTypes.Length > 0) ? emptyTypes.Concat(entryTypes).ToArray() : emptyTypes
                             : entryTypes;
 
-            var entryTimes = forTime.CalculateStartEndFromWorkingTime(job.WorkingTimeModel.WorkingTimes, productive);
+            var entryTimes = forTime.CalculateStartEndFromWorkingTime<IList<WorkingTime>, ClockInOut>(job.WorkingTimeModel.WorkingTimes, productive);
 
             // clone the cost center and type from the last entry, based on the clock-in/out or dynamic state.
             var newEntry = new TimeEntry
@@ -125,7 +125,7 @@ namespace Selnotor.BusinessLayer.Services
                 LastSynchronized = default(DateTime?)
             };
 
-            ICreateOrEditTimeEntryContext result = new CreateOrEditTimeEntryContext(forTime, newEntry, types, CreateOrEditTimeEntryContextMode.CreateDynamic);
+            ICreateOrEditTimeEntryContext result = new CreateOrEditTimeEntryContext(forTime, newEntry, types, CreateOrEditTimeEntryContextMode.Create);
             return result;
         }
 
@@ -234,7 +234,7 @@ namespace Selnotor.BusinessLayer.Services
                 types = entryTypes;
             }
 
-            return new CreateOrEditTimeEntryContext(timeEntry.StartTime.Date, timeEntry, types);
+            return new CreateOrEditTimeEntryContext(timeEntry.StartTime.Date, timeEntry, types, CreateOrEditTimeEntryContextMode.Edit);
         }
     }
 }

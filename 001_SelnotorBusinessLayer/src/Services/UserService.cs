@@ -66,7 +66,7 @@ namespace Selnotor.BusinessLayer.Services
             User = secureAccountStorageService.User ??
                    UserInformation.DefaultEmpty(secureAccountStorageService.Username, "");
 
-            OnStateChanged(UserState.LoggedOffAuthenticationExpired);
+            OnStateChanged(UserState.LoggedIn);
 
             return LoggedIn;
         }
@@ -96,9 +96,9 @@ namespace Selnotor.BusinessLayer.Services
                 // refreshes use the new token.
                 secureAccountStorageService.Save(UserAuthentication.RefreshToken, UserAuthentication.Username, secureAccountStorageService.Domain);
 
-                OnStateChanged(UserState.LoggedIn);
+                OnStateChanged(UserState.LoggedInAndAuthenticated);
 
-                // The LoggedIn state is raised before the user details are fetched. A failed fetch
+                // The LoggedInAndAuthenticated state is raised before the user details are fetched. A failed fetch
                 // is only logged and still leaves the user signed in.
                 await UpdateUserFromServer();
                 return true;
@@ -110,7 +110,7 @@ namespace Selnotor.BusinessLayer.Services
             }
             else
             {
-                OnStateChanged(UserState.LoggedOffAuthenticationExpired);
+                OnStateChanged(UserState.LoggedIn);
             }
             return false;
         }
@@ -146,7 +146,7 @@ namespace Selnotor.BusinessLayer.Services
 
             ClearData();
 
-            OnStateChanged(UserState.LoggedOff);
+            OnStateChanged(UserState.LoggedOut);
         }
 
         private async Task UpdateUserFromServer()

@@ -8,7 +8,6 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.PictureChooser;
 using Selnotor.BusinessLayer.Validation;
-using Selnotor.BusinessLayer.ViewModels.Base;
 using Selnotor.DataModels.Contexts;
 using Selnotor.DataModels.Services;
 

@@ -6,7 +6,6 @@ using MvvmCross.ViewModels;
 using Selnotor.BusinessLayer.MvxAddons;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
-using Selnotor.DataModels.Validation;
 using Selnotor.Shared.Contracts.Abstractions.Models;
 using Selnotor.Shared.Core.Extensions.Models;
 
@@ -73,15 +72,15 @@ namespace Selnotor.BusinessLayer.ViewModels
             get
             {
                 var startTime = string.Empty;
-                // Android shows only the time; iOS and Web show date and time. Other platforms get
+                // Android shows only the time; iOS and Windows show date and time. Other platforms get
                 // an empty string.
                 switch (platformInformationService.OS)
                 {
                     case PlatformOS.Android:
                         startTime = Amendment.TimeEntry.StartTime.ToString("t");
                         break;
-                    case PlatformOS.Ios:
-                    case PlatformOS.Web:
+                    case PlatformOS.iOS:
+                    case PlatformOS.Windows:
                         startTime = Amendment.TimeEntry.StartTime.ToString("g");
                         break;
                 }
@@ -100,9 +99,9 @@ namespace Selnotor.BusinessLayer.ViewModels
                     case PlatformOS.Android:
                         endTime = Amendment.TimeEntry.EndTime.ToString("t");
                         break;
-                    case PlatformOS.Ios:
-                    case PlatformOS.Web:
-                        // On iOS and Web the end date is left out when it matches the start date,
+                    case PlatformOS.iOS:
+                    case PlatformOS.Windows:
+                        // On iOS and Windows the end date is left out when it matches the start date,
                         // because the start already shows it.
                         endTime = Amendment.TimeEntry.StartTime.Date == 
                                   Amendment.TimeEntry.EndTime.Date 
@@ -135,7 +134,7 @@ namespace Selnotor.BusinessLayer.ViewModels
                     null,
                     Amendment.TimeEntry.Type.IsProductive,
                     default(DateTime))
-                .duration.ToString(@"hh\:mm");
+                .Item1.ToString(@"hh\:mm");
 
         private string GenerateName()
         {

@@ -7,7 +7,6 @@ using MvvmCross.ViewModels;
 using Selnotor.BusinessLayer.MvxAddons;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
-using Selnotor.DataModels.Validation;
 using Selnotor.Shared.Contracts.Abstractions.Models;
 using Selnotor.Shared.Core.Extensions.Models;
 
@@ -70,6 +69,6 @@ namespace Selnotor.BusinessLayer.ViewModels
                     null,
                     Amendment.TimeEntry.Type.IsProductive,
                     default(DateTime))
-                .duration.ToString(@"hh\:mm");
+                .Item1.ToString(@"hh\:mm");
     }
 }

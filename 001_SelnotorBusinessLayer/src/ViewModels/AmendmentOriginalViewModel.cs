@@ -6,7 +6,6 @@ using MvvmCross.ViewModels;
 using Selnotor.BusinessLayer.MvxAddons;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
-using Selnotor.DataModels.Validation;
 using Selnotor.Shared.Core.Extensions.Models;
 
 namespace Selnotor.BusinessLayer.ViewModels
@@ -57,6 +56,6 @@ namespace Selnotor.BusinessLayer.ViewModels
         /// Example: a Duration of 1.5 gives 01:30. Values of 24 or more wrap past midnight, so 25
         /// shows as 01:00.
         /// </summary>
-        public string Duration => DateTime.Now.Date.AddHours(TimeEntry.Duration).TimeOfDay.ToString(@"hh\:mm");
+        public string Duration => DateTime.Now.Date.AddHours((double)TimeEntry.Duration).TimeOfDay.ToString(@"hh\:mm");
     }
 }

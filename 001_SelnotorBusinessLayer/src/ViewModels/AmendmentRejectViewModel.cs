@@ -71,7 +71,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         {
             // The status and the new message are set on the loaded object, so both go out in the
             // single Save below.
-            Amendment.Status = AmendmentStatus.Declined;
+            Amendment.Status = AmendmentStatus.Rejected;
 
             // The message date drops its kind, so it is stored as local wall-clock time. The
             // rejection path in AmendmentViewModel uses DateTime.UtcNow instead.
@@ -83,9 +83,9 @@ namespace Selnotor.BusinessLayer.ViewModels
                     Username = userService.User.Username,
                     DisplayName = userService.User.Username,
                     LastModified = DateTime.MinValue,
-                    UserType = UserType.Employee
+                    UserType = UserType.Normal
                 },
-                Direction = MessageDirection.Outgoing,
+                Direction = MessageDirection.UserToController,
                 Text = RejectMessage
             };
 

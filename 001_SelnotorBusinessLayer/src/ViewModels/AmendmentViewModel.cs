@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Selnotor.BusinessLayer.Extensions;
 using Selnotor.BusinessLayer.MvxAddons;
 using Selnotor.BusinessLayer.ViewModels.NavigationModels;
 using Selnotor.DataModels.DialogModels;
@@ -238,7 +237,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
             // The status is changed only after a "No" answer has already returned. A cancelled
             // dialog therefore leaves the amendment untouched.
-            Amendment.Status = AmendmentStatus.Approved;
+            Amendment.Status = AmendmentStatus.Accepted;
 
             await amendmentsService.Save(Amendment);
 
@@ -260,7 +259,7 @@ namespace Selnotor.BusinessLayer.ViewModels
             var result = await platformDialogService.ShowNoteDialog();
             if (result.Canceled) return;
 
-            Amendment.Status = AmendmentStatus.Declined;
+            Amendment.Status = AmendmentStatus.Rejected;
 
             var newMessage = new AmendmentMessage
             {
@@ -271,9 +270,9 @@ namespace Selnotor.BusinessLayer.ViewModels
                     Username = userService.User.Username,
                     DisplayName = userService.User.Username,
                     LastModified = DateTime.MinValue,
-                    UserType = UserType.Supervisor
+                    UserType = UserType.CompanyAdmin
                 },
-                Direction = MessageDirection.Outgoing,
+                Direction = MessageDirection.UserToController,
             };
 
             // A rejection note is required. The dialog is reopened in its required mode until

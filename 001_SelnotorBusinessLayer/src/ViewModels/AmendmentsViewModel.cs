@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Selnotor.BusinessLayer.ApplicationMessages;
-using Selnotor.BusinessLayer.Extensions;
 using Selnotor.BusinessLayer.ViewModels.NavigationModels;
 using Selnotor.DataCache;
 using Selnotor.DataModels;

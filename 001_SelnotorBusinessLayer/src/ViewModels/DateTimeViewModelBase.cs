@@ -18,7 +18,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         protected async Task<DateTime?> SetDate(DateTime date)
         {
             // The picker is unbounded; a cancelled dialog gives null.
-            var newDate = await platformDialogService.ShowDatePickerDialog(date: date, minDate: DateTime.MinValue, maxDate: DateTime.MaxValue, title: "Choose a Date.");
+            var newDate = await platformDialogService.ShowDatePickerDialog(selectedDate: date, startDate: DateTime.MinValue, endDate: DateTime.MaxValue, title: "Choose a Date.");
             if (!newDate.HasValue)
                 return null;
 
@@ -27,7 +27,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
         protected async Task<DateTime?> SetTime(DateTime time, int intervalSizeInMinutes)
         {
-            var newTime = await platformDialogService.ShowTimePickerDialog(time: time, minDate: DateTime.MinValue, maxDate: DateTime.MaxValue, title: "Choose a Time.");
+            var newTime = await platformDialogService.ShowTimePickerDialog(selectedTime: time, startTime: DateTime.MinValue, endTime: DateTime.MaxValue, title: "Choose a Time.");
 
             if (!newTime.HasValue)
                 return null;

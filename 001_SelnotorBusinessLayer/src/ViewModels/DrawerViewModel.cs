@@ -110,7 +110,6 @@ namespace Selnotor.BusinessLayer.ViewModels
                     // nothing is navigated.
                     switch (this.platformInformationService.OS)
                     {
-                        case PlatformOS.MacOSX:
                         case PlatformOS.Windows:
                             ShowLogin();
                             return;

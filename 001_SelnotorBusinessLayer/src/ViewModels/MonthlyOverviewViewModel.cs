@@ -271,7 +271,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 								if (timeEntry.Type.IsProductive)
 								{
 									// for productive times just sum the hours
-									daysHoursSum.ActualHours += TimeSpan.FromHours(timeEntry.Duration);
+									daysHoursSum.ActualHours += TimeSpan.FromHours((double)timeEntry.Duration);
 								}
 								else
 								{

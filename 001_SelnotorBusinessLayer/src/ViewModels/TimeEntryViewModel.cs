@@ -2,6 +2,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 {
     using MvvmCross.ViewModels;
     using System;
+    using System.Collections.Generic;
     using Selnotor.BusinessLayer.MvxAddons;
     using Selnotor.DataModels.Models;
     using Selnotor.Shared.Contracts.Abstractions.Models;
@@ -190,7 +191,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         public string Duration => this.TimeEntry.Type.IsProductive
             ? TimeSpan.FromHours((double)this.TimeEntry.Duration).ToString(@"hh\:mm")
             : TimeSpan.FromHours(
-                    (double)this.TimeEntry.TotalDuration(this.TimeEntry.Job.WorkingTimeModel.WorkingTimes, this.TimeEntry.Job.HolidayCalendar?.Holidays, this.TimeEntry.Type.IsProductive, this.SelectedDate).Item1
+                    (double)this.TimeEntry.TotalDuration<IList<WorkingTime>, ClockInOut, IList<Holiday>>(this.TimeEntry.Job.WorkingTimeModel.WorkingTimes, this.TimeEntry.Job.HolidayCalendar?.Holidays, this.TimeEntry.Type.IsProductive, this.SelectedDate).Item1
                          )
                          .ToString(@"hh\:mm");
 

@@ -477,7 +477,7 @@ namespace Selnotor.BusinessLayer.ViewModels
                 case PlatformOS.Android:
                 case PlatformOS.iOS:
                 {
-                    // Mobile platforms ask for confirmation and show progress; Web removes the
+                    // Mobile platforms ask for confirmation and show progress; Windows removes the
                     // image directly.
                     if (await Mvx.IoCProvider!.Resolve<IPlatformDialogService>()
                         .ShowQuestion("rapport_delete_image_dialog_title", "rapport_delete_image_dialog_question")
@@ -503,7 +503,7 @@ namespace Selnotor.BusinessLayer.ViewModels
                     }
                 }
                     break;
-                case PlatformOS.Web:
+                case PlatformOS.Windows:
                 {
                     var s = this.TimeEntryContext.TimeEntry.Images.SingleOrDefault(information => information.Id == id);
 
@@ -581,7 +581,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
                     return false;
 
-                case PlatformOS.Web:
+                case PlatformOS.Windows:
                     await this.TimeEntriesService.Delete(this.TimeEntryContext.TimeEntry);
 
                     await this.NavigationService.Close(this);

@@ -21,7 +21,7 @@ namespace Selnotor.DataModels.Services
         /// </summary>
         Task<NoteDialogResult> ShowNoteDialog(bool showRequiredError = false);
 
-        Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancel);
+        Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo = true, bool cancel = false);
 
         Task ShowInformation(string title, string information);
     }

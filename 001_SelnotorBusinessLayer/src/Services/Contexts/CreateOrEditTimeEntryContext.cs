@@ -8,7 +8,6 @@ using Selnotor.DataModels.Models;
 
 using Selnotor.DataModels;
 using Selnotor.Shared.Core.Extensions.Models;
-using Selnotor.Shared.Core.Enumerations;
 
 namespace Selnotor.BusinessLayer.Services.Contexts
 {

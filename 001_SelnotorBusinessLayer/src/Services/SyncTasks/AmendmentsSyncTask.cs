@@ -16,7 +16,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     /// </summary>
     public sealed class AmendmentsSyncTask : SyncTaskBase
     {
-        public override SyncDirection Direction => SyncDirection.FromServer;
+        public override SyncDirection Direction => SyncDirection.ToClient;
 
         public override SyncPriority Priority => SyncPriority.Normal;
 

@@ -13,9 +13,9 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     /// </summary>
     public sealed class CompaniesSyncTask : SyncTaskBase
     {
-        public override SyncDirection Direction => SyncDirection.FromServer;
+        public override SyncDirection Direction => SyncDirection.ToClient;
 
-        public override SyncPriority Priority => SyncPriority.Lowest;
+        public override SyncPriority Priority => SyncPriority.Low;
 
         public override async Task Run()
         {

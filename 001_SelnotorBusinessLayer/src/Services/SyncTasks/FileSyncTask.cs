@@ -19,8 +19,8 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
             this.ids = ids;
         }
 
-        public override SyncDirection Direction => SyncDirection.FromServer;
-        public override SyncPriority Priority => SyncPriority.Lowest;
+        public override SyncDirection Direction => SyncDirection.ToClient;
+        public override SyncPriority Priority => SyncPriority.Low;
         private readonly Guid[] ids;
 
         public override async Task Run()

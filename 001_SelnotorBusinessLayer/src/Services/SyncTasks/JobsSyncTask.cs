@@ -14,9 +14,9 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     /// </summary>
     public sealed class JobsSyncTask : SyncTaskBase
     {
-        public override SyncDirection Direction => SyncDirection.FromServer;
+        public override SyncDirection Direction => SyncDirection.ToClient;
 
-        public override SyncPriority Priority => SyncPriority.Highest;
+        public override SyncPriority Priority => SyncPriority.High;
 
         public override async Task Run()
         {

@@ -14,7 +14,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     /// </summary>
     public sealed class TimeEntriesSyncTask : SyncTaskBase
     {
-        public override SyncDirection Direction => SyncDirection.FromServer;
+        public override SyncDirection Direction => SyncDirection.ToClient;
 
         public override SyncPriority Priority => SyncPriority.Normal;
 

@@ -9,7 +9,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
 {
 	public sealed class TimeEntryTypesSyncTask : SyncTaskBase
 	{
-		public override SyncDirection Direction => SyncDirection.FromBackend;
+		public override SyncDirection Direction => SyncDirection.ToClient;
 		public override SyncPriority Priority => SyncPriority.High;
 
 		public override async Task Run()
