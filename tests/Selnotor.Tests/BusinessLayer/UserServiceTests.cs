@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using MvvmCross.Plugin.Messenger;
+using Selnotor.BusinessLayer.ApplicationMessages;
+using Selnotor.DataModels.Services;
+using Xunit;
+
+namespace Selnotor.Tests.BusinessLayer
+{
+    public sealed class UserServiceTests : AppTest
+    {
+        private readonly List<UserState> states = new List<UserState>();
+        private readonly List<ResetClientReason> resets = new List<ResetClientReason>();
+        private MvxSubscriptionToken token;
+
+        private IUserService Users()
+        {
+            var users = Host.Resolve<IUserService>();
+            users.StateChanged += (sender, state) => states.Add(state);
+            token = Host.Resolve<IMvxMessenger>().Subscribe<ResetClient>(message => resets.Add(message.Reason));
+            return users;
+        }
+
+        [Fact]
+        public async Task LoginFetchesTheUserAndStartsTheSyncTimerAndLogoutStopsIt()
+        {
+            var users = Users();
+
+            await users.Login(AppHost.Username, AppHost.Password, AppHost.Domain);
+
+            Assert.True(users.LoggedInAuthenticated);
+            Assert.Equal("Max", users.User.Forename);
+            Assert.NotNull(Host.Account.RefreshToken);
+            Assert.NotNull(Host.SyncTimer);
+
+            await users.Logout();
+
+            Assert.False(users.LoggedIn);
+            Assert.Null(Host.Account.RefreshToken);
+            Assert.Null(Host.SyncTimer);
+            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedOut }, states);
+            Assert.Equal(new[] { ResetClientReason.Login, ResetClientReason.Logout }, resets);
+        }
+
+        [Fact]
+        public async Task RefusedLoginLeavesTheUserLoggedOut()
+        {
+            var users = Users();
+
+            await users.Login(AppHost.Username, "wrong", AppHost.Domain);
+
+            Assert.False(users.LoggedIn);
+            Assert.Null(Host.Account.RefreshToken);
+            Assert.Empty(states);
+            Assert.Null(Host.SyncTimer);
+        }
+
+        [Fact]
+        public async Task ExpiredRefreshTokenIsNotUsed()
+        {
+            Host.Account.Save("token", AppHost.Username, AppHost.Domain);
+            Host.Account.LastRefresh = DateTime.UtcNow.AddDays(-31);
+            var users = Users();
+
+            Assert.False(users.TryLogin());
+            Assert.False(await users.ReAuthenticateWithServer());
+            Assert.Empty(states);
+        }
+
+        [Fact]
+        public async Task StoredLoginIsRestoredAndLoggedOutWhenTheServerRejectsItsToken()
+        {
+            Host.Account.Save("unknown-token", AppHost.Username, AppHost.Domain);
+            var users = Users();
+
+            // The app reauthenticates a restored login at once; the server refuses the token.
+            Assert.True(users.TryLogin());
+            await AppHost.Until(() => states.Count == 2);
+
+            Assert.False(users.LoggedIn);
+            Assert.Null(Host.Account.RefreshToken);
+            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedOut }, states);
+        }
+    }
+}
