@@ -114,6 +114,9 @@ namespace Selnotor.BusinessLayer
             mapCreators.AddRange(otherMapCreators);
             var mapConfig = new MapperConfiguration(cfg =>
             {
+                // AutoMapper 10 tries every private generic extension method of Enumerable on the
+                // source types and fails on their newer type constraints; public methods suffice.
+                cfg.ShouldMapMethod = method => method.IsPublic;
                 foreach(var mapCreator in mapCreators)
                 {
                     mapCreator.CreateMap(cfg);

@@ -75,6 +75,7 @@ namespace MvvmCross.Core
         public virtual void Initialize()
         {
             var ioc = Mvx.IoCProvider;
+            ioc.RegisterSingleton(ioc);
             ioc.RegisterSingleton(CreateLogFactory());
             var logProvider = CreateLogProvider();
             if (logProvider != null)

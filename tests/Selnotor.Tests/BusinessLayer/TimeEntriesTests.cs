@@ -28,7 +28,7 @@ namespace Selnotor.Tests.BusinessLayer
             var service = Host.Resolve<ITimeEntriesService>();
             var sync = Host.Resolve<ISyncService>();
 
-            var context = await service.CreateNew(Monday.AddHours(11), true);
+            var context = await service.CreateNew(Monday, true);
             var entry = context.TimeEntry;
 
             Assert.Equal(CreateOrEditTimeEntryContextMode.Create, context.Mode);
@@ -45,9 +45,10 @@ namespace Selnotor.Tests.BusinessLayer
 
             await service.Delete(entry);
 
-            Assert.DoesNotContain(entry.Id, (await service.GetAll()).Select(e => e.Id));
+            Assert.True((await service.GetAll()).Single(e => e.Id == entry.Id).Deleted);
             await sync.Run();
             Assert.DoesNotContain(entry.Id, await ServerIds());
+            Assert.DoesNotContain(entry.Id, (await service.GetAll()).Select(e => e.Id));
         }
 
         [Fact]
@@ -56,7 +57,7 @@ namespace Selnotor.Tests.BusinessLayer
             await Host.Login();
             await SyncTests.Sync(Host);
             var service = Host.Resolve<ITimeEntriesService>();
-            var rapport = (await service.CreateNew(Monday.AddHours(11), true)).TimeEntry;
+            var rapport = (await service.CreateNew(Monday, true)).TimeEntry;
             var absence = (await service.CreateNew(Monday.AddDays(1), false)).TimeEntry;
             absence.Type = Host.Resolve<IRepository<TimeEntryType>>().GetAll().First(type => !type.IsProductive);
             (absence.StartTime, absence.EndTime) = (Monday.AddDays(1), Monday.AddDays(1).AddHours(23));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;
 using Selnotor.BusinessLayer.ApplicationMessages;
+using Selnotor.DataModels;
 using Selnotor.DataModels.Services;
 using Xunit;
 
@@ -69,18 +70,20 @@ namespace Selnotor.Tests.BusinessLayer
         }
 
         [Fact]
-        public async Task StoredLoginIsRestoredAndLoggedOutWhenTheServerRejectsItsToken()
+        public async Task StoredLoginIsRestoredAndThenAuthenticatedWithTheServer()
         {
-            Host.Account.Save("unknown-token", AppHost.Username, AppHost.Domain);
+            var login = (UserAuthentication)await Host.Resolve<IOAuth2Service>().Login(AppHost.Username, AppHost.Password, AppHost.Domain);
+            Host.Account.Save(login.RefreshToken, AppHost.Username, AppHost.Domain);
             var users = Users();
 
-            // The app reauthenticates a restored login at once; the server refuses the token.
+            // A restored login is not yet verified; the app reauthenticates it at once.
             Assert.True(users.TryLogin());
+            Assert.NotNull(Host.SyncTimer);
             await AppHost.Until(() => states.Count == 2);
 
-            Assert.False(users.LoggedIn);
-            Assert.Null(Host.Account.RefreshToken);
-            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedOut }, states);
+            Assert.True(users.LoggedInAuthenticated);
+            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedInAndAuthenticated }, states);
+            Assert.Equal(new[] { ResetClientReason.Login }, resets);
         }
     }
 }

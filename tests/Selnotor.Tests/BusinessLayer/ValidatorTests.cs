@@ -17,8 +17,8 @@ namespace Selnotor.Tests.BusinessLayer
         [InlineData("Rapport", "valid", null)]
         [InlineData("Rapport", "no type", "NotEmptyValidator")]
         [InlineData("Rapport", "type without id", "GuidModelNotEmptyGuidValidator")]
-        [InlineData("Rapport", "no costcenter", "RapportView_Costcenter_Empty_Error")]
-        [InlineData("Rapport", "no subcostcenter", "RapportView_SubCostcenter_Empty_Error")]
+        [InlineData("Rapport", "costcenter without id", "RapportView_Costcenter_Empty_Error")]
+        [InlineData("Rapport", "subcostcenter without id", "RapportView_SubCostcenter_Empty_Error")]
         [InlineData("Rapport", "start before job", "RapportView_StartTime_Before_Job_Error")]
         [InlineData("Rapport", "end before start", "GreaterThanValidator")]
         [InlineData("Rapport", "end after job", "RapportView_EndTime_After_Job_Error")]
@@ -28,7 +28,7 @@ namespace Selnotor.Tests.BusinessLayer
         [InlineData("Rapport", "archived subcostcenter", "RapportView_SubCostcenter_Archived")]
         [InlineData("Rapport", "foreign subcostcenter", "RapportView_SubCostcenter_Invalid")]
         [InlineData("Absence", "valid", null)]
-        [InlineData("Absence", "no type", "AbsenceView_Type_Empty_Error")]
+        [InlineData("Absence", "type without id", "AbsenceView_Type_Empty_Error")]
         [InlineData("Absence", "costcenter", "EmptyValidator")]
         [InlineData("Absence", "subcostcenter", "EmptyValidator")]
         [InlineData("Absence", "start before job", "RapportView_StartTime_Before_Job_Error")]
@@ -56,8 +56,8 @@ namespace Selnotor.Tests.BusinessLayer
             {
                 case "no type": entry.Type = null; break;
                 case "type without id": entry.Type.Id = Guid.Empty; break;
-                case "no costcenter": entry.Costcenter = null; break;
-                case "no subcostcenter": entry.SubCostcenter = null; break;
+                case "costcenter without id": costcenter.Id = Guid.Empty; break;
+                case "subcostcenter without id": entry.SubCostcenter.Id = Guid.Empty; break;
                 case "start before job": entry.StartTime = job.StartDate.AddMinutes(-1); break;
                 case "end before start": entry.EndTime = entry.StartTime; break;
                 case "end after job": entry.EndTime = job.VirtualEndDate.AddSeconds(1); break;

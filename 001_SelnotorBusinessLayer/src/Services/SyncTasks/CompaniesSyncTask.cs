@@ -15,7 +15,9 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     {
         public override SyncDirection Direction => SyncDirection.ToClient;
 
-        public override SyncPriority Priority => SyncPriority.Low;
+        // Jobs and time entries are linked to the cached companies and cost centres, so companies
+        // come down first, with the other master data.
+        public override SyncPriority Priority => SyncPriority.High;
 
         public override async Task Run()
         {
