@@ -256,8 +256,8 @@ namespace Selnotor.BusinessLayer
 
         /// <summary>
         /// Login starts a repeating timer that syncs once SyncAtLeastEveryMinutes have passed since
-        /// the last sync, checked every SyncAgainOnlyAfterMinutes. The None state triggers a
-        /// one-off sync, and Logout stops the timer.
+        /// the last sync, checked every SyncAgainOnlyAfterMinutes. The LoggedInAndAuthenticated state
+        /// triggers a one-off sync, and Logout stops the timer.
         /// </summary>
         private void SetupSync()
         {
@@ -317,8 +317,8 @@ namespace Selnotor.BusinessLayer
                                 else
                                 {
                                     // When the user is not authenticated, ticks try to
-                                    // reauthenticate instead. A later None state then triggers the
-                                    // sync.
+                                    // reauthenticate instead. A later LoggedInAndAuthenticated state
+                                    // then triggers the sync.
                                     if (networkService.IsDataConnected)
                                     {
                                         userService.ReAuthenticateWithServer();

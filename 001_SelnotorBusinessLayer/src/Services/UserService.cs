@@ -98,8 +98,8 @@ namespace Selnotor.BusinessLayer.Services
 
                 OnStateChanged(UserState.LoggedInAndAuthenticated);
 
-                // The LoggedInAndAuthenticated state is raised before the user details are fetched. A failed fetch
-                // is only logged and still leaves the user signed in.
+                // The LoggedInAndAuthenticated state is raised before the user details are fetched.
+                // A failed fetch is only logged and still leaves the user signed in.
                 await UpdateUserFromServer();
                 return true;
             }
