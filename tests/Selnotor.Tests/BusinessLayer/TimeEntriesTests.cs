@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Selnotor.BusinessLayer.ViewModels;
@@ -17,22 +18,19 @@ namespace Selnotor.Tests.BusinessLayer
     {
         private static readonly DateTime LastMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
 
-        /// <summary>The first Monday of last month, when the seed user's job has no entries.</summary>
-        private static DateTime Monday => LastMonth.AddDays((8 - (int)LastMonth.DayOfWeek) % 7);
+        private DateTime monday;
 
         [Fact]
         public async Task NewRapportTakesTheJobsWorkingTimeIsSavedUploadedAndDeleted()
         {
-            await Host.Login();
-            await SyncTests.Sync(Host);
-            var service = Host.Resolve<ITimeEntriesService>();
+            var service = await Start();
             var sync = Host.Resolve<ISyncService>();
 
-            var context = await service.CreateNew(Monday, true);
+            var context = await service.CreateNew(monday, true);
             var entry = context.TimeEntry;
 
             Assert.Equal(CreateOrEditTimeEntryContextMode.Create, context.Mode);
-            Assert.Equal((Monday.AddHours(7.5), Monday.AddHours(16)), (entry.StartTime, entry.EndTime));
+            Assert.Equal((monday.AddHours(7.5), monday.AddHours(16)), (entry.StartTime, entry.EndTime));
             Assert.True(entry.Type.IsProductive);
 
             await service.Save(entry);
@@ -54,13 +52,11 @@ namespace Selnotor.Tests.BusinessLayer
         [Fact]
         public async Task MonthlyOverviewSumsTargetAndActualHours()
         {
-            await Host.Login();
-            await SyncTests.Sync(Host);
-            var service = Host.Resolve<ITimeEntriesService>();
-            var rapport = (await service.CreateNew(Monday, true)).TimeEntry;
-            var absence = (await service.CreateNew(Monday.AddDays(1), false)).TimeEntry;
+            var service = await Start();
+            var rapport = (await service.CreateNew(monday, true)).TimeEntry;
+            var absence = (await service.CreateNew(monday.AddDays(1), false)).TimeEntry;
             absence.Type = Host.Resolve<IRepository<TimeEntryType>>().GetAll().First(type => !type.IsProductive);
-            (absence.StartTime, absence.EndTime) = (Monday.AddDays(1), Monday.AddDays(1).AddHours(23));
+            (absence.StartTime, absence.EndTime) = (monday.AddDays(1), monday.AddDays(1).AddHours(23));
             await service.Save(rapport, absence);
 
             await Host.Resolve<IMvxNavigationService>().Navigate<MonthlyOverviewViewModel>();
@@ -68,13 +64,27 @@ namespace Selnotor.Tests.BusinessLayer
             overview.DisplayedDate = LastMonth;
             await AppHost.Until(() => overview.DaysOfMonth?.Keys.First() == LastMonth);
 
-            var holidays = await Host.Resolve<IJobsService>().GetHolidaysForJobsInTimeframe(LastMonth, LastMonth.AddMonths(1).AddDays(-1));
+            var holidays = await Holidays();
             var workDays = Enumerable.Range(0, DateTime.DaysInMonth(LastMonth.Year, LastMonth.Month)).Select(d => LastMonth.AddDays(d))
                                      .Count(day => day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday && !holidays.Contains(day));
             Assert.Equal(TimeSpan.FromHours(8.5 * workDays), overview.TargetHoursSum);
             Assert.Equal(TimeSpan.FromHours(7.75 + 8.5), overview.ActualHoursSum);
             Assert.Equal(overview.ActualHoursSum - overview.TargetHoursSum, overview.DifferenceHoursSum);
         }
+
+        /// <summary>Logs in, syncs and picks a Monday of last month, when the seed user's job has no entries, before a work day.</summary>
+        private async Task<ITimeEntriesService> Start()
+        {
+            await Host.Login();
+            await SyncTests.Sync(Host);
+            var holidays = await Holidays();
+            var firstMonday = LastMonth.AddDays((8 - (int)LastMonth.DayOfWeek) % 7);
+            monday = Enumerable.Range(0, 4).Select(week => firstMonday.AddDays(7 * week)).First(day => !holidays.Contains(day) && !holidays.Contains(day.AddDays(1)));
+            return Host.Resolve<ITimeEntriesService>();
+        }
+
+        private Task<IList<DateTime>> Holidays()
+            => Host.Resolve<IJobsService>().GetHolidaysForJobsInTimeframe(LastMonth, LastMonth.AddMonths(1).AddDays(-1));
 
         private async Task<Guid[]> ServerIds()
             => (await Host.Resolve<IWebRepository<TimeEntry>>().RequestData()).Select(e => e.Id).ToArray();
