@@ -73,7 +73,7 @@ namespace MvvmCross.Plugin.Messenger
             lock (subscriptions)
             {
                 subscriptions.RemoveAll(s => !s.Action.TryGetTarget(out _));
-                matching = subscriptions.Where(s => s.MessageType.IsInstanceOfType(message)).ToList();
+                matching = subscriptions.Where(s => s.MessageType.IsAssignableFrom(typeof(TMessage))).ToList();
             }
             foreach (var subscription in matching)
             {
@@ -81,13 +81,14 @@ namespace MvvmCross.Plugin.Messenger
                 {
                     continue;
                 }
+                var deliver = (Action<TMessage>)action;
                 if (subscription.OnMainThread)
                 {
-                    MvxMainThread.Run(() => action.DynamicInvoke(message));
+                    MvxMainThread.Run(() => deliver(message));
                 }
                 else
                 {
-                    action.DynamicInvoke(message);
+                    deliver(message);
                 }
             }
         }
