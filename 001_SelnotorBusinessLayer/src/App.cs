@@ -114,13 +114,16 @@ namespace Selnotor.BusinessLayer
             mapCreators.AddRange(otherMapCreators);
             var mapConfig = new MapperConfiguration(cfg =>
             {
+                // AutoMapper 10 tries every private generic extension method of Enumerable on the
+                // source types and fails on their newer type constraints; public methods suffice.
+                cfg.ShouldMapMethod = method => method.IsPublic;
                 foreach(var mapCreator in mapCreators)
                 {
-                    mapCreator.AddMap(cfg);
+                    mapCreator.CreateMap(cfg);
                 }
                 // Destination properties with no matching source member and no setter are ignored,
                 // so configuration validation does not fail on them.
-                cfg.ForAllPropertyMaps(n => n.SourceMember == null && n.DestinationProperty.SetMethod == null, (info, expression) => expression.Ignore());
+                cfg.ForAllPropertyMaps(n => n.SourceMember == null && n.DestinationMember is PropertyInfo property && property.SetMethod == null, (info, expression) => expression.Ignore());
             });
 
             Mvx.IoCProvider.RegisterSingleton(mapConfig.CreateMapper());
@@ -232,12 +235,12 @@ namespace Selnotor.BusinessLayer
                 var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
                 switch (state)
                 {
-                    case UserState.Login:
+                    case UserState.LoggedIn:
                         messenger.Publish(new ResetClient(userService, ResetClientReason.Login));
                         break;
-                    case UserState.None:
+                    case UserState.LoggedInAndAuthenticated:
                         break;
-                    case UserState.Logout:
+                    case UserState.LoggedOut:
                         messenger.Publish(new ResetClient(userService, ResetClientReason.Logout));
                         break;
                     case UserState.Unknown:
@@ -253,8 +256,8 @@ namespace Selnotor.BusinessLayer
 
         /// <summary>
         /// Login starts a repeating timer that syncs once SyncAtLeastEveryMinutes have passed since
-        /// the last sync, checked every SyncAgainOnlyAfterMinutes. The None state triggers a
-        /// one-off sync, and Logout stops the timer.
+        /// the last sync, checked every SyncAgainOnlyAfterMinutes. The LoggedInAndAuthenticated state
+        /// triggers a one-off sync, and Logout stops the timer.
         /// </summary>
         private void SetupSync()
         {
@@ -264,7 +267,7 @@ namespace Selnotor.BusinessLayer
 
             userService.StateChanged += (sender, state) =>
             {
-                if (state == UserState.Login)
+                if (state == UserState.LoggedIn)
                 {
                     if (networkService.IsDataConnected && !userService.LoggedInAuthenticated)
                     {
@@ -314,8 +317,8 @@ namespace Selnotor.BusinessLayer
                                 else
                                 {
                                     // When the user is not authenticated, ticks try to
-                                    // reauthenticate instead. A later None state then triggers the
-                                    // sync.
+                                    // reauthenticate instead. A later LoggedInAndAuthenticated state
+                                    // then triggers the sync.
                                     if (networkService.IsDataConnected)
                                     {
                                         userService.ReAuthenticateWithServer();
@@ -326,7 +329,7 @@ namespace Selnotor.BusinessLayer
                     }, null, TimeSpan.FromMinutes(settings.SyncAgainOnlyAfterMinutes),
                         TimeSpan.FromMinutes(settings.SyncAgainOnlyAfterMinutes));
                 }
-                else if (state == UserState.None)
+                else if (state == UserState.LoggedInAndAuthenticated)
                 {
                     DateTime lastSyncOlderThanToday =
                         DateTime.UtcNow.AddMinutes(
@@ -341,7 +344,7 @@ namespace Selnotor.BusinessLayer
                         SyncTaskHelper.SyncWithServer();
                     }
                 }
-                else if (state == UserState.Logout)
+                else if (state == UserState.LoggedOut)
                 {
                     if (syncTimer != null)
                     {

@@ -13,9 +13,11 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     /// </summary>
     public sealed class CompaniesSyncTask : SyncTaskBase
     {
-        public override SyncDirection Direction => SyncDirection.FromServer;
+        public override SyncDirection Direction => SyncDirection.ToClient;
 
-        public override SyncPriority Priority => SyncPriority.Lowest;
+        // Jobs and time entries are linked to the cached companies and cost centres, so companies
+        // come down first, with the other master data.
+        public override SyncPriority Priority => SyncPriority.High;
 
         public override async Task Run()
         {
