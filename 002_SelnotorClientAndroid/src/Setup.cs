@@ -14,7 +14,6 @@ using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Core;
 using MvvmCross.Platforms.Android.Presenters;
-using MvvmCross.Plugin.Color;
 using MvvmCross.Plugin.PictureChooser;
 using MvvmCross.Plugin.Visibility;
 using MvvmCross.Views;
@@ -137,7 +136,7 @@ namespace Selnotor.Client.Android
           
           //Display notificaiton
           var notificationService = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.IPlatformTasksService>();
-          if (message.MessageType == Selnotor.DataModels.CloudMessageType.Notification && !string.IsNullOrEmpty(message.Body))
+          if (message.MessageType == Selnotor.DataModels.CloudMessageType.Amendment && !string.IsNullOrEmpty(message.Body))
           {
             notificationService.DisplayNotification(message);
           }

@@ -69,15 +69,15 @@ namespace Selnotor.Client.Android.Fragments
             switch (item.ItemId)
             {
                 case Resource.Id.action_previousmonth:
-                    ViewModel.GoToPreviousMonth.Execute();
+                    ViewModel.GoToPreviousMonth.Execute(null);
                     return true;
 
                 case Resource.Id.action_nextmonth:
-                    ViewModel.GoToNextMonth.Execute();
+                    ViewModel.GoToNextMonth.Execute(null);
                     return true;
 
                 case Resource.Id.action_showPdf:
-                    ViewModel.ShowAsPdfCmd.Execute();
+                    ViewModel.ShowAsPdfCmd.Execute(null);
                     return true;
 
                 default:

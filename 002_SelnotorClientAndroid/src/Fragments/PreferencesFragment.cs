@@ -61,15 +61,15 @@ namespace Selnotor.Client.Android.Fragments
             }
 
             var sync = FindPreference("pref_fullSync");
-            sync.PreferenceClick += (sender, args) => { ViewModel.SyncCmd.Execute(); };
+            sync.PreferenceClick += (sender, args) => { ViewModel.SyncCmd.Execute(null); };
 
             var aboutBtn = FindPreference("pref_about_btn");
-            aboutBtn.PreferenceClick += (sender, args) => { ViewModel.AboutCmd.Execute(); };
+            aboutBtn.PreferenceClick += (sender, args) => { ViewModel.AboutCmd.Execute(null); };
 
             // The debug entry stays wired but is hidden; setting Visible to true is enough to
             // reach the debug screen.
             var debugBtn = FindPreference("pref_debug_btn");
-            debugBtn.PreferenceClick += (sender, args) => { ViewModel.DebugCmd.Execute(); };
+            debugBtn.PreferenceClick += (sender, args) => { ViewModel.DebugCmd.Execute(null); };
             debugBtn.Visible = false;
         }
 

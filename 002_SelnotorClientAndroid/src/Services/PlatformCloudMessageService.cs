@@ -11,7 +11,6 @@ using MvvmCross.Plugin.Messenger;
 using NLog;
 using Selnotor.Client.Android.Model;
 using Selnotor.DataModels;
-using Selnotor.DataModels.Messages;
 using Selnotor.DataModels.Services;
 using WindowsAzure.Messaging;
 using Xamarin.Essentials;
@@ -121,7 +120,7 @@ namespace Selnotor.Client.Android.Services
 
         /// <summary>
         /// Only the notification type "Amendment" carries a title and body. It is compared ignoring
-        /// case. Any other type is delivered with type None.
+        /// case. Any other type is delivered with type Unknown.
         /// </summary>
         public void DeliverMessage(String from, FcmSelnotorData data)
         {
@@ -130,12 +129,12 @@ namespace Selnotor.Client.Android.Services
                 From = from,
                 To = data.User,
                 Ids = data.Ids,
-                MessageType = CloudMessageType.None
+                MessageType = CloudMessageType.Unknown
             };
 
             if (data.NotificationType.Equals("Amendment", StringComparison.OrdinalIgnoreCase))
             {
-                message.MessageType = CloudMessageType.PlanningAmended;
+                message.MessageType = CloudMessageType.Amendment;
                 message.Title = data.Title;
                 message.Body = data.Body;
             }

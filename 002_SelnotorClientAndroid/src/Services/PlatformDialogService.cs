@@ -263,7 +263,7 @@ namespace Selnotor.Client.Android.Services
 
         /// <summary>
         /// Blocks a pool thread on an AutoResetEvent until the UI-thread dialog closes. Back or an
-        /// outside touch leaves the answer as NoAnswer.
+        /// outside touch leaves the answer as Canceled.
         /// </summary>
         public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancele)
         {
@@ -281,7 +281,7 @@ namespace Selnotor.Client.Android.Services
                     throw new MvxException("Cannot get current top activity");
                 }
 
-                PlatformDialogAnswer result = PlatformDialogAnswer.NoAnswer;
+                PlatformDialogAnswer result = PlatformDialogAnswer.Canceled;
 
                 activity.RunOnUiThread(async () =>
                 {
@@ -302,7 +302,7 @@ namespace Selnotor.Client.Android.Services
 
                     if (cancele)
                     {
-                        builder.SetNeutralButton(Resource.String.actionType_cancel, (sender, args) => result = PlatformDialogAnswer.NoAnswer);
+                        builder.SetNeutralButton(Resource.String.actionType_cancel, (sender, args) => result = PlatformDialogAnswer.Canceled);
                     }
 
                     var dialog = builder.Create();

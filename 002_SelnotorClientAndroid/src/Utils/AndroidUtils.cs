@@ -33,17 +33,20 @@ namespace Selnotor.Client.Android.Utils
             return origin.AddMilliseconds(unixTimeMillis).ToLocalTime();
         }
 
+        public static DateTime FromMillisecondsUnixTimeToUtc(this long unixTimeMillis) =>
+            DateTime.UnixEpoch.AddMilliseconds(unixTimeMillis);
+
         /// <summary>
         /// This is the inverse of FromUnixTime. There are 10,000 ticks per millisecond, and the
         /// integer division drops any remainder below a millisecond.
         /// </summary>
-        public static long ToUnixTime(DateTime date)
+        public static long ToUnixTime(this DateTime date)
         {
             var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             return (date.ToUniversalTime().Ticks - epoch.Ticks) / TimeSpan.FromMilliseconds(1).Ticks;
         }
 
-        public static string GetStringByName<T>(Context context, string aString, params Java.Lang.Object[] formatArgs)
+        public static string GetStringByName<T>(this Context context, string aString, params Java.Lang.Object[] formatArgs)
             where T : class
         {
             var id = context.Resources.GetIdentifier(aString, "string", context.PackageName);

@@ -166,7 +166,7 @@ namespace Selnotor.Client.Android.Views
         /// <summary>
         /// With no entry context, save is shown and delete is hidden. A locked entry hides save and
         /// delete and shows the lock icon. Delete is offered only for entries that already exist,
-        /// meaning their mode is not Insert.
+        /// meaning their mode is not Create.
         /// </summary>
         private void UpdateOptionsMenuState()
         {
@@ -182,7 +182,7 @@ namespace Selnotor.Client.Android.Views
             if (ViewModel?.TimeEntryContext != null)
             {
                 editable = !ViewModel.TimeEntryContext.TimeEntry.IsLocked;
-                canDelete = editable && ViewModel.TimeEntryContext.Mode != PersistMode.Insert;
+                canDelete = editable && ViewModel.TimeEntryContext.Mode != Selnotor.DataModels.Contexts.CreateOrEditTimeEntryContextMode.Create;
             }
 
             saveMenu.SetEnabled(editable);

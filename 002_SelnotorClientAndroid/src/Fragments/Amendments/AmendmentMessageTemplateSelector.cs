@@ -4,7 +4,7 @@ using Selnotor.DataModels.Models;
 namespace Selnotor.Client.Android.Fragments.Amendments
 {
     /// <summary>
-    /// View type 1 is a sent message and 2 a received one; only FromServer counts as received.
+    /// View type 1 is a sent message and 2 a received one; only ControllerToUser counts as received.
     /// </summary>
     public sealed class AmendmentMessageTemplateSelector : MvxTemplateSelector<AmendmentMessage>
     {
@@ -23,7 +23,7 @@ namespace Selnotor.Client.Android.Fragments.Amendments
 
         protected override int SelectItemViewType(AmendmentMessage forItemObject)
         {
-            return forItemObject.Direction != MessageDirection.FromServer ? 1 : 2;
+            return forItemObject.Direction != MessageDirection.ControllerToUser ? 1 : 2;
         }
     }
 }
