@@ -277,18 +277,22 @@ namespace Android.Content.Res
         private readonly Dictionary<string, string> colors = new Dictionary<string, string>();
         private readonly Dictionary<string, List<string>> arrays = new Dictionary<string, List<string>>();
         private readonly XElement manifest;
+        private readonly Assembly assembly;
+        private readonly string directory = Host.AppDirectory;
 
         public static Resources App
         {
             get
             {
-                if (app == null) app = new Resources(Host.AppAssembly ?? Application.Context?.GetType().Assembly);
+                var assembly = Host.AppAssembly ?? Application.Context?.GetType().Assembly;
+                if (app?.assembly != assembly || app.directory != Host.AppDirectory) app = new Resources(assembly);
                 return app;
             }
         }
 
         private Resources(Assembly assembly)
         {
+            this.assembly = assembly;
             var resource = assembly?.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.GetNestedTypes().Any(n => n.Name == "Layout"))
                 ?? throw new InvalidOperationException("The app has no Resource class with layouts.");
             foreach (var kind in resource.GetNestedTypes())

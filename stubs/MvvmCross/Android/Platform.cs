@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -118,13 +119,22 @@ namespace MvvmCross.Platforms.Android.Core
     /// </summary>
     public abstract class MvxAndroidSetup : MvxSetup
     {
-        protected Context ApplicationContext { get; private set; }
+        public Context ApplicationContext { get; private set; }
 
         public virtual void PlatformInitialize(Context applicationContext) => ApplicationContext = applicationContext;
 
         protected virtual IEnumerable<Assembly> AndroidViewAssemblies => new[] { GetType().Assembly, typeof(MvxActivity).Assembly, typeof(global::Android.Views.View).Assembly };
 
         protected override IEnumerable<Assembly> ValueConverterAssemblies => base.ValueConverterAssemblies.Concat(new[] { GetType().Assembly, typeof(MvxActivity).Assembly });
+
+        /// <summary>The public converters of the converter assemblies, by their name less "Mvx" and "ValueConverter" or "Converter".</summary>
+        protected override void FillValueConverters(IMvxValueConverterRegistry registry)
+        {
+            foreach (var type in ValueConverterAssemblies.Distinct().SelectMany(a => a.GetExportedTypes()).Where(t => !t.IsAbstract && typeof(IMvxValueConverter).IsAssignableFrom(t)))
+            {
+                registry.AddOrOverwrite(Regex.Replace(type.Name, "^Mvx|(Value)?Converter$", string.Empty), (IMvxValueConverter)Mvx.IoCProvider.IoCConstruct(type));
+            }
+        }
 
         protected abstract override IMvxAndroidViewPresenter CreateViewPresenter();
 
@@ -188,7 +198,7 @@ namespace MvvmCross.Platforms.Android.Core
         protected override IMvxApplication CreateApp(IMvxIoCProvider iocProvider) => iocProvider.IoCConstruct<TApplication>();
     }
 
-    /// <summary>The one setup of the process, made from the setup type the application registered; initialized once.</summary>
+    /// <summary>The one setup of the application, made from the setup type it registered; initialized once.</summary>
     public sealed class MvxAndroidSetupSingleton
     {
         private static readonly object Sync = new object();
@@ -209,10 +219,10 @@ namespace MvvmCross.Platforms.Android.Core
         {
             lock (Sync)
             {
-                if (instance == null)
+                if (instance == null || instance.Setup.ApplicationContext != applicationContext.ApplicationContext)
                 {
                     var setup = (MvxAndroidSetup)Activator.CreateInstance(setupType ?? throw new InvalidOperationException("No setup type registered by the application"));
-                    setup.PlatformInitialize(applicationContext);
+                    setup.PlatformInitialize(applicationContext.ApplicationContext);
                     instance = new MvxAndroidSetupSingleton(setup);
                 }
 

@@ -150,7 +150,7 @@ namespace MvvmCross.Platforms.Android.Views
             {
                 try
                 {
-                    if (init.IsFaulted) throw init.Exception.InnerException;
+                    if (init.IsFaulted) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(init.Exception.InnerException).Throw();
                     await TriggerFirstNavigate();
                     started.SetResult(true);
                 }
