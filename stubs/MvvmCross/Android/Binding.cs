@@ -667,6 +667,24 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => global::Android.Host.UiThread(NotifyDataSetChanged);
 
+        /// <summary>The adapter of a list view: its item template from the layout, a child per item, a tap on a child clicks the item.</summary>
+        internal static MvxAdapter For(AdapterView list, IAttributeSet attrs, IMvxAdapter given)
+        {
+            var adapter = (MvxAdapter)given;
+            adapter.ItemTemplateId = Template(list.Context, attrs, "MvxItemTemplate");
+            adapter.DataSetChanged += (sender, args) => Fill(list, adapter, i => list.PerformItemClick(i));
+            return adapter;
+        }
+
+        /// <summary>Executes the command with the item at the position, when it can.</summary>
+        internal bool Execute(ICommand command, int position)
+        {
+            var item = Items.ElementAtOrDefault(position);
+            if (command?.CanExecute(item) != true) return false;
+            command.Execute(item);
+            return true;
+        }
+
         /// <summary>Fills a list view with one child per item; a tap on a child clicks the item.</summary>
         internal static void Fill(ViewGroup list, MvxAdapter adapter, Action<int> clicked)
         {
@@ -691,24 +709,14 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         {
         }
 
-        public MvxListView(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs)
-        {
-            Adapter = adapter;
-            adapter.ItemTemplateId = MvxAdapter.Template(context, attrs, "MvxItemTemplate");
-            ((MvxAdapter)adapter).DataSetChanged += (sender, args) => MvxAdapter.Fill(this, (MvxAdapter)Adapter, i => PerformItemClick(i));
-        }
+        public MvxListView(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs) => Adapter = MvxAdapter.For(this, attrs, adapter);
 
         public IMvxAdapter Adapter { get; }
         public IEnumerable ItemsSource { get => Adapter.ItemsSource; set => Adapter.ItemsSource = value; }
         public int ItemTemplateId { get => Adapter.ItemTemplateId; set => Adapter.ItemTemplateId = value; }
         public new ICommand ItemClick { get; set; }
 
-        public override bool PerformItemClick(int position)
-        {
-            var item = ((MvxAdapter)Adapter).Items.ElementAtOrDefault(position);
-            if (ItemClick?.CanExecute(item) == true) ItemClick.Execute(item);
-            return base.PerformItemClick(position);
-        }
+        public override bool PerformItemClick(int position) => ((MvxAdapter)Adapter).Execute(ItemClick, position) | base.PerformItemClick(position);
     }
 
     public class MvxGridView : GridView
@@ -717,12 +725,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         {
         }
 
-        public MvxGridView(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs)
-        {
-            Adapter = adapter;
-            adapter.ItemTemplateId = MvxAdapter.Template(context, attrs, "MvxItemTemplate");
-            ((MvxAdapter)adapter).DataSetChanged += (sender, args) => MvxAdapter.Fill(this, (MvxAdapter)Adapter, i => PerformItemClick(i));
-        }
+        public MvxGridView(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs) => Adapter = MvxAdapter.For(this, attrs, adapter);
 
         public MvxGridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -733,12 +736,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public int ItemTemplateId { get => Adapter.ItemTemplateId; set => Adapter.ItemTemplateId = value; }
         public new ICommand ItemClick { get; set; }
 
-        public override bool PerformItemClick(int position)
-        {
-            var item = ((MvxAdapter)Adapter).Items.ElementAtOrDefault(position);
-            if (ItemClick?.CanExecute(item) == true) ItemClick.Execute(item);
-            return base.PerformItemClick(position);
-        }
+        public override bool PerformItemClick(int position) => ((MvxAdapter)Adapter).Execute(ItemClick, position) | base.PerformItemClick(position);
     }
 
     /// <summary>A drop-down list; choosing an item (a tap on it) makes it the SelectedItem.</summary>
@@ -746,11 +744,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     {
         private object selectedItem;
 
-        public MvxSpinner(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Adapter = new MvxAdapter(context) { ItemTemplateId = MvxAdapter.Template(context, attrs, "MvxItemTemplate") };
-            Adapter.DataSetChanged += (sender, args) => MvxAdapter.Fill(this, Adapter, i => PerformItemClick(i));
-        }
+        public MvxSpinner(Context context, IAttributeSet attrs) : base(context, attrs) => Adapter = MvxAdapter.For(this, attrs, new MvxAdapter(context));
 
         public MvxAdapter Adapter { get; }
         public IEnumerable ItemsSource { get => Adapter.ItemsSource; set => Adapter.ItemsSource = value; }
@@ -838,24 +832,17 @@ namespace MvvmCross.DroidX.RecyclerView
         public MvxRecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             adapter = new MvxAdapter(context) { ItemTemplateSelector = new MvxDefaultTemplateSelector(MvxAdapter.Template(context, attrs, "MvxItemTemplate")) };
-            adapter.DataSetChanged += (sender, args) => MvxAdapter.Fill(this, adapter, Clicked);
+            adapter.DataSetChanged += (sender, args) => MvxAdapter.Fill(this, adapter, i => adapter.Execute(ItemClick, i));
         }
 
         public IMvxRecyclerAdapter Adapter => adapter;
         public IEnumerable ItemsSource { get => adapter.ItemsSource; set => adapter.ItemsSource = value; }
         public ICommand ItemClick { get; set; }
-        public ICommand ItemLongClick { get; set; }
 
         public int ItemTemplateId
         {
             get => adapter.ItemTemplateSelector.ItemTemplateId;
             set => adapter.ItemTemplateSelector = new MvxDefaultTemplateSelector(value);
-        }
-
-        private void Clicked(int position)
-        {
-            var item = adapter.Items.ElementAtOrDefault(position);
-            if (ItemClick?.CanExecute(item) == true) ItemClick.Execute(item);
         }
     }
 }

@@ -48,19 +48,13 @@ namespace MvvmCross.Platforms.Android.Views
 
         public IMvxBindingContext BindingContext { get; set; }
 
-        public object DataContext
-        {
-            get => BindingContext.DataContext;
-            set => BindingContext.DataContext = value;
-        }
-
         public IMvxViewModel ViewModel
         {
             get => viewModel;
             set
             {
                 viewModel = value;
-                DataContext = value;
+                BindingContext.DataContext = value;
                 OnViewModelSet();
             }
         }
@@ -183,19 +177,13 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
 
         public IMvxBindingContext BindingContext { get; set; }
 
-        public object DataContext
-        {
-            get => BindingContext.DataContext;
-            set => BindingContext.DataContext = value;
-        }
-
         public IMvxViewModel ViewModel
         {
             get => viewModel;
             set
             {
                 viewModel = value;
-                DataContext = value;
+                BindingContext.DataContext = value;
                 OnViewModelSet();
             }
         }

@@ -152,7 +152,7 @@ namespace Selnotor.Tests.Android
         private static async Task Back<T>(T activity, Func<T, bool> bound) where T : MvxActivity
         {
             await AppHost.Until(() => bound(activity));
-            Assert.Same(activity.ViewModel, activity.DataContext);
+            Assert.Same(activity.ViewModel, activity.BindingContext.DataContext);
             activity.OnBackPressed();
             Assert.Equal(ActivityState.Destroyed, activity.State);
         }
