@@ -53,6 +53,7 @@ namespace Selnotor.Tests.Android
             var drawer = await Shown<DrawerView>();
             Assert.Equal(drawer.ViewModel.Fullname, drawer.FindViewById<TextView>(Resource.Id.drawer_fullname).Text);
             Assert.False(string.IsNullOrWhiteSpace(drawer.ViewModel.Fullname));
+            Assert.Contains(drawer.GetString(Resource.String.login_success_server), global::Android.Host.Toasts);
             SyncTaskHelper.SyncWithServerForced();
             await Mvx.IoCProvider.Resolve<ISyncService>().Run();
 
