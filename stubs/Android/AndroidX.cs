@@ -210,6 +210,11 @@ namespace AndroidX.AppCompat.App
 
         public ActionBar SupportActionBar { get; private set; }
 
+        internal override void OnTitleChanged(string newTitle)
+        {
+            if (SupportActionBar != null) SupportActionBar.Title = newTitle;
+        }
+
         /// <summary>The toolbar becomes the action bar and takes the activity's title.</summary>
         public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
         {

@@ -96,7 +96,19 @@ namespace Android.App
         }
 
         public Intent Intent { get; set; }
-        public string Title { get; set; }
+        private string title;
+
+        /// <summary>The activity's title; an action bar shows it too.</summary>
+        public string Title
+        {
+            get => title;
+            set
+            {
+                title = value;
+                OnTitleChanged(value);
+            }
+        }
+
         public Window Window { get; } = new Window();
         public View CurrentFocus { get; internal set; }
         public bool IsFinishing { get; private set; }
@@ -241,6 +253,10 @@ namespace Android.App
         public bool PerformOptionsItemSelected(IMenuItem item) => OnOptionsItemSelected(item) || DispatchOptionsItemSelected(item);
 
         internal virtual bool DispatchOptionsItemSelected(IMenuItem item) => false;
+
+        internal virtual void OnTitleChanged(string newTitle)
+        {
+        }
     }
 
     public enum DialogButtonType

@@ -351,7 +351,7 @@ namespace Android.Content.Res
             var text = GetString(id);
             if (formatArgs == null || formatArgs.Length == 0) return text;
             var next = 0;
-            return Regex.Replace(text, @"%(?:(\d+)\$)?[sdf]", m =>
+            return Regex.Replace(text, @"%%|%(?:(\d+)\$)?[sdf]", m => m.Value == "%%" ? "%" :
                 formatArgs[m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++]?.ToString());
         }
 
