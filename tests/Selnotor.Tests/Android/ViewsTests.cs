@@ -21,6 +21,8 @@ using Selnotor.BusinessLayer.ViewModels;
 using Selnotor.Client.Android;
 using Selnotor.Client.Android.Fragments;
 using Selnotor.Client.Android.Views;
+using Selnotor.DataCache;
+using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
 using Selnotor.Tests.BusinessLayer;
 using Xunit;
@@ -56,6 +58,7 @@ namespace Selnotor.Tests.Android
             Assert.Contains(drawer.GetString(Resource.String.login_success_server), global::Android.Host.Toasts);
             SyncTaskHelper.SyncWithServerForced();
             await Mvx.IoCProvider.Resolve<ISyncService>().Run();
+            await AppHost.Until(() => Mvx.IoCProvider.Resolve<IRepository<Job>>().GetAll().Any());
 
             var menu = drawer.FindViewById<NavigationView>(Resource.Id.nav_view);
             menu.PerformItemSelected(Resource.Id.nav_home);
