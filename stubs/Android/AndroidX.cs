@@ -104,46 +104,6 @@ namespace AndroidX.Core.Graphics.Drawable
     }
 }
 
-namespace AndroidX.Core.Widget
-{
-    public class NestedScrollView : FrameLayout
-    {
-        public NestedScrollView(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-}
-
-namespace AndroidX.CoordinatorLayout.Widget
-{
-    public class CoordinatorLayout : ViewGroup
-    {
-        public CoordinatorLayout(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-}
-
-namespace AndroidX.ConstraintLayout.Widget
-{
-    public class ConstraintLayout : ViewGroup
-    {
-        public ConstraintLayout(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-}
-
-namespace AndroidX.CardView.Widget
-{
-    public class CardView : FrameLayout
-    {
-        public CardView(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-}
-
 namespace AndroidX.AppCompat.Widget
 {
     public class Toolbar : ViewGroup

@@ -123,9 +123,7 @@ namespace Android.Content
     {
         GrantReadUriPermission = 1,
         GrantWriteUriPermission = 2,
-        NewTask = 268435456,
-        ClearTop = 67108864,
-        SingleTop = 536870912
+        NewTask = 268435456
     }
 
     public sealed class ComponentName : Java.Lang.Object

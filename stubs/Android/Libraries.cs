@@ -91,16 +91,6 @@ namespace Google.Android.Material.FloatingActionButton
     }
 }
 
-namespace Google.Android.Material.AppBar
-{
-    public class AppBarLayout : LinearLayout
-    {
-        public AppBarLayout(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-}
-
 namespace Clans.Fab
 {
     [Register("com/github/clans/fab/FloatingActionMenu")]

@@ -68,9 +68,6 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         M = 23,
-        NMr1 = 25,
-        O = 26,
-        P = 28,
         R = 30
     }
 
@@ -84,10 +81,6 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => values[key] = value;
-        public string GetString(string key) => values.TryGetValue(key, out var value) ? value as string : null;
-        public bool ContainsKey(string key) => values.ContainsKey(key);
     }
 
     public interface IBinder

@@ -276,44 +276,9 @@ namespace Android.Widget
         }
     }
 
-    public class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-
-    public class TableLayout : LinearLayout
-    {
-        public TableLayout(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-
-    public class TableRow : LinearLayout
-    {
-        public TableRow(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-
     public class ScrollView : FrameLayout
     {
         public ScrollView(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context, IAttributeSet attrs = null) : base(context, attrs)
-        {
-        }
-    }
-
-    public class Space : View
-    {
-        public Space(Context context, IAttributeSet attrs = null) : base(context, attrs)
         {
         }
     }
