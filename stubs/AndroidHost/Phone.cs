@@ -14,6 +14,7 @@ using System.Xml.Linq;
 using Android;
 using Android.App;
 using Android.Content;
+using Android.Content.Res;
 using Android.Provider;
 using Android.Runtime;
 using Android.Views;

@@ -15,7 +15,7 @@ namespace AndroidHost
         private const string Usage = "usage: AndroidHost <data folder> [--backend <root, e.g. http://127.0.0.1:5080/{0}>]";
 
         private const string Commands = @"commands: screen | type <view-id> <text> | tap <view-id> | menu <item-id> | item <list-id> <index> | back
-  | answer <button text> | date <yyyy-mm-dd> | time <hh:mm> | picture <image file> | push key=value|key="some words" ...
+  | answer <button text> | date <yyyy-mm-dd> | time <hh:mm> | picture <image file> | push key=value|key=""some words"" ...
   | network off|on | wait <seconds> | quit";
 
         public static int Main(string[] args)

@@ -62,9 +62,10 @@ namespace MvvmCross.Core
         {
         }
 
+        /// <summary>Converters with a public parameterless constructor; others are registered by the setup itself.</summary>
         protected virtual void FillValueConverters(IMvxValueConverterRegistry registry)
         {
-            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.CreatableTypes()).Inherits<IMvxValueConverter>())
+            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.CreatableTypes()).Inherits<IMvxValueConverter>().Where(t => t.GetConstructor(Type.EmptyTypes) != null))
             {
                 var name = type.Name.EndsWith("ValueConverter") ? type.Name[..^"ValueConverter".Length]
                     : type.Name.EndsWith("Converter") ? type.Name[..^"Converter".Length] : type.Name;
@@ -75,6 +76,7 @@ namespace MvvmCross.Core
         public virtual void Initialize()
         {
             var ioc = Mvx.IoCProvider;
+            ioc.RegisterSingleton(ioc);
             ioc.RegisterSingleton(CreateLogFactory());
             var logProvider = CreateLogProvider();
             if (logProvider != null)
