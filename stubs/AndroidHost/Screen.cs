@@ -94,7 +94,7 @@ namespace AndroidHost
 
         private static void Menu(StringBuilder text, string kind, IMenu menu)
         {
-            var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(menu.GetItem).Where(i => i.IsVisible).ToList();
+            var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(i => menu.GetItem(i)).Where(i => i.IsVisible).ToList();
             if (items.Count > 0) text.AppendLine(kind + ": " + string.Join(", ", items.Select(i => $"{Name("id", i.ItemId)} \"{i.TitleFormatted}\"" + (i.ActionView is TextView badge ? $" ({badge.Text})" : ""))));
         }
 
