@@ -152,6 +152,9 @@ namespace AndroidHost
             var types = App.GetTypes();
             var application = types.Single(t => t.IsDefined(typeof(ApplicationAttribute)));
             var launcher = types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            // NLog on a phone reads its configuration from the app's assets when the process starts.
+            var logging = Path.Combine(Host.AppDirectory, "Assets", "nlog.config");
+            if (File.Exists(logging)) NLog.LogManager.Configuration = new NLog.Config.XmlLoggingConfiguration(logging);
             Ui.Invoke(() => ((Application)Activator.CreateInstance(application)).OnCreate());
             Ui.Invoke(() => Start(null, new Intent(Application.Context, launcher).AddFlags(ActivityFlags.NewTask), -1));
             if (Top is MvxSplashScreenActivity splash) splash.Started.Wait(TimeSpan.FromMinutes(1));

@@ -10,6 +10,7 @@ using Android.Content.Res;
 using Android.Views;
 using Android.Widget;
 using Google.Android.Material.Navigation;
+using MvvmCross.Platforms.Android.Binding.Views;
 
 namespace AndroidHost
 {
@@ -64,7 +65,7 @@ namespace AndroidHost
             return text.ToString();
         }
 
-        /// <summary>Views with an id or a text, indented by depth; a hidden view without its content; a list with its items.</summary>
+        /// <summary>Views with an id or a text, indented by depth; a hidden view without its content; a list with its items (* the selected one).</summary>
         private static void View(StringBuilder text, View view, int depth)
         {
             if (view == null) return;
@@ -84,10 +85,11 @@ namespace AndroidHost
 
             if (view.Visibility != ViewStates.Visible || view is not ViewGroup group) return;
             var list = view is AdapterView || view is AndroidX.RecyclerView.Widget.RecyclerView;
+            var selected = view is MvxSpinner spinner ? spinner.Adapter.Items.IndexOf(spinner.SelectedItem) : -1;
             for (var i = 0; i < group.ChildCount; i++)
             {
                 if (list)
-                    text.Append(' ', depth * 2 + 2).AppendLine($"[{i}] " + string.Join(" | ", Phone.Views(group.GetChildAt(i)).OfType<TextView>().Where(v => v.Visibility == ViewStates.Visible).Select(v => v.Text)));
+                    text.Append(' ', depth * 2 + 2).AppendLine($"{(i == selected ? "*" : "")}[{i}] " + string.Join(" | ", Phone.Views(group.GetChildAt(i)).OfType<TextView>().Where(v => v.Visibility == ViewStates.Visible).Select(v => v.Text)));
                 else View(text, group.GetChildAt(i), shown ? depth + 1 : depth);
             }
         }

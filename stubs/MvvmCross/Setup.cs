@@ -62,10 +62,9 @@ namespace MvvmCross.Core
         {
         }
 
-        /// <summary>Converters with a public parameterless constructor; others are registered by the setup itself.</summary>
         protected virtual void FillValueConverters(IMvxValueConverterRegistry registry)
         {
-            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.CreatableTypes()).Inherits<IMvxValueConverter>().Where(t => t.GetConstructor(Type.EmptyTypes) != null))
+            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.CreatableTypes()).Inherits<IMvxValueConverter>())
             {
                 var name = type.Name.EndsWith("ValueConverter") ? type.Name[..^"ValueConverter".Length]
                     : type.Name.EndsWith("Converter") ? type.Name[..^"Converter".Length] : type.Name;
