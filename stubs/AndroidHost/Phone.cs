@@ -22,6 +22,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Core.View;
 using AndroidX.DrawerLayout.Widget;
+using Com.Telerik.Widget.Calendar;
 using Firebase.Messaging;
 using Google.Android.Material.Navigation;
 using MvvmCross.Platforms.Android.Views;
@@ -225,7 +226,7 @@ namespace AndroidHost
             dialog.PerformButtonClick(which.Key);
         }
 
-        /// <summary>Sets the open date or time picker and confirms it.</summary>
+        /// <summary>Sets the open date or time picker and confirms it; without a picker a date is tapped on the screen's calendar.</summary>
         public void Pick(DateTime value, bool time)
         {
             switch (OpenDialog)
@@ -238,8 +239,11 @@ namespace AndroidHost
                     clock.UpdateTime(value.Hour, value.Minute);
                     clock.PerformButtonClick(DialogButtonType.Positive);
                     break;
+                case null when !time && Views(Top?.ContentView).OfType<RadCalendarView>().FirstOrDefault() is { } calendar:
+                    calendar.SelectDate(new DateTimeOffset(value.Date, TimeSpan.Zero).ToUnixTimeMilliseconds());
+                    break;
                 default:
-                    throw new InvalidOperationException("No " + (time ? "time" : "date") + " picker open");
+                    throw new InvalidOperationException("No " + (time ? "time" : "date") + " picker or calendar open");
             }
         }
 

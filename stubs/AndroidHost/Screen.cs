@@ -1,6 +1,7 @@
 // Stand-in for the phone's display: the top activity, its views, menus and the open dialog, the
 // toasts shown since the last look, notifications, downloads and what the app asked the phone for,
 // written as text.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -9,6 +10,7 @@ using Android.App;
 using Android.Content.Res;
 using Android.Views;
 using Android.Widget;
+using Com.Telerik.Widget.Calendar;
 using Google.Android.Material.Navigation;
 using MvvmCross.Platforms.Android.Binding.Views;
 
@@ -77,6 +79,8 @@ namespace AndroidHost
                 if (view is TextView) text.Append($" \"{label}\"");
                 else if (label != null) text.Append($" ({label})");
                 if (view is CompoundButton button) text.Append(button.Checked ? " [x]" : " [ ]");
+                if (view is RadCalendarView calendar)
+                    text.Append($" {calendar.DisplayMode} {Day(calendar.DisplayDate)}" + string.Concat(calendar.SelectedDates.Select(d => " selected " + Day(d.LongValue()))));
                 if (view is TextView { Text: "", Hint: not null } hinted) text.Append($" hint \"{hinted.Hint}\"");
                 if (!view.Enabled) text.Append(" disabled");
                 if (view.Visibility != ViewStates.Visible) text.Append(' ').Append(view.Visibility.ToString().ToLowerInvariant());
@@ -99,6 +103,8 @@ namespace AndroidHost
             var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(i => menu.GetItem(i)).Where(i => i.IsVisible).ToList();
             if (items.Count > 0) text.AppendLine(kind + ": " + string.Join(", ", items.Select(i => $"{Name("id", i.ItemId)} \"{i.TitleFormatted}\"" + (i.ActionView is TextView badge ? $" ({badge.Text})" : ""))));
         }
+
+        private static string Day(long milliseconds) => DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).ToString("yyyy-MM-dd");
 
         private static string Name(string type, int id)
         {
