@@ -133,7 +133,6 @@ namespace AndroidHost
 
         public UiThread Ui { get; } = new UiThread();
         public Assembly App { get; private set; }
-        public IReadOnlyList<Activity> Activities => stack;
         public Activity Top => stack.LastOrDefault();
         public List<string> Opened { get; } = new List<string>();
         public Intent PictureRequest => pick?.Intent;
@@ -162,10 +161,10 @@ namespace AndroidHost
             Settle();
         }
 
-        /// <summary>Waits until the app is idle (or waits for the user) for a moment, at most the given time.</summary>
-        public void Settle(double maxSeconds = 30)
+        /// <summary>Waits until the app has been idle (or waiting for the user) for half a second, at most half a minute.</summary>
+        public void Settle()
         {
-            var end = DateTime.UtcNow.AddSeconds(maxSeconds);
+            var end = DateTime.UtcNow.AddSeconds(30);
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end && DateTime.UtcNow - quietSince < TimeSpan.FromSeconds(0.5))
             {

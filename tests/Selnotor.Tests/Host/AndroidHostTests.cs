@@ -55,11 +55,15 @@ namespace Selnotor.Tests.Host
             return Process.Start(start);
         }
 
-        /// <summary>The next screen the host prints: lines up to an empty one.</summary>
+        /// <summary>The next screen the host prints: lines up to an empty one; a host that hangs is stopped.</summary>
         private static string Read(Process phone)
         {
             var text = new StringBuilder();
-            for (var line = phone.StandardOutput.ReadLine(); !string.IsNullOrEmpty(line); line = phone.StandardOutput.ReadLine()) text.AppendLine(line);
+            var read = Task.Run(() =>
+            {
+                for (var line = phone.StandardOutput.ReadLine(); !string.IsNullOrEmpty(line); line = phone.StandardOutput.ReadLine()) text.AppendLine(line);
+            });
+            if (!read.Wait(TimeSpan.FromMinutes(2))) phone.Kill(true);
             return text.ToString();
         }
     }
