@@ -174,11 +174,11 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>The view with the given id name: in the open dialog first, then in the top activity.</summary>
+        /// <summary>The view with the given id name (else content description, as a preference's key): in the open dialog first, then in the top activity.</summary>
         public View Find(string idName)
         {
             var id = Resources.App.GetIdentifier(idName, "id", null);
-            var view = id == 0 ? null : (OpenDialog as AlertDialog)?.View?.FindViewById(id) ?? Top?.FindViewById(id);
+            var view = Views((OpenDialog as AlertDialog)?.View).Concat(Views(Top?.ContentView)).FirstOrDefault(v => id != 0 ? v.Id == id : v.ContentDescription == idName);
             return view ?? throw new ArgumentException("No view " + idName + " on the screen");
         }
 

@@ -67,17 +67,16 @@ namespace AndroidHost
             return text.ToString();
         }
 
-        /// <summary>Views with an id or a text, indented by depth; a hidden view without its content; a list with its items (* the selected one).</summary>
+        /// <summary>Views with an id (else content description) or a text, indented by depth; a hidden view without its content; a list with its items (* the selected one).</summary>
         private static void View(StringBuilder text, View view, int depth)
         {
             if (view == null) return;
-            var label = view is TextView t ? t.Text : view.ContentDescription;
-            var shown = view.Id != Android.Views.View.NoId || !string.IsNullOrEmpty(label);
+            var label = (view as TextView)?.Text;
+            var shown = view.Id != Android.Views.View.NoId || !string.IsNullOrEmpty(label) || view.ContentDescription != null;
             if (shown)
             {
-                text.Append(' ', depth * 2).Append(Name("id", view.Id) ?? "-").Append(' ').Append(view.GetType().Name);
+                text.Append(' ', depth * 2).Append(Name("id", view.Id) ?? view.ContentDescription ?? "-").Append(' ').Append(view.GetType().Name);
                 if (view is TextView) text.Append($" \"{label}\"");
-                else if (label != null) text.Append($" ({label})");
                 if (view is CompoundButton button) text.Append(button.Checked ? " [x]" : " [ ]");
                 if (view is RadCalendarView calendar)
                     text.Append($" {calendar.DisplayMode} {Day(calendar.DisplayDate)}" + string.Concat(calendar.SelectedDates.Select(d => " selected " + Day(d.LongValue()))));
