@@ -273,9 +273,22 @@ namespace AndroidHost
             }).Wait();
         }
 
+        /// <summary>A tap on a notification sends its intent; one that cancels itself goes away.</summary>
+        public void Notification(int id)
+        {
+            Notification notification;
+            lock (Host.Notifications)
+            {
+                if (!Host.Notifications.TryGetValue(id, out notification)) throw new ArgumentException("No notification " + id);
+                if (notification.AutoCancel) Host.Notifications.Remove(id);
+            }
+
+            notification.ContentIntent?.Send();
+        }
+
         public void Network(bool on) => Ui.Invoke(() => Connectivity.SetNetworkAccess(on ? NetworkAccess.Internet : NetworkAccess.None));
 
-        /// <summary>Starts the intent's activity on top (ClearTop and SingleTop as on a phone); intents without one go to the phone's apps.</summary>
+        /// <summary>Starts the intent's activity on top of the back stack; intents without one go to the phone's apps.</summary>
         private void Start(Activity caller, Intent intent, int requestCode)
         {
             if (intent.Component == null)
@@ -287,21 +300,7 @@ namespace AndroidHost
             }
 
             var type = intent.Component.Type;
-            if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && stack.Any(a => a.GetType() == type))
-            {
-                while (Top.GetType() != type) Close(Top, false);
-                if (!intent.Flags.HasFlag(ActivityFlags.SingleTop)) Close(Top, false);
-            }
-
             var previous = Top;
-            if (previous?.GetType() == type && intent.Flags.HasFlag(ActivityFlags.SingleTop))
-            {
-                previous.PerformPause();
-                previous.PerformNewIntent(intent);
-                previous.PerformResume();
-                return;
-            }
-
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             activity.IsTaskRoot = stack.Count == 0;

@@ -15,7 +15,7 @@ namespace AndroidHost
         private const string Usage = "usage: AndroidHost <data folder> [--backend <root, e.g. http://127.0.0.1:5080/{0}>]";
 
         private const string Commands = @"commands: screen | type <view-id> <text> | tap <view-id> | menu <item-id> | item <list-id> <index> | back
-  | answer <button text> | date <yyyy-mm-dd> | time <hh:mm> | picture <image file> | push key=value|key=""some words"" ...
+  | answer <button text> | date <yyyy-mm-dd> | time <hh:mm> | picture <image file> | notification <id> | push key=value|key=""some words"" ...
   | network off|on | wait <seconds> | quit";
 
         public static int Main(string[] args)
@@ -94,6 +94,9 @@ namespace AndroidHost
                     break;
                 case "picture":
                     ui.Invoke(() => phone.Picture(line.Substring(line.IndexOf(' ') + 1).Trim()));
+                    break;
+                case "notification":
+                    ui.Invoke(() => phone.Notification(int.Parse(Arg(1))));
                     break;
                 case "push":
                     phone.Push(Regex.Matches(line.Substring(4), @"(\S+?)=(""[^""]*""|\S*)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Trim('"')));
