@@ -16,7 +16,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
     public sealed class FileUploadSyncTask : SyncTaskBase
     {
         public override SyncDirection Direction => SyncDirection.ToServer;
-        public override SyncPriority Priority => SyncPriority.Low;
+        public override SyncPriority Priority => SyncPriority.High;
 
         public override async Task Run()
         {
