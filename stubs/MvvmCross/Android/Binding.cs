@@ -739,12 +739,20 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public override bool PerformItemClick(int position) => ((MvxAdapter)Adapter).Execute(ItemClick, position) | base.PerformItemClick(position);
     }
 
-    /// <summary>A drop-down list; choosing an item (a tap on it) makes it the SelectedItem.</summary>
+    /// <summary>
+    /// A drop-down list; choosing an item (a tap on it) makes it the SelectedItem. As a spinner always
+    /// shows one of its items, its next layout after a change selects and reports the first item when
+    /// none of its items is selected.
+    /// </summary>
     public class MvxSpinner : Spinner
     {
         private object selectedItem;
 
-        public MvxSpinner(Context context, IAttributeSet attrs) : base(context, attrs) => Adapter = MvxAdapter.For(this, attrs, new MvxAdapter(context));
+        public MvxSpinner(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Adapter = MvxAdapter.For(this, attrs, new MvxAdapter(context));
+            Adapter.DataSetChanged += (sender, args) => Layout();
+        }
 
         public MvxAdapter Adapter { get; }
         public IEnumerable ItemsSource { get => Adapter.ItemsSource; set => Adapter.ItemsSource = value; }
@@ -757,8 +765,15 @@ namespace MvvmCross.Platforms.Android.Binding.Views
                 if (Equals(value, selectedItem)) return;
                 selectedItem = value;
                 SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+                Layout();
             }
         }
+
+        private void Layout() => System.Threading.SynchronizationContext.Current?.Post(_ =>
+        {
+            var items = Adapter.Items;
+            if (items.Count > 0 && !items.Contains(selectedItem)) SelectedItem = items[0];
+        }, null);
 
         public event EventHandler SelectedItemChanged;
 
