@@ -84,6 +84,7 @@ namespace AndroidHost
                 if (!view.Enabled) text.Append(" disabled");
                 if (view.Visibility != ViewStates.Visible) text.Append(' ').Append(view.Visibility.ToString().ToLowerInvariant());
                 text.AppendLine();
+                if (view is RadCalendarView shownCalendar && view.Visibility == ViewStates.Visible) Calendar(text, shownCalendar, depth + 1);
             }
 
             if (view.Visibility != ViewStates.Visible || view is not ViewGroup group) return;
@@ -92,10 +93,26 @@ namespace AndroidHost
             for (var i = 0; i < group.ChildCount; i++)
             {
                 if (list)
-                    text.Append(' ', depth * 2 + 2).AppendLine($"{(i == selected ? "*" : "")}[{i}] " + string.Join(" | ", Phone.Views(group.GetChildAt(i)).OfType<TextView>().Where(v => v.Visibility == ViewStates.Visible).Select(v => v.Text)));
+                    text.Append(' ', depth * 2 + 2).AppendLine($"{(i == selected ? "*" : "")}[{i}] " + string.Join(" | ", Phone.Views(group.GetChildAt(i)).Where(v => v.Visibility == ViewStates.Visible).Select(Item).Where(t => t != null)));
                 else View(text, group.GetChildAt(i), shown ? depth + 1 : depth);
             }
         }
+
+        /// <summary>What a list item shows: its texts, and its pictures by size.</summary>
+        private static string Item(View view) => view is TextView label ? label.Text : view is ImageView { Bitmap: { } bitmap } ? $"image {bitmap.Width}x{bitmap.Height}" : null;
+
+        /// <summary>The displayed period's dates by the text colour the calendar draws them in, then its events.</summary>
+        private static void Calendar(StringBuilder text, RadCalendarView calendar, int depth)
+        {
+            var cells = calendar.Cells;
+            foreach (var colour in cells.Where(c => c.TextColor != 0).GroupBy(c => c.TextColor))
+                text.Append(' ', depth * 2).AppendLine($"text #{colour.Key & 0xFFFFFF:X6}: " + string.Join(" ", colour.Select(c => Day(c.Date))));
+            var (from, to) = (cells.First().Date, cells.Last().Date + 86400000);
+            foreach (var e in calendar.EventAdapter.Events?.Where(e => e.StartDate < to && e.EndDate >= from) ?? Enumerable.Empty<Com.Telerik.Widget.Calendar.Events.Event>())
+                text.Append(' ', depth * 2).AppendLine($"event {Day(e.StartDate)} {Time(e.StartDate)}-{Time(e.EndDate)} \"{e.Title}\"");
+        }
+
+        private static string Time(long milliseconds) => DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).ToString("HH:mm");
 
         private static void Menu(StringBuilder text, string kind, IMenu menu)
         {
