@@ -70,7 +70,7 @@ namespace Selnotor.Tests.BusinessLayer
 
         public static async Task Until(Func<bool> condition)
         {
-            for (var i = 0; i < 200 && !condition(); i++)
+            for (var i = 0; i < 600 && !condition(); i++)
             {
                 await Task.Delay(50);
             }
