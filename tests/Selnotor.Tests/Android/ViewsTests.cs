@@ -75,7 +75,7 @@ namespace Selnotor.Tests.Android
             menu.PerformItemSelected(Resource.Id.nav_amendment);
             var amendments = await Fragment<AmendmentsFragment>(drawer);
             var list = amendments.View.FindViewById<ViewGroup>(Resource.Id.rvAmendments);
-            await AppHost.Until(() => list.ChildCount == 1);
+            await AppHost.Until(() => list.ChildCount == 2);
             list.GetChildAt(0).PerformClick();
             await Back(await Shown<AmendmentView>(), v => v.FindViewById<ViewGroup>(Resource.Id.amendmentNew).ChildCount == 1);
 

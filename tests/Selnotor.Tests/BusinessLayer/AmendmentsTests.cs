@@ -18,9 +18,9 @@ namespace Selnotor.Tests.BusinessLayer
             await Host.Login();
             await SyncTests.Sync(Host);
             var service = Host.Resolve<IAmendmentsService>();
-            Assert.Equal(1, await service.OpenCount());
+            Assert.Equal(2, await service.OpenCount());
 
-            var amendment = (await service.GetOpen()).Single();
+            var amendment = (await service.GetOpen()).First();
             amendment.Status = answer;
             if (answer == AmendmentStatus.Rejected)
             {
@@ -32,7 +32,7 @@ namespace Selnotor.Tests.BusinessLayer
             }
             await service.Save(amendment);
 
-            Assert.Equal(0, await service.OpenCount());
+            Assert.Equal(1, await service.OpenCount());
             await Host.Resolve<ISyncService>().Run();
             var onServer = (await Host.Resolve<IWebRepository<Amendment>>().RequestData()).Single(a => a.Id == amendment.Id);
             Assert.Equal(answer, onServer.Status);

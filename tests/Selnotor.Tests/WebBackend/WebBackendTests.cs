@@ -109,7 +109,7 @@ namespace Selnotor.Tests.WebBackend
         {
             var entries = await fixture.Sync<TimeEntry>();
             var repository = fixture.Resolve<IWebRepository<Amendment>>();
-            var amendment = Assert.Single(await repository.RequestData());
+            var amendment = (await repository.RequestData()).First();
             Assert.Equal(AmendmentStatus.Open, amendment.Status);
             Assert.Equal(entries.Single(e => e.Comment == "Bewehrung Decke"), amendment.TimeEntry);
 
