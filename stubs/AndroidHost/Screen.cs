@@ -81,6 +81,7 @@ namespace AndroidHost
                 if (view is RadCalendarView calendar)
                     text.Append($" {calendar.DisplayMode} {Day(calendar.DisplayDate)}" + string.Concat(calendar.SelectedDates.Select(d => " selected " + Day(d.LongValue()))));
                 if (view is TextView { Text: "", Hint: not null } hinted) text.Append($" hint \"{hinted.Hint}\"");
+                if (view is Google.Android.Material.TextField.TextInputLayout { Error: not null } field) text.Append($" error \"{field.Error}\"");
                 if (!view.Enabled) text.Append(" disabled");
                 if (view.Visibility != ViewStates.Visible) text.Append(' ').Append(view.Visibility.ToString().ToLowerInvariant());
                 text.AppendLine();
