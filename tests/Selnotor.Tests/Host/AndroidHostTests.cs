@@ -45,7 +45,7 @@ namespace Selnotor.Tests.Host
             }
         }
 
-        private static Process Start(string folder, string url)
+        internal static Process Start(string folder, string url)
         {
             // The host runs on the tests' own runtime config and dependencies, which hold its references.
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
@@ -56,7 +56,7 @@ namespace Selnotor.Tests.Host
         }
 
         /// <summary>The next screen the host prints: lines up to an empty one; a host that hangs is stopped.</summary>
-        private static string Read(Process phone)
+        internal static string Read(Process phone)
         {
             var text = new StringBuilder();
             var read = Task.Run(() =>
