@@ -84,7 +84,16 @@ namespace Selnotor.Tests.Android
             settings.FindPreference("pref_about_btn").PerformClick();
             await Fragment<AboutFragment>(drawer);
             await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<PreferencesDebugViewModel>();
-            Assert.NotNull((await Fragment<PreferencesDebugFragment>(drawer)).FindPreference("pref_copydb"));
+            var debug = await Fragment<PreferencesDebugFragment>(drawer);
+            debug.FindPreference("pref_copydb").PerformClick();
+            debug.FindPreference("pref_copyfiles").PerformClick();
+            var database = Assert.Single(Directory.GetFiles(Path.Combine(folder, "files"), "*.realm"));
+            Assert.True(File.Exists(Path.Combine(folder, "sdcard", "Download", Path.GetFileName(database))));
+            Assert.True(File.Exists(Path.Combine(folder, "sdcard", "Download", "files", Path.GetFileName(database))));
+            debug.FindPreference("pref_deletedb").PerformClick();
+            Assert.False(File.Exists(database));
+            debug.FindPreference("pref_download").PerformClick();
+            await AppHost.Until(() => Mvx.IoCProvider.Resolve<IRepository<Job>>().GetAll().Any());
         }
 
         public async Task InitializeAsync()
