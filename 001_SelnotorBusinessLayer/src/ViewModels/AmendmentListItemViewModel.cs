@@ -129,7 +129,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         /// </summary>
         public string Duration =>
             TimeEntryExtensions.Duration<IList<WorkingTime>, ClockInOut, IList<IHoliday>>(
-                    Amendment,
+                    Amendment.TimeEntry,
                     Amendment.TimeEntry.Job.WorkingTimeModel.WorkingTimes,
                     null,
                     Amendment.TimeEntry.Type.IsProductive,
