@@ -20,6 +20,7 @@ namespace Selnotor.Tests.Jobs9
             var screen = run.Do("menu nav_settings", "tap pref_fullSync", "wait 1", "menu nav_amendment");
             screen = run.Until(s => s.Contains("[1] "));
             Assert.Contains("nav_amendment \"Amendments\" (2)", screen);
+            Assert.Contains("07:30 | 16:00 | 08:00", screen);
 
             screen = run.Do("item rvAmendments 0");
             Assert.Contains("Original", screen);
