@@ -23,8 +23,8 @@ namespace Selnotor.Tests.Jobs9
             Assert.Contains("07:30 | 16:00 | 08:00", screen);
 
             screen = run.Do("item rvAmendments 0");
-            Assert.Contains("Original", screen);
-            Assert.Contains("Suggested", screen);
+            Assert.Matches(@"amendmentOld MvxRecyclerView\s+\[0\] .* \| 8 \|", screen);
+            Assert.Matches(@"amendmentNew MvxRecyclerView\s+\[0\] .* \| 7.5 \|", screen);
             Assert.Contains("Laut Baustellenbuch Beginn erst um 08:00", screen);
             Assert.Contains("dialog \"Accept amendment\"", run.Do("tap accept"));
             screen = run.Do("answer yes");
@@ -60,7 +60,7 @@ namespace Selnotor.Tests.Jobs9
                     TimeEntryTypeId = entry.TypeId, CostcenterId = entry.CostcenterId, SubcostcenterId = entry.SubcostcenterId, Messages = new List<AmendmentMessage>()
                 });
             // The app listens for pushes from 10 s after its start.
-            run.Do("wait 8", "push NotificationType=Amendment User=mmueller Badge=1 Ids=x Title=\"New amendment\" Body=\"Please check\"");
+            run.Do("wait 9", "push NotificationType=Amendment User=mmueller Badge=1 Ids=x Title=\"New amendment\" Body=\"Please check\"");
             var screen = run.Until(s => s.Contains("(3)") && s.Contains("notification "));
             Assert.Contains("(3)", screen);
             Assert.Contains("notification 0 \"New amendment\" \"Please check\"", screen);
