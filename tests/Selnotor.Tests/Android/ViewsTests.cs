@@ -75,7 +75,7 @@ namespace Selnotor.Tests.Android
             menu.PerformItemSelected(Resource.Id.nav_amendment);
             var amendments = await Fragment<AmendmentsFragment>(drawer);
             var list = amendments.View.FindViewById<ViewGroup>(Resource.Id.rvAmendments);
-            await AppHost.Until(() => list.ChildCount == 1);
+            await AppHost.Until(() => list.ChildCount == 2);
             list.GetChildAt(0).PerformClick();
             await Back(await Shown<AmendmentView>(), v => v.FindViewById<ViewGroup>(Resource.Id.amendmentNew).ChildCount == 1);
 
@@ -84,7 +84,16 @@ namespace Selnotor.Tests.Android
             settings.FindPreference("pref_about_btn").PerformClick();
             await Fragment<AboutFragment>(drawer);
             await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<PreferencesDebugViewModel>();
-            Assert.NotNull((await Fragment<PreferencesDebugFragment>(drawer)).FindPreference("pref_copydb"));
+            var debug = await Fragment<PreferencesDebugFragment>(drawer);
+            debug.FindPreference("pref_copydb").PerformClick();
+            debug.FindPreference("pref_copyfiles").PerformClick();
+            var database = Assert.Single(Directory.GetFiles(Path.Combine(folder, "files"), "*.realm"));
+            Assert.True(File.Exists(Path.Combine(folder, "sdcard", "Download", Path.GetFileName(database))));
+            Assert.True(File.Exists(Path.Combine(folder, "sdcard", "Download", "files", Path.GetFileName(database))));
+            debug.FindPreference("pref_deletedb").PerformClick();
+            Assert.False(File.Exists(database));
+            debug.FindPreference("pref_download").PerformClick();
+            await AppHost.Until(() => Mvx.IoCProvider.Resolve<IRepository<Job>>().GetAll().Any());
         }
 
         public async Task InitializeAsync()
