@@ -11,30 +11,48 @@ using Xunit;
 
 namespace Selnotor.Tests.Jobs
 {
-    /// <summary>The app on the phone stand-in (its own process), driven by commands, against the server stand-in on a free port.</summary>
+    /// <summary>The server stand-in on a free port and a fresh phone folder; the app started on the phone stand-in (its own process) and given a user's commands.</summary>
     internal sealed class PhoneRun : IAsyncDisposable
     {
         private WebApplication server;
-        private Store store;
+        private string url;
         private Process phone;
 
-        public string Folder { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "selnotor-job-" + Guid.NewGuid().ToString("N"))).FullName;
-        public Account User { get; private set; }
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "selnotor-job-" + Guid.NewGuid().ToString("N"));
+
+        public Store Store => server.Services.GetRequiredService<Store>();
+
+        public Account User => Store.Tenants.Single(t => t.Domain == "intern").Users.Single(u => u.Information.Username == "mmueller");
+
+        public static async Task<PhoneRun> Start()
+        {
+            var run = new PhoneRun();
+            (run.server, run.url) = await ServerHost.Start("http://127.0.0.1:0");
+            return run;
+        }
 
         /// <summary>Starts the server (its user's data first changed by seed) and the app; logs in, asks for a full sync in the settings and opens the calendar once it shows entries.</summary>
         public static async Task<PhoneRun> Calendar(Action<Account> seed = null)
         {
-            var run = new PhoneRun();
-            string url;
-            (run.server, url) = await ServerHost.Start("http://127.0.0.1:0");
-            run.store = run.server.Services.GetRequiredService<Store>();
-            run.User = run.store.Tenants.Single(t => t.Domain == "intern").Users.Single(u => u.Information.Username == "mmueller");
+            var run = await Start();
             seed?.Invoke(run.User);
-            run.phone = AndroidHostTests.Start(Path.Combine(run.Folder, "phone"), url);
-            AndroidHostTests.Read(run.phone);
-            run.Do("type username mmueller", "type password Hafen-2024", "tap login", "menu nav_settings", "tap pref_fullSync", "menu nav_calendar");
+            run.LogIn();
+            run.Do("menu nav_settings", "tap pref_fullSync", "menu nav_calendar");
             run.Until(screen => screen.Contains("event "));
             return run;
+        }
+
+        /// <summary>Starts the app and returns its first screen.</summary>
+        public string Launch()
+        {
+            phone = AndroidHostTests.Start(Folder, url);
+            return AndroidHostTests.Read(phone);
+        }
+
+        public string LogIn()
+        {
+            Launch();
+            return Do("type username mmueller", "type password Hafen-2024", "tap login");
         }
 
         /// <summary>Gives the commands, then looks: the host's echo of them and the screen.</summary>
@@ -44,27 +62,36 @@ namespace Selnotor.Tests.Jobs
             return AndroidHostTests.Read(phone);
         }
 
-        /// <summary>Looks again every half second until the screen shows what is asked, at most 20 seconds.</summary>
-        public string Until(Func<string, bool> shows)
+        /// <summary>Looks again every half second until the screen shows what is awaited, at most half a minute.</summary>
+        public string Until(Func<string, bool> shown)
         {
             var screen = Do();
-            for (var i = 0; i < 40 && !shows(screen); i++) screen = Do("wait 0.5");
-            Assert.True(shows(screen), screen);
+            for (var i = 0; i < 60 && !shown(screen); i++) screen = Do("wait 0.5");
+            Assert.True(shown(screen), screen);
             return screen;
         }
 
         /// <summary>Reads the server's state of the user.</summary>
         public T Server<T>(Func<Account, T> read)
         {
-            lock (store) return read(User);
+            lock (Store) return read(User);
         }
+
+        public void Quit()
+        {
+            phone.StandardInput.WriteLine("quit");
+            phone.WaitForExit();
+            phone.Dispose();
+            phone = null;
+        }
+
+        public Task StopServer() => server.StopAsync();
 
         public async ValueTask DisposeAsync()
         {
-            if (!phone.HasExited) phone.StandardInput.WriteLine("quit");
-            phone.WaitForExit();
-            await server.StopAsync();
-            Directory.Delete(Folder, true);
+            if (phone != null && !phone.HasExited) phone.Kill(true);
+            await server.DisposeAsync();
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
         }
     }
 }

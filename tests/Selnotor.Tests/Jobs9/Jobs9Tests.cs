@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Selnotor.Shared.Contracts.API.Messages;
+using Selnotor.Tests.Jobs;
 using Xunit;
 
 namespace Selnotor.Tests.Jobs9
@@ -40,7 +41,7 @@ namespace Selnotor.Tests.Jobs9
 
             Amendment[] answered = null;
             for (var i = 0; i < 40 && answered?.Length != 2; i++, await Task.Delay(500))
-                lock (run.Store) answered = run.Mueller.Amendments.Where(a => a.Status != AmendmentStatus.Open).ToArray();
+                lock (run.Store) answered = run.User.Amendments.Where(a => a.Status != AmendmentStatus.Open).ToArray();
             Assert.Equal(new[] { AmendmentStatus.Accepted, AmendmentStatus.Rejected }, answered.Select(a => a.Status).OrderBy(s => s));
             Assert.Equal("Beginn war 07:00.", answered.Single(a => a.Status == AmendmentStatus.Rejected).Messages.Last().Text);
         }
@@ -52,9 +53,9 @@ namespace Selnotor.Tests.Jobs9
             run.LogIn();
             run.Do("menu nav_settings", "tap pref_fullSync");
             Assert.Contains("(2)", run.Until(s => s.Contains("(2)")));
-            var entry = run.Mueller.TimeEntries.Single(e => e.Comment == "Schalung Erdgeschoss");
+            var entry = run.User.TimeEntries.Single(e => e.Comment == "Schalung Erdgeschoss");
             lock (run.Store)
-                run.Mueller.Amendments.Add(new Amendment
+                run.User.Amendments.Add(new Amendment
                 {
                     Id = Guid.NewGuid(), Status = AmendmentStatus.Open, StartTime = entry.StartTime, EndTime = entry.EndTime.AddHours(-1), TimeEntryId = entry.Id,
                     TimeEntryTypeId = entry.TypeId, CostcenterId = entry.CostcenterId, SubcostcenterId = entry.SubcostcenterId, Messages = new List<AmendmentMessage>()
@@ -78,7 +79,7 @@ namespace Selnotor.Tests.Jobs9
             run.LogIn();
             run.Do("menu nav_settings", "tap pref_fullSync", "wait 1", "menu nav_home");
             // 07:30-16:00 with half an hour break against the job's 07:30-16:00 working time.
-            var day = run.Mueller.TimeEntries.Single(e => e.Comment == "Bewehrung Decke").StartTime.Date;
+            var day = run.User.TimeEntries.Single(e => e.Comment == "Bewehrung Decke").StartTime.Date;
             var row = $"{day:d} | 08:30 | 08:00 | {(day > DateTime.Now ? "00:00" : "-00:30")}";
             var screen = run.Until(s => s.Contains(row));
             Assert.Contains(row, screen);
