@@ -57,7 +57,6 @@ namespace Selnotor.Tests.Android
             Assert.False(string.IsNullOrWhiteSpace(drawer.ViewModel.Fullname));
             Assert.Contains(drawer.GetString(Resource.String.login_success_server), global::Android.Host.Toasts);
             SyncTaskHelper.SyncWithServerForced();
-            await Mvx.IoCProvider.Resolve<ISyncService>().Run();
             await AppHost.Until(() => Mvx.IoCProvider.Resolve<IRepository<Job>>().GetAll().Any());
 
             var menu = drawer.FindViewById<NavigationView>(Resource.Id.nav_view);
