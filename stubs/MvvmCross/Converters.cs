@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross value converters, the Visibility plugin's converter and the
+// Stand-in for MvvmCross value converters, the Visibility plugin's converters and the
 // PictureChooser plugin's task interface (not served here).
 using System;
 using System.Collections;
@@ -70,6 +70,12 @@ namespace MvvmCross.Plugin.Visibility
             };
             return visible ? MvxVisibility.Visible : MvxVisibility.Collapsed;
         }
+    }
+
+    public class MvxInvertedVisibilityValueConverter : MvxVisibilityValueConverter
+    {
+        protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture) =>
+            base.Convert(value, parameter, culture) == MvxVisibility.Visible ? MvxVisibility.Collapsed : MvxVisibility.Visible;
     }
 }
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Base;
 using MvvmCross.Converters;
@@ -51,8 +52,8 @@ namespace MvvmCross.Core
         /// <summary>The creatable types of the setup's own assembly.</summary>
         protected virtual IEnumerable<Type> CreatableTypes() => GetType().Assembly.CreatableTypes();
 
-        /// <summary>Assemblies whose value converters are registered by name, less the "ValueConverter" or "Converter" ending.</summary>
-        protected virtual IEnumerable<Assembly> ValueConverterAssemblies => new[] { typeof(Plugin.Visibility.MvxVisibilityValueConverter).Assembly };
+        /// <summary>Assemblies whose public value converters are registered by name, less an "Mvx" start and a "ValueConverter" or "Converter" ending.</summary>
+        protected virtual IEnumerable<Assembly> ValueConverterAssemblies => new[] { typeof(Plugin.Visibility.MvxVisibilityValueConverter).Assembly, GetType().Assembly };
 
         protected virtual void InitializeFirstChance(IMvxIoCProvider iocProvider)
         {
@@ -64,11 +65,9 @@ namespace MvvmCross.Core
 
         protected virtual void FillValueConverters(IMvxValueConverterRegistry registry)
         {
-            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.CreatableTypes()).Inherits<IMvxValueConverter>())
+            foreach (var type in ValueConverterAssemblies.SelectMany(a => a.GetExportedTypes()).Where(t => !t.IsAbstract).Inherits<IMvxValueConverter>())
             {
-                var name = type.Name.EndsWith("ValueConverter") ? type.Name[..^"ValueConverter".Length]
-                    : type.Name.EndsWith("Converter") ? type.Name[..^"Converter".Length] : type.Name;
-                registry.AddOrOverwrite(name, (IMvxValueConverter)Mvx.IoCProvider.IoCConstruct(type));
+                registry.AddOrOverwrite(Regex.Replace(type.Name, "^Mvx|(Value)?Converter$", string.Empty), (IMvxValueConverter)Mvx.IoCProvider.IoCConstruct(type));
             }
         }
 

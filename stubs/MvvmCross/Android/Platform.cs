@@ -1,15 +1,12 @@
 // Stand-in for the Android platform part of MvvmCross (not served here): the Android setup and its
 // singleton, the application class, globals, the top activity, the main thread, the navigation
-// serializer, the picture chooser, the intent service, the view lookup and the plugin converters the
-// app's layouts name.
+// serializer, the picture chooser, the intent service and the view lookup.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -17,14 +14,12 @@ using Android.Graphics;
 using Android.Runtime;
 using MvvmCross.Base;
 using MvvmCross.Binding.Bindings.Target.Construction;
-using MvvmCross.Converters;
 using MvvmCross.Core;
 using MvvmCross.IoC;
 using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Plugin.PictureChooser;
-using MvvmCross.UI;
 using MvvmCross.ViewModels;
 using MvvmCross.Views;
 using Newtonsoft.Json;
@@ -124,17 +119,6 @@ namespace MvvmCross.Platforms.Android.Core
         public virtual void PlatformInitialize(Context applicationContext) => ApplicationContext = applicationContext;
 
         protected virtual IEnumerable<Assembly> AndroidViewAssemblies => new[] { GetType().Assembly, typeof(MvxActivity).Assembly, typeof(global::Android.Views.View).Assembly };
-
-        protected override IEnumerable<Assembly> ValueConverterAssemblies => base.ValueConverterAssemblies.Concat(new[] { GetType().Assembly, typeof(MvxActivity).Assembly });
-
-        /// <summary>The public converters of the converter assemblies, by their name less "Mvx" and "ValueConverter" or "Converter".</summary>
-        protected override void FillValueConverters(IMvxValueConverterRegistry registry)
-        {
-            foreach (var type in ValueConverterAssemblies.Distinct().SelectMany(a => a.GetExportedTypes()).Where(t => !t.IsAbstract && typeof(IMvxValueConverter).IsAssignableFrom(t)))
-            {
-                registry.AddOrOverwrite(Regex.Replace(type.Name, "^Mvx|(Value)?Converter$", string.Empty), (IMvxValueConverter)Mvx.IoCProvider.IoCConstruct(type));
-            }
-        }
 
         protected abstract override IMvxAndroidViewPresenter CreateViewPresenter();
 
@@ -325,15 +309,6 @@ namespace MvvmCross.IoC
     /// <summary>Named by the app's linker hints only.</summary>
     public class MvxPropertyInjector
     {
-    }
-}
-
-namespace MvvmCross.Plugin.Visibility
-{
-    public class MvxInvertedVisibilityValueConverter : MvxVisibilityValueConverter
-    {
-        protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture) =>
-            base.Convert(value, parameter, culture) == MvxVisibility.Visible ? MvxVisibility.Collapsed : MvxVisibility.Visible;
     }
 }
 
