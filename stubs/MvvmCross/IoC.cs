@@ -22,13 +22,9 @@ namespace MvvmCross.IoC
         object Resolve(Type type);
         bool TryResolve<T>(out T resolved) where T : class;
         bool TryResolve(Type type, out object resolved);
-        bool CanResolve<T>() where T : class;
         void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class;
-        void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
         void RegisterSingleton(Type type, object instance);
-        void LazyConstructAndRegisterSingleton(Type interfaceType, Type implementationType);
         void RegisterType(Type interfaceType, Type implementationType);
-        void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface;
         void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
         T IoCConstruct<T>() where T : class;
         object IoCConstruct(Type type);
@@ -75,30 +71,13 @@ namespace MvvmCross.IoC
             return resolver != null;
         }
 
-        public bool CanResolve<T>() where T : class
-        {
-            lock (sync)
-            {
-                return resolvers.ContainsKey(typeof(T));
-            }
-        }
-
         public void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class
             => RegisterSingleton(typeof(TInterface), instance);
 
-        public void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class
-            => Register(typeof(TInterface), Lazy(() => constructor()));
-
         public void RegisterSingleton(Type type, object instance) => Register(type, () => instance);
-
-        public void LazyConstructAndRegisterSingleton(Type interfaceType, Type implementationType)
-            => Register(interfaceType, Lazy(() => IoCConstruct(implementationType)));
 
         public void RegisterType(Type interfaceType, Type implementationType)
             => Register(interfaceType, () => IoCConstruct(implementationType));
-
-        public void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
-            => RegisterType(typeof(TInterface), typeof(TType));
 
         public void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
             => RegisterSingleton(typeof(TInterface), IoCConstruct(typeof(TType)));

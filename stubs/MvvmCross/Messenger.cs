@@ -1,5 +1,5 @@
 // Stand-in for the MvvmCross Messenger plugin (not served here): messages published to the
-// subscribers of their type. Subscriptions are weak by default: the hub holds the action weakly and
+// subscribers of their type. Subscriptions are weak: the hub holds the action weakly and
 // the returned token holds it strongly, so a subscription lives as long as its token is kept.
 using System;
 using System.Collections.Generic;
@@ -16,12 +16,6 @@ namespace MvvmCross.Plugin.Messenger
         }
 
         public object Sender { get; }
-    }
-
-    public enum MvxReference
-    {
-        Weak,
-        Strong
     }
 
     public sealed class MvxSubscriptionToken : IDisposable
@@ -42,13 +36,9 @@ namespace MvvmCross.Plugin.Messenger
 
     public interface IMvxMessenger
     {
-        MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage;
+        MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
 
-        MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage;
-
-        void Unsubscribe<TMessage>(MvxSubscriptionToken token) where TMessage : MvxMessage;
+        MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
 
         void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
     }
@@ -57,15 +47,11 @@ namespace MvvmCross.Plugin.Messenger
     {
         private readonly List<Subscription> subscriptions = new List<Subscription>();
 
-        public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage
-            => Add(deliveryAction, reference, false);
+        public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage
+            => Add(deliveryAction, false);
 
-        public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak)
-            where TMessage : MvxMessage
-            => Add(deliveryAction, reference, true);
-
-        public void Unsubscribe<TMessage>(MvxSubscriptionToken token) where TMessage : MvxMessage => Remove(token);
+        public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage
+            => Add(deliveryAction, true);
 
         public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
         {
@@ -93,7 +79,7 @@ namespace MvvmCross.Plugin.Messenger
             }
         }
 
-        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference, bool onMainThread)
+        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, bool onMainThread)
         {
             var token = new MvxSubscriptionToken(deliveryAction, Remove);
             lock (subscriptions)
@@ -103,7 +89,6 @@ namespace MvvmCross.Plugin.Messenger
                     Token = new WeakReference<MvxSubscriptionToken>(token),
                     MessageType = typeof(TMessage),
                     Action = new WeakReference<Delegate>(deliveryAction),
-                    Strong = reference == MvxReference.Strong ? deliveryAction : null,
                     OnMainThread = onMainThread
                 });
             }
@@ -123,7 +108,6 @@ namespace MvvmCross.Plugin.Messenger
             public WeakReference<MvxSubscriptionToken> Token;
             public Type MessageType;
             public WeakReference<Delegate> Action;
-            public Delegate Strong;
             public bool OnMainThread;
         }
     }

@@ -70,8 +70,6 @@ namespace MvvmCross.Navigation
         Task<bool> Navigate<TViewModel, TParameter>(TParameter param, IMvxBundle presentationBundle = null)
             where TViewModel : IMvxViewModel<TParameter>;
 
-        Task<bool> Navigate(MvxViewModelRequest request);
-
         Task<bool> Close(IMvxViewModel viewModel);
     }
 
@@ -94,8 +92,6 @@ namespace MvvmCross.Navigation
             => Navigate(new MvxViewModelRequest<TViewModel>(null, presentationBundle),
                 viewModel => ((IMvxViewModel<TParameter>)viewModel).Prepare(param));
 
-        public Task<bool> Navigate(MvxViewModelRequest request) => Navigate(request, null);
-
         public Task<bool> Close(IMvxViewModel viewModel) => viewDispatcher.Close(viewModel);
 
         private async Task<bool> Navigate(MvxViewModelRequest request, Action<IMvxViewModel> prepareWithParameter)
@@ -115,7 +111,6 @@ namespace MvvmCross.ViewModels
     public interface IMvxAppStart
     {
         Task StartAsync(object hint = null);
-        bool IsStarted { get; }
     }
 
     /// <summary>Navigates to the first view model once.</summary>
@@ -132,8 +127,6 @@ namespace MvvmCross.ViewModels
         protected IMvxApplication Application { get; }
 
         protected IMvxNavigationService NavigationService { get; }
-
-        public bool IsStarted => started != 0;
 
         public async Task StartAsync(object hint = null)
         {

@@ -28,7 +28,6 @@ namespace MvvmCross.Platforms.Android
 {
     public interface IMvxAndroidGlobals
     {
-        string ExecutableNamespace { get; }
         Assembly ExecutableAssembly { get; }
         Context ApplicationContext { get; }
     }
@@ -80,7 +79,6 @@ namespace MvvmCross.Platforms.Android
             ExecutableAssembly = executableAssembly;
         }
 
-        public string ExecutableNamespace => ExecutableAssembly.GetName().Name;
         public Assembly ExecutableAssembly { get; }
         public Context ApplicationContext { get; }
     }
@@ -194,8 +192,6 @@ namespace MvvmCross.Platforms.Android.Core
         private MvxAndroidSetupSingleton(MvxAndroidSetup setup) => Setup = setup;
 
         public MvxAndroidSetup Setup { get; }
-
-        public bool IsInitialized => initialized;
 
         public static void RegisterSetupType<TSetup>() where TSetup : MvxAndroidSetup => setupType = typeof(TSetup);
 
