@@ -225,8 +225,6 @@ namespace AndroidX.DrawerLayout.Widget
             foreach (var listener in listeners.ToList()) listener.OnDrawerOpened(this);
         }
 
-        public void CloseDrawer(int gravity) => CloseDrawers();
-
         public void CloseDrawers()
         {
             if (!open) return;
@@ -262,7 +260,6 @@ namespace AndroidX.Fragment.App
         public FragmentActivity Activity { get; internal set; }
         public Context Context => Activity;
         public View View { get; internal set; }
-        public Bundle Arguments { get; set; }
         public string Tag { get; internal set; }
         public int Id { get; internal set; }
         public bool HasOptionsMenu { get; set; }
@@ -275,7 +272,6 @@ namespace AndroidX.Fragment.App
         internal bool Started { get; set; }
         public Resources Resources => Resources.App;
         public LayoutInflater LayoutInflater => Activity.LayoutInflater;
-        public FragmentManager ParentFragmentManager => Activity?.SupportFragmentManager;
 
         public string GetString(int resId) => Resources.GetString(resId);
 
@@ -371,10 +367,6 @@ namespace AndroidX.Fragment.App
             foreach (var op in ops) op();
             return 0;
         }
-
-        public void CommitNow() => Commit();
-
-        public int CommitAllowingStateLoss() => Commit();
     }
 
     /// <summary>Runs transactions at once; a transaction added to the back stack is undone by Back.</summary>
@@ -387,13 +379,8 @@ namespace AndroidX.Fragment.App
         internal FragmentManager(FragmentActivity activity) => this.activity = activity;
 
         public IList<Fragment> Fragments => added.ToList();
-        public int BackStackEntryCount => backStack.Count;
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-        public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.Id == id);
-        public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
-
-        public void PopBackStack() => PopBackStackImmediate();
 
         public bool PopBackStackImmediate()
         {

@@ -238,8 +238,6 @@ namespace Android.App
             State = ActivityState.Destroyed;
         }
 
-        public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
-
         public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
         public void PerformCreateOptionsMenu()
@@ -655,7 +653,6 @@ namespace Android.App.Job
         internal JobParameters(int jobId) => JobId = jobId;
 
         public int JobId { get; }
-        public bool IsFinished => Finished.Task.IsCompleted;
         internal TaskCompletionSource<bool> Finished { get; } = new TaskCompletionSource<bool>();
 
         /// <summary>Completes when the job calls JobFinished (with whether it wants a reschedule).</summary>

@@ -108,8 +108,6 @@ namespace Android.Content
 
     public sealed class ContentResolver : Java.Lang.Object
     {
-        /// <summary>Opens a file or content uri (content uris are those of FileProvider).</summary>
-        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(AndroidX.Core.Content.FileProvider.GetPath(uri));
     }
 
     public enum FileCreationMode

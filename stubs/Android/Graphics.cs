@@ -15,12 +15,10 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
         public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color White => new Color(-1);
 
         public byte A => (byte)(argb >> 24);
         public byte R => (byte)(argb >> 16);
         public byte G => (byte)(argb >> 8);
-        public byte B => (byte)argb;
 
         public int ToArgb() => argb;
         public bool Equals(Color other) => other.argb == argb;
@@ -96,12 +94,6 @@ namespace Android.Graphics
             }
 
             return new Bitmap(bitmap);
-        }
-
-        public static Bitmap DecodeStream(Stream stream)
-        {
-            var bitmap = SKBitmap.Decode(stream);
-            return bitmap == null ? null : new Bitmap(bitmap);
         }
 
         public sealed class Options : Java.Lang.Object

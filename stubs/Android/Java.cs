@@ -52,7 +52,6 @@ namespace Java.Lang
         private readonly int value;
         public Integer(int value) => this.value = value;
         public static Integer ValueOf(int value) => new Integer(value);
-        public int IntValue() => value;
         public override long LongValue() => value;
         public static implicit operator int(Integer value) => value.value;
         public override string ToString() => value.ToString();
@@ -62,7 +61,6 @@ namespace Java.Lang
     {
         private readonly float value;
         public Float(float value) => this.value = value;
-        public float FloatValue() => value;
         public override long LongValue() => (long)value;
         public override string ToString() => value.ToString();
     }

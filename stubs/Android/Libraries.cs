@@ -456,10 +456,6 @@ namespace Firebase.Messaging
         public virtual void OnMessageReceived(RemoteMessage message)
         {
         }
-
-        public virtual void OnNewToken(string token)
-        {
-        }
     }
 }
 

@@ -158,7 +158,6 @@ namespace Android.Net
         private Uri(string text) => this.text = text;
         public static Uri Parse(string text) => new Uri(text);
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
-        public string Scheme => text.Split(':')[0];
         public string Path => new System.Uri(text).AbsolutePath;
         public string LastPathSegment => text.TrimEnd('/').Split('/').Last();
         public override string ToString() => text;

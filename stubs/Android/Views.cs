@@ -54,7 +54,6 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         public const int NoId = -1;
-        private IOnClickListener clickListener;
 
         public View(Context context) : this(context, null)
         {
@@ -90,9 +89,7 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
         public bool IsInLayout => false;
-        public bool IsFocused => Activity()?.CurrentFocus == this;
         public IBinder WindowToken { get; } = new Android.OS.Binder();
-        public Drawable Background { get; set; }
         public Color? BackgroundColor { get; private set; }
 
         public event EventHandler Click;
@@ -102,23 +99,14 @@ namespace Android.Views
 
         public virtual View FindViewById(int id) => id != NoId && Id == id ? this : null;
 
-        public void SetOnClickListener(IOnClickListener listener) => clickListener = listener;
         public void SetBackgroundColor(Color color) => BackgroundColor = color;
 
-        /// <summary>A tap: the click listener and the Click event, as a tap on the phone.</summary>
+        /// <summary>A tap: the Click event, as a tap on the phone.</summary>
         public virtual bool PerformClick()
         {
             if (!Enabled) return false;
-            clickListener?.OnClick(this);
             Click?.Invoke(this, EventArgs.Empty);
-            return clickListener != null || Click != null;
-        }
-
-        public bool PerformLongClick()
-        {
-            var args = new LongClickEventArgs(true);
-            LongClick?.Invoke(this, args);
-            return LongClick != null && args.Handled;
+            return Click != null;
         }
 
         public bool RequestFocus()
@@ -135,10 +123,6 @@ namespace Android.Views
         }
 
         public void RequestLayout()
-        {
-        }
-
-        public void Invalidate()
         {
         }
 
@@ -160,8 +144,6 @@ namespace Android.Views
 
         public sealed class LongClickEventArgs : EventArgs
         {
-            public LongClickEventArgs(bool handled) => Handled = handled;
-            public bool Handled { get; set; }
         }
 
         public static class MeasureSpec

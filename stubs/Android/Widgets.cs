@@ -87,7 +87,6 @@ namespace Android.Widget
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
-        public void SetText(int resId) => Text = Context.GetString(resId);
         public void SetTextColor(Color color) => CurrentTextColor = color;
         public void SetTypeface(Typeface typeface, TypefaceStyle style) => TypefaceStyle = style;
     }
@@ -188,8 +187,6 @@ namespace Android.Widget
         public Bitmap Bitmap { get; private set; }
         public Color? ColorFilter { get; private set; }
 
-        public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-        public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Context.Resources.GetDrawable(resId);
         public void SetImageBitmap(Bitmap bitmap) => Bitmap = bitmap;
         public void SetColorFilter(Color color) => ColorFilter = color;
     }
