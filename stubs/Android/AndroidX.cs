@@ -57,12 +57,12 @@ namespace AndroidX.Core.App
             {
             }
 
-            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
-            public Builder SetChannelId(string channelId) { notification.ChannelId = channelId; return this; }
+            public Builder SetChannelId(string channelId) => this;
             public Notification Build() => notification;
         }
     }
@@ -149,13 +149,17 @@ namespace AndroidX.AppCompat.App
             set => toolbar.Subtitle = value;
         }
 
-        public bool DisplayHomeAsUp { get; private set; }
-        public bool DisplayShowTitle { get; private set; } = true;
-        public bool DisplayShowCustom { get; private set; }
+        public void SetDisplayHomeAsUpEnabled(bool enabled)
+        {
+        }
 
-        public void SetDisplayHomeAsUpEnabled(bool enabled) => DisplayHomeAsUp = enabled;
-        public void SetDisplayShowTitleEnabled(bool enabled) => DisplayShowTitle = enabled;
-        public void SetDisplayShowCustomEnabled(bool enabled) => DisplayShowCustom = enabled;
+        public void SetDisplayShowTitleEnabled(bool enabled)
+        {
+        }
+
+        public void SetDisplayShowCustomEnabled(bool enabled)
+        {
+        }
     }
 
     public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
@@ -556,19 +560,17 @@ namespace AndroidX.Preference
     {
         private bool visible = true;
 
-        internal Preference(string kind, string key, string title, string summary, bool visible)
+        internal Preference(string kind, string key, string title, bool visible)
         {
             Kind = kind;
             Key = key;
             Title = title;
-            Summary = summary;
             this.visible = visible;
         }
 
         public string Kind { get; }
         public string Key { get; }
         public string Title { get; set; }
-        public string Summary { get; set; }
         internal View Row { get; set; }
 
         public bool Visible
@@ -639,7 +641,7 @@ namespace AndroidX.Preference
             foreach (var child in element.Elements())
             {
                 string Attr(string name) => child.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
-                preferences.Add(new Preference(child.Name.LocalName, Attr("key"), Resources.ResolveText(Attr("title")), Resources.ResolveText(Attr("summary")), Attr("isPreferenceVisible") != "false"));
+                preferences.Add(new Preference(child.Name.LocalName, Attr("key"), Resources.ResolveText(Attr("title")), Attr("isPreferenceVisible") != "false"));
                 Add(child);
             }
         }

@@ -43,8 +43,10 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) => Actions = actions;
-        public string[] Actions { get; }
+        public IntentFilterAttribute(string[] actions)
+        {
+        }
+
         public string[] Categories { get; set; }
     }
 
@@ -442,13 +444,11 @@ namespace Android.App
         {
             this.callBack = callBack;
             TimePicker = new TimePicker(context) { Hour = hourOfDay, Minute = minute };
-            Is24HourView = is24HourView;
             SetButton(DialogButtonType.Positive, "OK", null);
             SetButton(DialogButtonType.Negative, "Cancel", null);
         }
 
         public TimePicker TimePicker { get; }
-        public bool Is24HourView { get; }
 
         public virtual void UpdateTime(int hourOfDay, int minuteOfHour)
         {
@@ -492,9 +492,7 @@ namespace Android.App
     {
         public string Title { get; set; }
         public string Text { get; set; }
-        public int SmallIcon { get; set; }
         public bool AutoCancel { get; set; }
-        public string ChannelId { get; set; }
         public PendingIntent ContentIntent { get; set; }
     }
 
@@ -514,15 +512,15 @@ namespace Android.App
         {
             Id = id;
             Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
         public string Name { get; }
-        public NotificationImportance Importance { get; }
-        public bool Vibration { get; private set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
-        public void EnableVibration(bool vibration) => Vibration = vibration;
+
+        public void EnableVibration(bool vibration)
+        {
+        }
     }
 
     public sealed class NotificationManager : Java.Lang.Object
@@ -674,16 +672,12 @@ namespace Android.App.Job
         {
             Id = builder.Id;
             Service = builder.Service;
-            IsPersisted = builder.Persisted;
             NetworkType = builder.Network;
-            IsImportantWhileForeground = builder.Important;
         }
 
         public int Id { get; }
         public ComponentName Service { get; }
-        public bool IsPersisted { get; }
         public NetworkType NetworkType { get; }
-        public bool IsImportantWhileForeground { get; }
 
         /// <summary>Runs the job: its JobService is created and started; the parameters tell when it has finished.</summary>
         public JobParameters Start()
@@ -705,13 +699,11 @@ namespace Android.App.Job
 
             internal int Id { get; }
             internal ComponentName Service { get; }
-            internal bool Persisted { get; private set; }
             internal NetworkType Network { get; private set; }
-            internal bool Important { get; private set; }
 
-            public Builder SetPersisted(bool persisted) { Persisted = persisted; return this; }
+            public Builder SetPersisted(bool persisted) => this;
             public Builder SetRequiredNetworkType(NetworkType networkType) { Network = networkType; return this; }
-            public Builder SetImportantWhileForeground(bool important) { Important = important; return this; }
+            public Builder SetImportantWhileForeground(bool important) => this;
             public JobInfo Build() => new JobInfo(this);
         }
     }

@@ -29,11 +29,10 @@ namespace Google.Android.Material.Navigation
             var menu = context.Resources.ResolveId(attrs.GetAttributeValue(null, "menu"));
             if (menu != 0) new MenuInflater(context).Inflate(menu, Menu);
             var header = context.Resources.ResolveId(attrs.GetAttributeValue(null, "headerLayout"));
-            if (header != 0) HeaderView = LayoutInflater.From(context).Inflate(header, this, true);
+            if (header != 0) LayoutInflater.From(context).Inflate(header, this, true);
         }
 
         public IMenu Menu { get; } = new global::Android.Views.Menu();
-        public View HeaderView { get; }
 
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
@@ -118,10 +117,7 @@ namespace Clans.Fab
     {
         public FloatingActionButton(Context context, IAttributeSet attrs = null) : base(context, attrs)
         {
-            LabelText = attrs == null ? null : context.Resources.ResolveText(attrs.GetAttributeValue(null, "fab_label"));
         }
-
-        public string LabelText { get; set; }
     }
 }
 
@@ -550,13 +546,8 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static string AppSecret { get; private set; }
-        public static Type[] Services { get; private set; } = new Type[0];
-
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
-            Services = services;
         }
     }
 }

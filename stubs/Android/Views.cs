@@ -46,8 +46,9 @@ namespace Android.Views
 
     public sealed class Window : Java.Lang.Object
     {
-        public SoftInput SoftInputMode { get; private set; }
-        public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
+        public void SetSoftInputMode(SoftInput mode)
+        {
+        }
     }
 
     [Register("android/view/View")]

@@ -20,8 +20,6 @@ namespace Android.Text
 
     public sealed class AfterTextChangedEventArgs : EventArgs
     {
-        public AfterTextChangedEventArgs(string editable) => Editable = editable;
-        public string Editable { get; }
     }
 }
 
@@ -75,20 +73,23 @@ namespace Android.Widget
                 if (value == text) return;
                 text = value;
                 TextChanged?.Invoke(this, new TextChangedEventArgs(value));
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(value));
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             }
         }
 
         public string Hint { get; set; }
         public GravityFlags Gravity { get; set; }
-        public Color CurrentTextColor { get; private set; } = Color.Black;
-        public TypefaceStyle TypefaceStyle { get; private set; }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
-        public void SetTextColor(Color color) => CurrentTextColor = color;
-        public void SetTypeface(Typeface typeface, TypefaceStyle style) => TypefaceStyle = style;
+        public void SetTextColor(Color color)
+        {
+        }
+
+        public void SetTypeface(Typeface typeface, TypefaceStyle style)
+        {
+        }
     }
 
     [Register("android/widget/EditText")]
@@ -185,10 +186,12 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
         public Bitmap Bitmap { get; private set; }
-        public Color? ColorFilter { get; private set; }
 
         public void SetImageBitmap(Bitmap bitmap) => Bitmap = bitmap;
-        public void SetColorFilter(Color color) => ColorFilter = color;
+
+        public void SetColorFilter(Color color)
+        {
+        }
     }
 
     public class ImageButton : ImageView
@@ -286,13 +289,10 @@ namespace Android.Widget
         {
         }
 
-        public int CheckedRadioButtonId { get; private set; } = NoId;
-
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
         public void Check(int id)
         {
-            CheckedRadioButtonId = id;
             CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
         }
 
@@ -417,7 +417,8 @@ namespace Android.Widget
         public int MinValue { get; set; }
         public int MaxValue { get; set; }
         public int Value { get; set; }
-        public string[] DisplayedValues { get; private set; }
-        public void SetDisplayedValues(string[] values) => DisplayedValues = values;
+        public void SetDisplayedValues(string[] values)
+        {
+        }
     }
 }
