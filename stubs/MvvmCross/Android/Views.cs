@@ -100,7 +100,7 @@ namespace MvvmCross.Platforms.Android.Views
         }
 
         internal static IMvxViewModel Load(MvxViewModelRequest request) =>
-            request is MvxViewModelInstanceRequest instance ? instance.ViewModelInstance : Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null).GetAwaiter().GetResult();
+            Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null).GetAwaiter().GetResult();
 
         private static MvxAndroidLifetimeMonitor Monitor => Mvx.IoCProvider.TryResolve(out MvxAndroidLifetimeMonitor monitor) ? monitor : null;
 
@@ -145,7 +145,7 @@ namespace MvvmCross.Platforms.Android.Views
                 try
                 {
                     if (init.IsFaulted) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(init.Exception.InnerException).Throw();
-                    await TriggerFirstNavigate();
+                    await Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync();
                     started.SetResult(true);
                 }
                 catch (Exception e)
@@ -154,8 +154,6 @@ namespace MvvmCross.Platforms.Android.Views
                 }
             }));
         }
-
-        protected virtual Task TriggerFirstNavigate() => Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync();
     }
 }
 
@@ -311,11 +309,11 @@ namespace MvvmCross.Platforms.Android.Presenters
     {
         public const string RequestKey = "MvxLaunchData";
         private readonly Dictionary<string, MvxViewModelRequest> requests = new Dictionary<string, MvxViewModelRequest>();
-        private readonly List<(Type Host, Type View, MvxFragmentPresentationAttribute Attribute, MvxViewModelRequest Request)> waitingFragments = new List<(Type, Type, MvxFragmentPresentationAttribute, MvxViewModelRequest)>();
+        private readonly List<(Type View, MvxFragmentPresentationAttribute Attribute, MvxViewModelRequest Request)> waitingFragments = new List<(Type, MvxFragmentPresentationAttribute, MvxViewModelRequest)>();
 
-        public MvxAndroidViewPresenter(IEnumerable<Assembly> androidViewAssemblies) => AndroidViewAssemblies = androidViewAssemblies;
-
-        protected IEnumerable<Assembly> AndroidViewAssemblies { get; }
+        public MvxAndroidViewPresenter(IEnumerable<Assembly> androidViewAssemblies)
+        {
+        }
 
         protected Activity CurrentActivity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
@@ -371,10 +369,11 @@ namespace MvvmCross.Platforms.Android.Presenters
         protected virtual bool ShowFragment(Type viewType, MvxFragmentPresentationAttribute attribute, MvxViewModelRequest request)
         {
             var host = CurrentActivity as MvxActivity;
-            if (host?.ViewModel?.GetType() != attribute.ActivityHostViewModelType || host.ContentView == null)
+            var hostShown = host?.ViewModel?.GetType() == attribute.ActivityHostViewModelType;
+            if (!hostShown || host.ContentView == null)
             {
-                lock (waitingFragments) waitingFragments.Add((attribute.ActivityHostViewModelType, viewType, attribute, request));
-                if (host?.ViewModel?.GetType() != attribute.ActivityHostViewModelType) ShowActivity(Mvx.IoCProvider.Resolve<IMvxViewsContainer>().GetViewType(attribute.ActivityHostViewModelType), new MvxViewModelRequest(attribute.ActivityHostViewModelType));
+                lock (waitingFragments) waitingFragments.Add((viewType, attribute, request));
+                if (!hostShown) ShowActivity(Mvx.IoCProvider.Resolve<IMvxViewsContainer>().GetViewType(attribute.ActivityHostViewModelType), new MvxViewModelRequest(attribute.ActivityHostViewModelType));
                 return true;
             }
 
@@ -402,10 +401,10 @@ namespace MvvmCross.Platforms.Android.Presenters
         /// <summary>Shows the fragments that waited for this activity.</summary>
         internal void ShowWaitingFragments(MvxActivity activity)
         {
-            List<(Type Host, Type View, MvxFragmentPresentationAttribute Attribute, MvxViewModelRequest Request)> ready;
+            List<(Type View, MvxFragmentPresentationAttribute Attribute, MvxViewModelRequest Request)> ready;
             lock (waitingFragments)
             {
-                ready = waitingFragments.Where(w => w.Host == activity.ViewModel?.GetType()).ToList();
+                ready = waitingFragments.Where(w => w.Attribute.ActivityHostViewModelType == activity.ViewModel?.GetType()).ToList();
                 waitingFragments.RemoveAll(ready.Contains);
             }
 
