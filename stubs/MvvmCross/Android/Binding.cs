@@ -36,10 +36,8 @@ namespace MvvmCross.Binding
 {
     public enum MvxBindingMode
     {
-        Default,
         OneWay,
-        TwoWay,
-        OneTime
+        TwoWay
     }
 
     /// <summary>One binding of a MvxBind text: target property, source path, converter and its parameter.</summary>
@@ -50,7 +48,6 @@ namespace MvvmCross.Binding
         public string ConverterName { get; set; }
         public IMvxValueConverter Converter { get; set; }
         public object ConverterParameter { get; set; }
-        public MvxBindingMode Mode { get; set; }
 
         /// <summary>Reads "Target Path; Target Converter(Path, 'parameter')"; "Target" alone binds the whole data context.</summary>
         public static IEnumerable<MvxBindingDescription> Parse(string text)
@@ -302,7 +299,7 @@ namespace MvvmCross.Binding.Bindings
             this.target = target;
             this.description = description;
             path = string.IsNullOrEmpty(description.SourcePath) ? new string[0] : description.SourcePath.Split('.');
-            if (Mode == MvxBindingMode.TwoWay)
+            if (target.DefaultMode == MvxBindingMode.TwoWay)
             {
                 target.SubscribeToEvents();
                 target.ValueChanged += OnTargetChanged;
@@ -310,8 +307,6 @@ namespace MvvmCross.Binding.Bindings
 
             DataContext = dataContext;
         }
-
-        private MvxBindingMode Mode => description.Mode == MvxBindingMode.Default ? target.DefaultMode : description.Mode;
 
         private IMvxValueConverter Converter => description.Converter ?? (description.ConverterName == null ? null
             : Mvx.IoCProvider.Resolve<IMvxValueConverterRegistry>().Find(description.ConverterName) ?? throw new KeyNotFoundException("No value converter " + description.ConverterName));
@@ -472,13 +467,8 @@ namespace MvvmCross.Binding.BindingContext
         }
 
         public MvxFluentBindingDescription<TTarget, TSource> For<TValue>(Expression<Func<TTarget, TValue>> targetProperty) => Set(d => d.TargetName = Path(targetProperty.Body));
-        public MvxFluentBindingDescription<TTarget, TSource> For(string targetName) => Set(d => d.TargetName = targetName);
         public MvxFluentBindingDescription<TTarget, TSource> To<TValue>(Expression<Func<TSource, TValue>> sourceProperty) => Set(d => d.SourcePath = Path(sourceProperty.Body));
-        public MvxFluentBindingDescription<TTarget, TSource> To(string sourcePath) => Set(d => d.SourcePath = sourcePath);
         public MvxFluentBindingDescription<TTarget, TSource> WithConversion(IMvxValueConverter converter, object parameter = null) => Set(d => { d.Converter = converter; d.ConverterParameter = parameter; });
-        public MvxFluentBindingDescription<TTarget, TSource> WithConversion(string converterName, object parameter = null) => Set(d => { d.ConverterName = converterName; d.ConverterParameter = parameter; });
-        public MvxFluentBindingDescription<TTarget, TSource> TwoWay() => Set(d => d.Mode = MvxBindingMode.TwoWay);
-        public MvxFluentBindingDescription<TTarget, TSource> OneWay() => Set(d => d.Mode = MvxBindingMode.OneWay);
 
         public void Apply()
         {
