@@ -651,10 +651,6 @@ namespace Android.App.Job
         internal JobParameters(int jobId) => JobId = jobId;
 
         public int JobId { get; }
-        internal TaskCompletionSource<bool> Finished { get; } = new TaskCompletionSource<bool>();
-
-        /// <summary>Completes when the job calls JobFinished (with whether it wants a reschedule).</summary>
-        public Task<bool> Completion => Finished.Task;
     }
 
     public abstract class JobService : Service
@@ -663,7 +659,9 @@ namespace Android.App.Job
 
         public abstract bool OnStopJob(JobParameters @params);
 
-        public void JobFinished(JobParameters @params, bool wantsReschedule) => @params.Finished.TrySetResult(wantsReschedule);
+        public void JobFinished(JobParameters @params, bool wantsReschedule)
+        {
+        }
     }
 
     public sealed class JobInfo : Java.Lang.Object
@@ -679,14 +677,12 @@ namespace Android.App.Job
         public ComponentName Service { get; }
         public NetworkType NetworkType { get; }
 
-        /// <summary>Runs the job: its JobService is created and started; the parameters tell when it has finished.</summary>
-        public JobParameters Start()
+        /// <summary>Runs the job: its JobService is created and started.</summary>
+        internal void Start()
         {
             var service = (JobService)Activator.CreateInstance(Service.Type);
-            var parameters = new JobParameters(Id);
             service.OnCreate();
-            if (!service.OnStartJob(parameters)) parameters.Finished.TrySetResult(false);
-            return parameters;
+            service.OnStartJob(new JobParameters(Id));
         }
 
         public sealed class Builder : Java.Lang.Object
@@ -708,7 +704,7 @@ namespace Android.App.Job
         }
     }
 
-    /// <summary>Keeps one pending job per id (a new one replaces the old) and hands each to the host to run.</summary>
+    /// <summary>Keeps one pending job per id (a new one replaces the old) and runs each on the thread pool.</summary>
     public sealed class JobScheduler : Java.Lang.Object
     {
         public const int ResultSuccess = 1;
@@ -729,7 +725,7 @@ namespace Android.App.Job
         public int Schedule(JobInfo job)
         {
             lock (pending) pending[job.Id] = job;
-            Host.Run(job);
+            Task.Run(job.Start);
             return ResultSuccess;
         }
     }

@@ -1,13 +1,11 @@
 // Stand-in for the phone itself (no Android SDK here): what the Android stand-in hands to the program
 // that plays the phone - the app's folders, the UI thread, started activities, open dialogs, toasts,
-// notifications, downloads and scheduled jobs.
+// notifications and downloads.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading.Tasks;
 using Android.App;
-using Android.App.Job;
 using Android.Content;
 
 namespace Android
@@ -32,25 +30,11 @@ namespace Android
         /// <summary>An activity called Finish.</summary>
         public static Action<Activity> ActivityFinished { get; set; }
 
-        /// <summary>A job was scheduled; when unset the job runs at once on the thread pool.</summary>
-        public static Action<JobInfo> JobScheduled { get; set; }
-
         public static readonly HashSet<string> DeniedPermissions = new HashSet<string>();
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         public static readonly List<string> Toasts = new List<string>();
         public static readonly Dictionary<int, Notification> Notifications = new Dictionary<int, Notification>();
         public static readonly List<string> Downloads = new List<string>();
-
-        internal static void Run(JobInfo job)
-        {
-            if (JobScheduled != null)
-            {
-                JobScheduled(job);
-                return;
-            }
-
-            Task.Run(() => job.Start());
-        }
 
         internal static void Add<T>(ICollection<T> list, T item)
         {
