@@ -2,11 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using SelnotorServer;
-using Selnotor.Tests.Host;
 using Xunit;
 
 namespace Selnotor.Tests.Jobs
@@ -45,8 +45,13 @@ namespace Selnotor.Tests.Jobs
         /// <summary>Starts the app and returns its first screen.</summary>
         public string Launch()
         {
-            phone = AndroidHostTests.Start(Folder, url);
-            return AndroidHostTests.Read(phone);
+            // The host runs on the tests' own runtime config and dependencies, which hold its references.
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
+            var bin = AppContext.BaseDirectory;
+            foreach (var arg in new[] { "exec", "--runtimeconfig", bin + "Selnotor.Tests.runtimeconfig.json", "--depsfile", bin + "Selnotor.Tests.deps.json", bin + "AndroidHost.dll", Folder, "--backend", url + "/{0}" })
+                start.ArgumentList.Add(arg);
+            phone = Process.Start(start);
+            return Read();
         }
 
         public string LogIn()
@@ -59,7 +64,19 @@ namespace Selnotor.Tests.Jobs
         public string Do(params string[] commands)
         {
             foreach (var command in commands.Append("screen")) phone.StandardInput.WriteLine(command);
-            return AndroidHostTests.Read(phone);
+            return Read();
+        }
+
+        /// <summary>The next screen the host prints: lines up to an empty one; a host that hangs is stopped.</summary>
+        private string Read()
+        {
+            var text = new StringBuilder();
+            var read = Task.Run(() =>
+            {
+                for (var line = phone.StandardOutput.ReadLine(); !string.IsNullOrEmpty(line); line = phone.StandardOutput.ReadLine()) text.AppendLine(line);
+            });
+            if (!read.Wait(TimeSpan.FromMinutes(2))) phone.Kill(true);
+            return text.ToString();
         }
 
         /// <summary>Looks again every half second until the screen shows what is awaited, at most half a minute.</summary>

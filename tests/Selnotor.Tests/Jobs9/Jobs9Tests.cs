@@ -118,7 +118,9 @@ namespace Selnotor.Tests.Jobs9
         public async Task StoredLoginIsRefreshedUntilItExpiresOrTheUserLogsOut()
         {
             await using var run = await PhoneRun.Start();
-            run.LogIn();
+            var screen = run.LogIn();
+            Assert.Contains("activity DrawerView", screen);
+            Assert.Contains("drawer_fullname TextView \"Max Müller\"", screen);
             run.Quit();
 
             // Only a login refreshed with the stored token syncs this soon (a new login syncs a minute later).
