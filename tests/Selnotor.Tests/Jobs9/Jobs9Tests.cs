@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Selnotor.Shared.Contracts.API.Messages;
+using Selnotor.Tests.BusinessLayer;
 using Selnotor.Tests.Jobs;
 using Xunit;
 
@@ -39,9 +40,8 @@ namespace Selnotor.Tests.Jobs9
             Assert.Contains("toast \"Amendment rejected\"", screen);
             Assert.DoesNotContain("[0] ", screen);
 
-            Amendment[] answered = null;
-            for (var i = 0; i < 40 && answered?.Length != 2; i++, await Task.Delay(500))
-                lock (run.Store) answered = run.User.Amendments.Where(a => a.Status != AmendmentStatus.Open).ToArray();
+            await AppHost.Until(() => run.Server(u => u.Amendments.Count(a => a.Status != AmendmentStatus.Open)) == 2);
+            var answered = run.Server(u => u.Amendments.Where(a => a.Status != AmendmentStatus.Open).ToArray());
             Assert.Equal(new[] { AmendmentStatus.Accepted, AmendmentStatus.Rejected }, answered.Select(a => a.Status).OrderBy(s => s));
             Assert.Equal("Beginn war 07:00.", answered.Single(a => a.Status == AmendmentStatus.Rejected).Messages.Last().Text);
         }
