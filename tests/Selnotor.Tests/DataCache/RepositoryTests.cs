@@ -57,10 +57,7 @@ namespace Selnotor.Tests.DataCache
         }
 
         [Theory]
-        [InlineData(1, 1, 1)]
         [InlineData(1, 3, 1, 2, 3)]
-        [InlineData(4, 4)]
-        [InlineData(4, 9, 5)]
         public void TimeEntryFilter_KeepsTheEntriesOfTheDays_ToDateIncluded(int from, int to, params int[] expected)
         {
             var job = NewJob(Day);

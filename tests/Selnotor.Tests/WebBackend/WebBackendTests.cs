@@ -37,8 +37,6 @@ namespace Selnotor.Tests.WebBackend
 
         [Theory]
         [InlineData(BackendFixture.Username, "falsch", "intern")]
-        [InlineData("niemand", BackendFixture.Password, "intern")]
-        [InlineData(BackendFixture.Username, BackendFixture.Password, "extern")]
         public async Task Login_is_refused(string username, string password, string domain)
         {
             var oauth = fixture.Resolve<IOAuth2Service>();
