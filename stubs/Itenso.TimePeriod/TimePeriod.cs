@@ -16,26 +16,20 @@ namespace Itenso.TimePeriod
 
     public interface ITimeRange : ITimePeriod
     {
-        bool IsReadOnly { get; }
         ITimeRange GetIntersection(ITimePeriod period);
     }
 
     public class TimeRange : ITimeRange
     {
-        public TimeRange(DateTime start, DateTime end) : this(start, end, false)
-        {
-        }
-
-        public TimeRange(DateTime start, DateTime end, bool isReadOnly)
+        // Nothing changes a range once made, so read-only is only a mark here.
+        public TimeRange(DateTime start, DateTime end, bool isReadOnly = false)
         {
             Start = start <= end ? start : end;
             End = start <= end ? end : start;
-            IsReadOnly = isReadOnly;
         }
 
         public DateTime Start { get; }
         public DateTime End { get; }
-        public bool IsReadOnly { get; }
         public TimeSpan Duration => End - Start;
 
         // Ends are inclusive: two ranges that only touch meet in an empty range.
@@ -49,7 +43,7 @@ namespace Itenso.TimePeriod
             }
             var start = period.Start > Start ? period.Start : Start;
             var end = period.End < End ? period.End : End;
-            return new TimeRange(start, end, IsReadOnly);
+            return new TimeRange(start, end);
         }
     }
 
