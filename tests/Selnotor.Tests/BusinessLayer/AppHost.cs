@@ -17,6 +17,7 @@ using MvvmCross.Views;
 using Plugin.Settings;
 using Realms;
 using Selnotor.BusinessLayer;
+using Selnotor.DataModels;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
 using Xunit;
@@ -78,6 +79,17 @@ namespace Selnotor.Tests.BusinessLayer
         }
 
         public T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
+
+        /// <summary>
+        /// One part's module registered as App.Initialize registers it, and its maps built with the
+        /// app's own by App's InitializeMapper; for the tests that run a part without the app.
+        /// </summary>
+        public static void Join(IModule module)
+        {
+            module.SingletonTypes.AsInterfaces().RegisterAsLazySingleton();
+            module.Types?.AsInterfaces().RegisterAsDynamic();
+            typeof(App).GetMethod("InitializeMapper", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new App(), new object[] { module.AutoMapperMappings.ToList() });
+        }
 
         /// <summary>The app's sync timer, started by a login and stopped by a logout.</summary>
         public object SyncTimer => typeof(App).GetField("syncTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App);

@@ -5,13 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using MvvmCross;
 using MvvmCross.IoC;
 using Realms;
-using Selnotor.BusinessLayer.Mappings;
 using Selnotor.DataCache;
 using Selnotor.DataCache.RealmIO;
 using Selnotor.DataModels;
@@ -45,21 +43,7 @@ namespace Selnotor.Tests.DataCache
             Mvx.IoCProvider.RegisterSingleton<IUserService>(User);
             Mvx.IoCProvider.RegisterSingleton(DispatchProxy.Create<IPlatformTasksService, Unused>());
             Mvx.IoCProvider.RegisterSingleton<ILoggerFactory>(NullLoggerFactory.Instance);
-            var module = new Selnotor.DataCache.RealmIO.Module();
-            module.SingletonTypes.AsInterfaces().RegisterAsLazySingleton();
-            module.Types.AsInterfaces().RegisterAsDynamic();
-            var mapConfig = new MapperConfiguration(cfg =>
-            {
-                foreach (var mapCreator in module.AutoMapperMappings.Prepend(new GenericTypeMap()))
-                {
-                    mapCreator.CreateMap(cfg);
-                }
-                // AutoMapper 10.1.1 on this runtime would otherwise try Enumerable's private generic
-                // extension methods on DateTime and DateTimeOffset and throw; App needs the same.
-                cfg.ShouldMapMethod = m => m.IsPublic && !m.IsSpecialName;
-                cfg.ForAllPropertyMaps(n => n.SourceMember == null && (n.DestinationMember as PropertyInfo)?.SetMethod == null, (info, expression) => expression.Ignore());
-            });
-            Mvx.IoCProvider.RegisterSingleton(mapConfig.CreateMapper());
+            Selnotor.Tests.BusinessLayer.AppHost.Join(new Selnotor.DataCache.RealmIO.Module());
         }
 
         protected static T Get<T>() where T : class => Mvx.IoCProvider.Resolve<T>();

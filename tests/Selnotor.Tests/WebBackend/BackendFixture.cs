@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
-using AutoMapper;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using MvvmCross;
 using MvvmCross.IoC;
-using Selnotor.BusinessLayer.Mappings;
 using Selnotor.DataCache;
 using Selnotor.DataModels;
 using Selnotor.DataModels.Models;
@@ -53,22 +50,7 @@ namespace Selnotor.Tests.WebBackend
             Mvx.IoCProvider.RegisterSingleton<IRepository<TimeEntryType>>(new MemoryRepository<TimeEntryType>());
             Mvx.IoCProvider.RegisterSingleton<IRepository<TimeEntry>>(new MemoryRepository<TimeEntry>());
 
-            var module = new Selnotor.WebBackend.Module();
-            module.SingletonTypes.AsInterfaces().RegisterAsLazySingleton();
-            module.Types?.AsInterfaces().RegisterAsDynamic();
-            var mapCreators = module.AutoMapperMappings.Prepend(new GenericTypeMap());
-            var mapConfig = new MapperConfiguration(cfg =>
-            {
-                // AutoMapper 10 fails on this runtime while it scans Enumerable's generic methods
-                // as source members; the maps use none.
-                cfg.ShouldMapMethod = method => false;
-                foreach (var mapCreator in mapCreators)
-                {
-                    mapCreator.CreateMap(cfg);
-                }
-                cfg.ForAllPropertyMaps(n => n.SourceMember == null && (n.DestinationMember as PropertyInfo)?.SetMethod == null, (info, expression) => expression.Ignore());
-            });
-            Mvx.IoCProvider.RegisterSingleton(mapConfig.CreateMapper());
+            Selnotor.Tests.BusinessLayer.AppHost.Join(new Selnotor.WebBackend.Module());
 
             UserService.Authentication = (UserAuthentication)await Resolve<IOAuth2Service>().Login(Username, Password, "intern");
             // Time entries and amendments look their job, type and company up, as after a sync.
