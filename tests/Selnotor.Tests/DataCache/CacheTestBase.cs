@@ -16,20 +16,16 @@ using Selnotor.DataModels;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
 using Selnotor.Shared.Contracts.Abstractions.Models;
+using Selnotor.Tests.BusinessLayer;
 using Xunit;
 
 namespace Selnotor.Tests.DataCache
 {
-    [CollectionDefinition("DataCache", DisableParallelization = true)]
-    public class DataCacheCollection
-    {
-    }
-
     /// <summary>
     /// 004's module registered and its maps built as App does, with 001's generic maps, over the
     /// Realm stand-in in a temp folder, user "alice" logged in.
     /// </summary>
-    [Collection("DataCache")]
+    [Collection(MvxCollection.Name)]
     public abstract class CacheTestBase : IDisposable
     {
         protected static readonly DateTime Day = new DateTime(2024, 3, 4); // a Monday
@@ -43,7 +39,7 @@ namespace Selnotor.Tests.DataCache
             Mvx.IoCProvider.RegisterSingleton<IUserService>(User);
             Mvx.IoCProvider.RegisterSingleton(DispatchProxy.Create<IPlatformTasksService, Unused>());
             Mvx.IoCProvider.RegisterSingleton<ILoggerFactory>(NullLoggerFactory.Instance);
-            Selnotor.Tests.BusinessLayer.AppHost.Join(new Selnotor.DataCache.RealmIO.Module());
+            AppHost.Join(new Selnotor.DataCache.RealmIO.Module());
         }
 
         protected static T Get<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
