@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -37,7 +36,8 @@ namespace Selnotor.Tests.DataCache
             RealmConfiguration.DefaultFolder = Folder;
             Mvx.IoCProvider = new MvxIoCProvider();
             Mvx.IoCProvider.RegisterSingleton<IUserService>(User);
-            Mvx.IoCProvider.RegisterSingleton(DispatchProxy.Create<IPlatformTasksService, Unused>());
+            // A platform service whose members the cache never calls.
+            Mvx.IoCProvider.RegisterSingleton(Fake<IPlatformTasksService>.Of((name, args) => throw new NotSupportedException(name)));
             Mvx.IoCProvider.RegisterSingleton<ILoggerFactory>(NullLoggerFactory.Instance);
             AppHost.Join(new Selnotor.DataCache.RealmIO.Module());
         }
@@ -99,14 +99,6 @@ namespace Selnotor.Tests.DataCache
             public Task<bool> ReAuthenticateWithServer() => throw new NotSupportedException();
             public Task Login(string username, string password, string domain) => throw new NotSupportedException();
             public Task Logout() => throw new NotSupportedException();
-        }
-
-        /// <summary>
-        /// A platform service whose members the cache never calls.
-        /// </summary>
-        public class Unused : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => throw new NotSupportedException(targetMethod.Name);
         }
     }
 }
