@@ -3,35 +3,28 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
-using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using MvvmCross;
 using MvvmCross.IoC;
 using Realms;
-using Selnotor.BusinessLayer.Mappings;
 using Selnotor.DataCache;
 using Selnotor.DataCache.RealmIO;
 using Selnotor.DataModels;
 using Selnotor.DataModels.Models;
 using Selnotor.DataModels.Services;
 using Selnotor.Shared.Contracts.Abstractions.Models;
+using Selnotor.Tests.BusinessLayer;
 using Xunit;
 
 namespace Selnotor.Tests.DataCache
 {
-    [CollectionDefinition("DataCache", DisableParallelization = true)]
-    public class DataCacheCollection
-    {
-    }
-
     /// <summary>
     /// 004's module registered and its maps built as App does, with 001's generic maps, over the
     /// Realm stand-in in a temp folder, user "alice" logged in.
     /// </summary>
-    [Collection("DataCache")]
+    [Collection(MvxCollection.Name)]
     public abstract class CacheTestBase : IDisposable
     {
         protected static readonly DateTime Day = new DateTime(2024, 3, 4); // a Monday
@@ -43,23 +36,10 @@ namespace Selnotor.Tests.DataCache
             RealmConfiguration.DefaultFolder = Folder;
             Mvx.IoCProvider = new MvxIoCProvider();
             Mvx.IoCProvider.RegisterSingleton<IUserService>(User);
-            Mvx.IoCProvider.RegisterSingleton(DispatchProxy.Create<IPlatformTasksService, Unused>());
+            // A platform service whose members the cache never calls.
+            Mvx.IoCProvider.RegisterSingleton(Fake<IPlatformTasksService>.Of((name, args) => throw new NotSupportedException(name)));
             Mvx.IoCProvider.RegisterSingleton<ILoggerFactory>(NullLoggerFactory.Instance);
-            var module = new Selnotor.DataCache.RealmIO.Module();
-            module.SingletonTypes.AsInterfaces().RegisterAsLazySingleton();
-            module.Types.AsInterfaces().RegisterAsDynamic();
-            var mapConfig = new MapperConfiguration(cfg =>
-            {
-                foreach (var mapCreator in module.AutoMapperMappings.Prepend(new GenericTypeMap()))
-                {
-                    mapCreator.CreateMap(cfg);
-                }
-                // AutoMapper 10.1.1 on this runtime would otherwise try Enumerable's private generic
-                // extension methods on DateTime and DateTimeOffset and throw; App needs the same.
-                cfg.ShouldMapMethod = m => m.IsPublic && !m.IsSpecialName;
-                cfg.ForAllPropertyMaps(n => n.SourceMember == null && (n.DestinationMember as PropertyInfo)?.SetMethod == null, (info, expression) => expression.Ignore());
-            });
-            Mvx.IoCProvider.RegisterSingleton(mapConfig.CreateMapper());
+            AppHost.Join(new Selnotor.DataCache.RealmIO.Module());
         }
 
         protected static T Get<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
@@ -119,14 +99,6 @@ namespace Selnotor.Tests.DataCache
             public Task<bool> ReAuthenticateWithServer() => throw new NotSupportedException();
             public Task Login(string username, string password, string domain) => throw new NotSupportedException();
             public Task Logout() => throw new NotSupportedException();
-        }
-
-        /// <summary>
-        /// A platform service whose members the cache never calls.
-        /// </summary>
-        public class Unused : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => throw new NotSupportedException(targetMethod.Name);
         }
     }
 }
