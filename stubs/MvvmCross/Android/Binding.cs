@@ -678,14 +678,18 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         /// <summary>Fills a list view with one child per item; a tap on a child clicks the item.</summary>
         internal static void Fill(ViewGroup list, MvxAdapter adapter, Action<int> clicked)
         {
-            list.RemoveAllViews();
-            var position = 0;
-            foreach (var item in adapter.Items)
+            // Without a UI thread changes may come from several threads: one fill at a time.
+            lock (list)
             {
-                var index = position++;
-                var view = adapter.GetView(item);
-                view.Click += (sender, args) => clicked(index);
-                list.AddView(view);
+                list.RemoveAllViews();
+                var position = 0;
+                foreach (var item in adapter.Items)
+                {
+                    var index = position++;
+                    var view = adapter.GetView(item);
+                    view.Click += (sender, args) => clicked(index);
+                    list.AddView(view);
+                }
             }
         }
 

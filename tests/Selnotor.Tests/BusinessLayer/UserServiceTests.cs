@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;
 using Selnotor.BusinessLayer.ApplicationMessages;
@@ -82,7 +83,9 @@ namespace Selnotor.Tests.BusinessLayer
             await AppHost.Until(() => states.Count == 2);
 
             Assert.True(users.LoggedInAuthenticated);
-            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedInAndAuthenticated }, states);
+            // The app reauthenticates from its own LoggedIn handler, so which of the two states
+            // reaches a later handler first is not fixed.
+            Assert.Equal(new[] { UserState.LoggedIn, UserState.LoggedInAndAuthenticated }, states.OrderBy(state => state == UserState.LoggedInAndAuthenticated));
             Assert.Equal(new[] { ResetClientReason.Login }, resets);
         }
     }
