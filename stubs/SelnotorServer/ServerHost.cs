@@ -15,6 +15,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Selnotor.Shared.Contracts.API;
 using Selnotor.Shared.Contracts.API.Messages;
+using Selnotor.Shared.Core.Extensions.Models;
 
 namespace SelnotorServer
 {
@@ -231,6 +232,11 @@ namespace SelnotorServer
                         entry.CostcenterId = amendment.CostcenterId;
                         entry.SubcostcenterId = amendment.SubcostcenterId;
                         entry.TypeId = amendment.TimeEntryTypeId;
+                        var job = account.Jobs.First(known => known.Id == entry.JobId);
+                        (entry.Duration, entry.Breaks) = entry.TotalDuration<IList<WorkingTime>, ClockInOut, IList<Holiday>>(
+                            job.WorkingTimeModel.WorkingTimes,
+                            job.HolidayCalendar?.Holidays,
+                            account.Tenant.TimeEntryTypes.First(type => type.Id == entry.TypeId).IsProductive);
                     }
                     changed.Add(amendment);
                 }

@@ -44,6 +44,8 @@ namespace Selnotor.Tests.Jobs9
             var answered = run.Server(u => u.Amendments.Where(a => a.Status != AmendmentStatus.Open).ToArray());
             Assert.Equal(new[] { AmendmentStatus.Accepted, AmendmentStatus.Rejected }, answered.Select(a => a.Status).OrderBy(s => s));
             Assert.Equal("Beginn war 07:00.", answered.Single(a => a.Status == AmendmentStatus.Rejected).Messages.Last().Text);
+            var accepted = answered.Single(a => a.Status == AmendmentStatus.Accepted);
+            Assert.Equal((7.5m, 0.5m), run.Server(u => u.TimeEntries.Where(e => e.Id == accepted.TimeEntryId).Select(e => (e.Duration, e.Breaks)).Single()));
         }
 
         [Fact]

@@ -12,8 +12,8 @@ namespace Selnotor.BusinessLayer.MvxAddons.ValueConverters
 			string formattedString;
 
 			// With parameter "c", 1 day 2 h 5 min shows as "26:05"; otherwise it shows as
-			// "1.02:05".
-			if (value.Days > 0)
+			// "1.02:05". Negative spans of a day or more take the same formats: "-168:15".
+			if (value.Days != 0)
 			{
 				// moved this code into a parameter check since this converter is also used to format hours and minutes if a the timespan contains more then a day e.g. 01:20
 				if (parameter is string s && s == "c") 
