@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -164,9 +165,11 @@ namespace Selnotor.Tests.WebBackend
             Assert.StartsWith("%PDF-1.4", pdf);
             Assert.EndsWith("%%EOF\n", pdf);
             Assert.Contains("Zeitnachweis Max Müller", pdf);
-            Assert.Equal(3, pdf.Split("Arbeitszeit  8,00 h").Length - 1);
+            // The amendment test may have changed an entry's duration before.
+            var total = fixture.Server.Services.GetRequiredService<Store>().Tenants[0].Users[0].TimeEntries.Sum(e => e.Duration);
+            Assert.Equal(3, pdf.Split("Arbeitszeit  ").Length - 1);
             Assert.Contains("Urlaub  8,00 h", pdf);
-            Assert.Contains("Summe 32,00 h", pdf);
+            Assert.Contains($"Summe {total.ToString("0.00", CultureInfo.GetCultureInfo("de-DE"))} h", pdf);
         }
     }
 }
