@@ -59,8 +59,8 @@ namespace Selnotor.DataCache.RealmIO
             }
             catch (Exception ex)
             {
-                log.LogError("Error opening database '{0}'.", ex, databaseName);
-                log.LogError("Removing old database '{0}' and creating fresh one.", ex, databaseName);
+                log.LogError(ex, "Error opening database '{0}'.", databaseName);
+                log.LogError(ex, "Removing old database '{0}' and creating fresh one.", databaseName);
                 // Any open failure, including a failed migration, discards all cached data for
                 // this user; unsynced local changes are lost. A second failure is not caught and
                 // propagates.
@@ -118,8 +118,16 @@ namespace Selnotor.DataCache.RealmIO
             if (this.migrator != null)
             {
                 // Post-migration work needs a fully opened Realm, which the migration callback
-                // does not provide.
-                this.migrator.RunPostMigration(realm);
+                // does not provide. If it fails, the Realm is closed so the file can be deleted.
+                try
+                {
+                    this.migrator.RunPostMigration(realm);
+                }
+                catch
+                {
+                    realm.Dispose();
+                    throw;
+                }
                 this.migrator = null;
             }
             return realm;

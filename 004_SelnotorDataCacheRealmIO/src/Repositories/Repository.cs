@@ -75,9 +75,9 @@ namespace Selnotor.DataCache.RealmIO.Repositories
             using (var session = this.DatabaseService.OpenSession())
             {
                 var query = session.Realm.All<TDataTypeCache>();
-                // Checks nested types rather than implemented interfaces, so the filtered branch
-                // runs only when the cache type declares that nested type.
-                if (includeDeleted && typeof(TDataTypeCache).GetTypeInfo().DeclaredNestedTypes.Contains(typeof(IDeletableCacheModel).GetTypeInfo()))
+                // Soft-deleted rows are left out unless includeDeleted asks for them; types without
+                // the flag are counted whole.
+                if (!includeDeleted && typeof(TDataTypeCache).GetTypeInfo().ImplementedInterfaces.Contains(typeof(IDeletableCacheModel)))
                 {
                     return query.Where(cache => ((IDeletableCacheModel)cache).Deleted == false).Count();
                 }

@@ -287,6 +287,11 @@ namespace Selnotor.DataCache.RealmIO.Repositories
 
         public static void Delete(Realm realm, WorkingTimeModel workingTimeModel)
         {
+            if (workingTimeModel is null)
+            {
+                return;
+            }
+
             foreach (WorkingTime workingTime in workingTimeModel.WorkingTimes)
             {
                 Delete(realm, workingTime);
@@ -307,6 +312,11 @@ namespace Selnotor.DataCache.RealmIO.Repositories
 
         public static void Delete(Realm realm, HolidayCalendar holidayCalendar)
         {
+            if (holidayCalendar is null)
+            {
+                return;
+            }
+
             foreach (Holiday holiday in holidayCalendar.Holidays)
             {
                 Delete(realm, holiday);

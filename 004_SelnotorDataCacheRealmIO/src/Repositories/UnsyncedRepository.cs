@@ -81,17 +81,15 @@ namespace Selnotor.DataCache.RealmIO.Repositories
             Log.LogDebug("Storing '{0}' element(s) in '{1}'.", elements.Length, typeof(TDataTypeCache).Name);
 
             // The session is disposed only after the transaction block, so the realm outlives its
-            // commit. If WriteInternal throws, the transaction rolls back but the context is not
-            // disposed and no event fires.
-            IRealmIODatabaseSessionContext context = DatabaseService.OpenSession();
+            // commit. If WriteInternal throws, the transaction rolls back, the context is disposed
+            // and no event fires.
+            using (IRealmIODatabaseSessionContext context = DatabaseService.OpenSession())
             using (Transaction transaction = context.Realm.BeginWrite())
             {
                 WriteInternal(context.Realm, elements);
 
                 transaction.Commit();
             }
-
-            context.Dispose();
 
             // Listeners are told only after a successful commit.
             OnDataChanged();
@@ -101,15 +99,13 @@ namespace Selnotor.DataCache.RealmIO.Repositories
         {
             Log.LogDebug("Deleting '{0}' element(s) in '{1}'.", elements.Length, typeof(TDataTypeCache).Name);
 
-            IRealmIODatabaseSessionContext context = DatabaseService.OpenSession();
+            using (IRealmIODatabaseSessionContext context = DatabaseService.OpenSession())
             using (Transaction transaction = context.Realm.BeginWrite())
             {
                 DeleteInternal(context.Realm, elements);
 
                 transaction.Commit();
             }
-
-            context.Dispose();
 
             OnDataChanged();
         }

@@ -123,12 +123,19 @@ namespace Selnotor.Tests.DataCache
 
             entries.Delete(clean);
             Assert.True(entries.Get(clean.Id).Deleted);
+            // Count(includeDeleted) of the repository class, which the interface does not carry.
+            int CountOf(bool includeDeleted) => (int)entries.GetType().GetMethod("Count", new[] { typeof(bool) }).Invoke(entries, new object[] { includeDeleted });
+            Assert.Equal((2, 3), (CountOf(false), CountOf(true)));
             Assert.Equal(Ids(new[] { added, clean, edited }), Ids(entries.GetAllAddedOrUpdated()));
 
             entries.PurgeDeleted(clean, added);
             Assert.Equal(Ids(new[] { edited }), Ids(entries.GetAll()));
 
-            Get<IRepository<Job>>().Delete(job);
+            // A job without working-time model or holiday calendar is deleted as well.
+            var bare = NewJob(Day);
+            (bare.WorkingTimeModel, bare.HolidayCalendar) = (null, null);
+            Get<IRepository<Job>>().Write(bare);
+            Get<IRepository<Job>>().Delete(job, bare);
             Assert.Equal(0, Get<IRepository<Job>>().Count());
             Assert.Null(entries.Get(edited.Id).Job);
         }

@@ -21,20 +21,21 @@ namespace Selnotor.DataCache.RealmIO.Mappings.Resolvers
 
             var rds = Mvx.IoCProvider.Resolve<IRealmIODatabaseService>();
 
-            var session = rds.OpenSession();
-
-            // Looks up by Username as primary key so an already cached user is reused instead of
-            // mapped again, avoiding a second object with the same key.
-            var existing = session.Realm.Find<UserInfoCache>(source.User.Username);
-
-            if (existing == null)
+            using (var session = rds.OpenSession())
             {
-                // Only a user not yet cached is mapped as a new object.
-                return context.Mapper.Map<UserInfoCache>(source.User);
-            }
-            else
-            {
-                return existing;
+                // Looks up by Username as primary key so an already cached user is reused instead of
+                // mapped again, avoiding a second object with the same key.
+                var existing = session.Realm.Find<UserInfoCache>(source.User.Username);
+
+                if (existing == null)
+                {
+                    // Only a user not yet cached is mapped as a new object.
+                    return context.Mapper.Map<UserInfoCache>(source.User);
+                }
+                else
+                {
+                    return existing;
+                }
             }
         }
     }
