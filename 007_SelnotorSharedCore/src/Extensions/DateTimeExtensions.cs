@@ -32,9 +32,9 @@ namespace Selnotor.Shared.Core.Extensions
 
 		public static DateTime DayOfWeek(this DateTime dateTime, DayOfWeek day)
 		{
-			// Subtracts the weekday difference within the same calendar week, so for day Monday a
-			// Sunday input moves forward six days rather than back one.
-			return dateTime.Date.AddDays(-((int)dateTime.DayOfWeek - (int)day));
+			// Goes back to the latest such weekday on or before the date, so for day Monday a
+			// Sunday input moves back six days.
+			return dateTime.Date.AddDays(-(((int)dateTime.DayOfWeek - (int)day + 7) % 7));
 		}
 
 		public static DateTime NormalizeToMinutes(this DateTime dateTime, int intervalSizeInMinutes = 1)

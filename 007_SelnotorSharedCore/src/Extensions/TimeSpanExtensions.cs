@@ -23,9 +23,9 @@ namespace Selnotor.Shared.Core.Extensions
 
 			if (intervalSizeInSeconds > 1)
 			{
-				// The remainder comes from the raw seconds, not the rounded ones; with an interval
-				// of 15, 37 s gives remainder 7, which is rounded down to 30 s.
-				var reminder = timeSpan.Seconds % intervalSizeInSeconds;
+				// The remainder comes from the rounded seconds; with an interval of 15, 37 s gives
+				// remainder 7, which is rounded down to 30 s.
+				var reminder = seconds % intervalSizeInSeconds;
 				if (reminder != 0)
 				{
 					seconds -= reminder;
@@ -59,7 +59,7 @@ namespace Selnotor.Shared.Core.Extensions
 
 			if (intervalSizeInMinutes > 1)
 			{
-				var reminder = timeSpan.Minutes % intervalSizeInMinutes;
+				var reminder = minutes % intervalSizeInMinutes;
 				if (reminder != 0)
 				{
 					minutes -= reminder;

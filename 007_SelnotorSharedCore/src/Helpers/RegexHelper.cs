@@ -23,7 +23,7 @@ namespace Selnotor.Shared.Core.Helpers
 				return url;
 			}
 
-			var regex = new Regex(@"^(?:ftp|https?:\/\/)?(?:[^@]+@)?([^\/?#:]+)[\/?#:]?");
+			var regex = new Regex(@"^(?:(?:ftp|https?):\/\/)?(?:[^@\/?#]+@)?([^\/?#:]*)[\/?#:]?");
 			return regex.Split(url)[1];
 		}
 	}

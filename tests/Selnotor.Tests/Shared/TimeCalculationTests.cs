@@ -78,6 +78,23 @@ namespace Selnotor.Tests.Shared
 
             Assert.Equal(3.5m, entry.Duration);
             Assert.Equal(0.5m, entry.Breaks);
+
+            // A day that runs to midnight keeps its breaks: Monday's 0.75 h besides Tuesday's 0.5 h.
+            var nightShift = Entry(new DateTime(2026, 12, 7, 8, 0, 0), new DateTime(2026, 12, 8, 2, 0, 0), true);
+            nightShift.UpdateDuration();
+            Assert.Equal((16.75m, 1.25m), (nightShift.Duration, nightShift.Breaks));
+        }
+
+        [Fact]
+        public void AnEntryOverSeveralDaysIsMeasuredOnTheChosenDayFromItsMidnight()
+        {
+            // From Monday 10:00 to Thursday 11:00, as the calendar shows an absence on a chosen day.
+            var entry = Entry(new DateTime(2026, 12, 7, 10, 0, 0), new DateTime(2026, 12, 10, 11, 0, 0), false);
+            decimal On(int day) => entry.TotalDuration<IList<WorkingTime>, ClockInOut, IList<Holiday>>(entry.Job.WorkingTimeModel.WorkingTimes, null, false, new DateTime(2026, 12, day)).Item1;
+
+            // Tuesday's whole 08:00-12:00, and Thursday's 08:00-11:00.
+            Assert.Equal(4m, On(8));
+            Assert.Equal(3m, On(10));
         }
 
         [Fact]
@@ -101,6 +118,20 @@ namespace Selnotor.Tests.Shared
             // Easter Sunday 2026 is 5 April, so Good Friday is 3 April; the Friday after is not.
             Assert.Equal(0m, Absence(new DateTime(2026, 4, 3)));
             Assert.Equal(8.5m, Absence(new DateTime(2026, 4, 10)));
+        }
+
+        [Fact]
+        public void RoundingToAnIntervalEndsOnAMultipleOfIt()
+        {
+            Assert.Equal(TimeSpan.FromMinutes(15), new TimeSpan(0, 14, 40).NormalizeToMinutes(15));
+            Assert.Equal(TimeSpan.FromSeconds(15), TimeSpan.FromSeconds(14.6).NormalizeToSeconds(15));
+        }
+
+        [Fact]
+        public void AWeeksFirstDayIsOnOrBeforeTheDate()
+        {
+            // A week starting on Monday: Sunday 13 December belongs to the week of Monday 7 December.
+            Assert.Equal(new DateTime(2026, 12, 7), new DateTime(2026, 12, 13).DayOfWeek(DayOfWeek.Monday));
         }
 
         [Fact]

@@ -49,10 +49,10 @@ namespace Selnotor.Shared.Core.Extensions.Models
 			else
 			{
 				// With specificDate set, only that one day is measured, starting at the entry's
-				// time of day.
-				var initialDate = specificDate == default
+				// start on its first day and at midnight on any later day.
+				var initialDate = specificDate == default || specificDate.Date == startDate
 										 ? timeEntry.StartTime
-										 : specificDate.Date + timeEntry.StartTime.TimeOfDay;
+										 : specificDate.Date;
 				var end = specificDate == default
 							  ? timeEntry.EndTime
 							  : initialDate.Date.AddDays(1);
@@ -89,7 +89,7 @@ namespace Selnotor.Shared.Core.Extensions.Models
 						nonProductiveDuration += CalculateTotalBreaks(
 							day,
 							clockInOuts
-								.Where(cio => cio.To > day.Start.TimeOfDay && cio.From < day.End.TimeOfDay));
+								.Where(cio => cio.To > day.Start.TimeOfDay && cio.From < day.End - day.Start.Date));
 					}
 				}
 
