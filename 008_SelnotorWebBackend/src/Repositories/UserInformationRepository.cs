@@ -25,10 +25,9 @@ namespace Selnotor.WebBackend.Repositories
             var communicationService = Mvx.IoCProvider.Resolve<ICommunicationService>();
             var result = await communicationService.Execute<UserInformation>(request, true);
             // OnServer is set only when the resolved service is the concrete CommunicationService;
-            // with another implementation it is left as returned.
-            if (communicationService is CommunicationService service)
+            // with another implementation it is left as returned. A failed request returns null.
+            if (result != null && communicationService is CommunicationService service)
             {
-                // If the request returned null, this dereference throws.
                 result.OnServer = service.BackendRoot;
             }
             return result;

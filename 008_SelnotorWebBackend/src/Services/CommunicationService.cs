@@ -129,7 +129,7 @@ namespace Selnotor.WebBackend.Services
             }
             catch (Exception ex)
             {
-                log.LogError("Communication failed with an unknown communication error.", ex);
+                log.LogError(ex, "Communication failed with an unknown communication error.");
             }
             // Callers cannot tell failure from a 404 or a null body; all give default(T).
             return default(T);
@@ -185,7 +185,7 @@ namespace Selnotor.WebBackend.Services
             }
             catch (Exception ex)
             {
-                log.LogError("Communication failed with an unknown communication error.", ex);
+                log.LogError(ex, "Communication failed with an unknown communication error.");
             }
 
             return null;
@@ -241,7 +241,7 @@ namespace Selnotor.WebBackend.Services
             }
             catch (Exception ex)
             {
-                log.LogError("Communication failed with an unknown communication error.", ex);
+                log.LogError(ex, "Communication failed with an unknown communication error.");
             }
         }
     }

@@ -77,7 +77,7 @@ namespace Selnotor.WebBackend.Services
             }
             catch (Exception ex)
             {
-                log.LogError("Login failed with an unknown communication error.", ex);
+                log.LogError(ex, "Login failed with an unknown communication error.");
             }
             return null;
         }
@@ -134,7 +134,15 @@ namespace Selnotor.WebBackend.Services
                            };
                 }
 
-                log.LogWarning("Token refresh @ {2} ({3}) failed with status '{0}'. {1}", response.StatusCode, response.StatusDescription, backendRoot, domain);
+                log.LogWarning("Token refresh @ {0} ({1}) failed with status '{2}'. {3}", backendRoot, domain, response.StatusCode, response.StatusDescription);
+                // RestSharp returns an error status instead of throwing, so a refused refresh token
+                // is told apart here as well.
+                if (response.StatusCode == HttpStatusCode.BadRequest ||
+                    response.StatusCode == HttpStatusCode.Unauthorized ||
+                    response.StatusCode == HttpStatusCode.Forbidden)
+                {
+                    return new InvalidAuthentication();
+                }
             }
             catch (WebException exception)
             {
@@ -202,7 +210,7 @@ namespace Selnotor.WebBackend.Services
                 {
                     case WebExceptionStatus.ConnectFailure:
                     case WebExceptionStatus.SendFailure:
-                        log.LogError("Token refresh failed. No connection to server.", exception);
+                        log.LogError(exception, "Token refresh failed. No connection to server.");
 
                         break;
                     case WebExceptionStatus.Success:
@@ -219,11 +227,11 @@ namespace Selnotor.WebBackend.Services
                         break;
                 }
 
-                log.LogError("Token refresh failed with an unknown communication error.", exception);
+                log.LogError(exception, "Token refresh failed with an unknown communication error.");
             }
             catch (Exception ex)
             {
-                log.LogError("Token refresh failed with an unknown communication error.", ex);
+                log.LogError(ex, "Token refresh failed with an unknown communication error.");
             }
             return null;
         }

@@ -24,11 +24,11 @@ namespace Selnotor.WebBackend.Utils
             {
                 if (time.Offset == TimeSpan.Zero)
                 {
-                    result = time.ToString("yyyy-MM-dd'Z'");
+                    result = time.ToString("yyyy-MM-dd'Z'", CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    result = time.ToString("yyyy-MM-ddzzz");
+                    result = time.ToString("yyyy-MM-ddzzz", CultureInfo.InvariantCulture);
                 }
             }
             else

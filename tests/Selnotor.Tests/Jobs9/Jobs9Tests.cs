@@ -138,6 +138,16 @@ namespace Selnotor.Tests.Jobs9
 
             Assert.Contains("activity LoginView", run.Do("type password Hafen-2024", "tap login", "menu nav_logout"));
             Assert.DoesNotContain("secured_refresh_token", File.ReadAllText(settings));
+
+            // A stored token the server refuses logs the user out at the next start.
+            run.Do("type username mmueller", "type password Hafen-2024", "tap login");
+            run.Quit();
+            stored = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(settings));
+            stored["secured_refresh_token"] = "unbekannt";
+            File.WriteAllText(settings, JsonSerializer.Serialize(stored));
+            run.Launch();
+            Assert.Contains("activity LoginView", run.Until(s => s.Contains("activity LoginView")));
+            Assert.DoesNotContain("secured_refresh_token", File.ReadAllText(settings));
         }
 
         private static TimeSpan Hours(string screen, string id)

@@ -42,7 +42,7 @@ namespace Selnotor.Tests.WebBackend
         {
             var oauth = fixture.Resolve<IOAuth2Service>();
             Assert.Null(await oauth.Login(username, password, domain));
-            Assert.Null(await oauth.ForceTokenRefresh("unbekannt", domain));
+            Assert.IsType<InvalidAuthentication>(await oauth.ForceTokenRefresh("unbekannt", domain));
         }
 
         [Fact]
@@ -58,6 +58,21 @@ namespace Selnotor.Tests.WebBackend
             Assert.Equal(fixture.Url + "/intern", user.OnServer);
             Assert.Equal(refreshes + 1, userService.Refreshes);
             Assert.NotEqual("abgelaufen", userService.Authentication.AccessToken);
+        }
+
+        [Fact]
+        public async Task No_user_is_returned_when_the_refresh_is_refused()
+        {
+            var authentication = fixture.UserService.Authentication;
+            fixture.UserService.Authentication = new UserAuthentication { AccessToken = "abgelaufen", RefreshToken = "unbekannt", Server = authentication.Server };
+            try
+            {
+                Assert.Null(await fixture.Resolve<IUserInformationRepository>().Get());
+            }
+            finally
+            {
+                fixture.UserService.Authentication = authentication;
+            }
         }
 
         [Fact]
@@ -101,6 +116,21 @@ namespace Selnotor.Tests.WebBackend
             Assert.Equal(new[] { entry.Id }, deleted);
             Assert.DoesNotContain(remaining, e => e.Id == entry.Id);
             Assert.Equal(4, remaining.Length);
+        }
+
+        [Fact]
+        public async Task Time_entries_are_fetched_under_a_culture_with_another_calendar()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("th-TH");
+            try
+            {
+                Assert.NotEmpty(await fixture.Resolve<IWebRepository<TimeEntry>>().RequestData());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
