@@ -181,7 +181,7 @@ namespace Selnotor.BusinessLayer
             }
             catch (Exception e)
             {
-                log.LogError("Couldn't load all Modules!", e);
+                log.LogError(e, "Couldn't load all Modules!");
                 // A ReflectionTypeLoadException hides the real cause in LoaderExceptions, so each
                 // one is logged separately.
                 if (e is ReflectionTypeLoadException ee)
@@ -190,10 +190,10 @@ namespace Selnotor.BusinessLayer
                     {
                         if(ex is TypeLoadException loaderException)
                         {
-                            log.LogError("LoaderException while loading Type: '{0}'", loaderException, loaderException.TypeName);
+                            log.LogError(loaderException, "LoaderException while loading Type: '{0}'", loaderException.TypeName);
                         } else
                         {
-                            log.LogError("LoaderException.", ex);
+                            log.LogError(ex, "LoaderException.");
                         }
                     }
                 }
@@ -294,7 +294,8 @@ namespace Selnotor.BusinessLayer
                         if (!userService.LoggedIn)
                         {
                             log.LogInformation("Disposing timer after logout.");
-                            syncTimer.Dispose();
+                            // The logout handler may have disposed and cleared the timer already.
+                            syncTimer?.Dispose();
                             syncTimer = null;
                         }
                         else

@@ -41,7 +41,7 @@ namespace Selnotor.BusinessLayer.Services
         {
             get
             {
-                lock (this.fileMap)
+                lock (this.fileMapLock)
                 {
                     return this.fileMap.Keys.ToArray();
                 }
@@ -52,7 +52,7 @@ namespace Selnotor.BusinessLayer.Services
         {
             get
             {
-                lock (this.fileMap)
+                lock (this.fileMapLock)
                 {
                     return this.fileMap.Where(pair => pair.Value.Locked).Select(pair => pair.Key).ToArray();
                 }
@@ -63,7 +63,7 @@ namespace Selnotor.BusinessLayer.Services
         {
             get
             {
-                lock (this.fileMap)
+                lock (this.fileMapLock)
                 {
                     return this.fileMap.Where(pair => pair.Value.Deleted).Select(pair => pair.Key).ToArray();
                 }
@@ -97,6 +97,13 @@ namespace Selnotor.BusinessLayer.Services
 
                 lock (this.fileMapLock)
                 {
+                    // A file stored earlier under another extension is replaced, not left beside
+                    // the new one.
+                    if (this.fileMap.TryGetValue(id, out var old) && old.Filename != filename)
+                    {
+                        this.platformTasksService.DeleteFile(old.Filename);
+                    }
+
                     this.fileMap[id] = new CacheContext
                     {
                         Filename = filename,
@@ -145,6 +152,11 @@ namespace Selnotor.BusinessLayer.Services
                     if (!context.Deleted)
                     {
                         context.Deleted = true;
+                        // The deleted state is kept in the extension, also for an entry already
+                        // locked, which Lock below leaves alone.
+                        var filename = GetFilename(id, context.Locked, true);
+                        this.platformTasksService.RenameFile(context.Filename, filename);
+                        context.Filename = filename;
                     }
 
                     this.fileMap[id] = context;
