@@ -66,8 +66,8 @@ namespace Selnotor.BusinessLayer.Services
                 var existingEntries = oldEntries as TimeEntry[] ?? oldEntries.ToArray();
 
                 // The latest entry by end time decides where the new entry starts, whatever its
-                // type. The latest productive entry is kept separately, and its type and cost
-                // centres are copied.
+                // type. The latest productive entry is kept separately, and a new productive entry
+                // copies its type and cost centres.
                 var lastEntry = existingEntries.OrderByDescending(o => o.EndTime).FirstOrDefault();
 
                 existingEntry = existingEntries.OrderByDescending(o => o.EndTime)
@@ -109,7 +109,7 @@ namespace Selnotor.BusinessLayer.Services
                 SubCostcenter = (existingEntry != null && productive && existingEntry?.Job?.Id == job.Id)
                                     ? existingEntry?.SubCostcenter
                                     : default(SubCostcenter),
-                Type = (existingEntry != null)
+                Type = (existingEntry != null && productive)
                            ? existingEntry.Type
                            : (productive ? types.FirstOrDefault() : default(TimeEntryType)),
                 StartTime = entryTimes.Item1.Truncate().NormalizeToMinutes(job.Company.Settings.ClockInOutTimeSlice),

@@ -41,7 +41,7 @@ namespace Selnotor.BusinessLayer.ViewModels
             new MvxAsyncCommand(async () =>
             {
                 // If the date picker is cancelled (null), the current value is kept.
-                DateTime date = await SetDate(TimeEntryContext.TimeEntry.StartTime) ?? TimeEntryContext.TimeEntry.StartTime;
+                DateTime date = await SetDate(TimeEntryContext.TimeEntry.StartTime) ?? TimeEntryContext.TimeEntry.StartTime.Date;
                 // Keeps the existing time of day. Example: picked date 03.05 with an old start of
                 // 01.05 08:30 gives 03.05 08:30. This assumes SetDate returns a date at midnight.
                 TimeEntryContext.TimeEntry.StartTime = date.AddSeconds(
@@ -51,7 +51,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         public ICommand SetToDateCmd => setToDateCmd ?? (setToDateCmd =
             new MvxAsyncCommand(async () =>
             {
-                DateTime date = await SetDate(TimeEntryContext.TimeEntry.EndTime) ?? TimeEntryContext.TimeEntry.EndTime;
+                DateTime date = await SetDate(TimeEntryContext.TimeEntry.EndTime) ?? TimeEntryContext.TimeEntry.EndTime.Date;
 
                 TimeEntryContext.TimeEntry.EndTime = date.AddSeconds(
                     TimeEntryContext.TimeEntry.EndTime.TimeOfDay.TotalSeconds);

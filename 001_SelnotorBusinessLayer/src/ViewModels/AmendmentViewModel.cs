@@ -68,12 +68,11 @@ namespace Selnotor.BusinessLayer.ViewModels
         }
 
         /// <summary>
-        /// This throws if it is read while Amendment is null, for example when loading found
-        /// nothing.
+        /// Null while Amendment is null, for example when loading found nothing.
         /// </summary>
         public List<AmendmentMessage> Messages
         {
-            get { return Amendment.Messages; }
+            get { return Amendment?.Messages; }
         }
 
         public AmendmentOriginalViewModel OriginalValue
@@ -259,8 +258,6 @@ namespace Selnotor.BusinessLayer.ViewModels
             var result = await platformDialogService.ShowNoteDialog();
             if (result.Canceled) return;
 
-            Amendment.Status = AmendmentStatus.Rejected;
-
             var newMessage = new AmendmentMessage
             {
                 Id = GuidCombGenerator.Generate(),
@@ -277,7 +274,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
             // A rejection note is required. The dialog is reopened in its required mode until
             // non-blank text is entered or the user cancels. Cancelling returns before anything is
-            // saved, although Status has already been set to Declined on the in-memory object.
+            // saved, and before Status is set to Rejected.
             if (string.IsNullOrWhiteSpace(result.Note))
             {
                 bool finished = false;
@@ -300,6 +297,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
             // The message is appended before saving, so the status and the note are persisted
             // together.
+            Amendment.Status = AmendmentStatus.Rejected;
             Amendment.Messages.Add(newMessage);
 
             await amendmentsService.Save(Amendment);

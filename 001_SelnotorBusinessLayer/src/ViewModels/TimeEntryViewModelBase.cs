@@ -228,7 +228,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         public ICommand SetDateCmd => this.setDateCmd ??= new MvxAsyncCommand(async () =>
         {
             var newDate = await this.SetDate(this.TimeEntryContext.TimeEntry.StartTime);
-            var date = newDate ?? this.TimeEntryContext.TimeEntry.StartTime;
+            var date = newDate ?? this.TimeEntryContext.TimeEntry.StartTime.Date;
             // Only the date changes; each time of day is kept by adding it back in seconds, so
             // 08:30 on the old date becomes 08:30 on the new one. If no date was chosen, the
             // current start date is reused.

@@ -18,6 +18,7 @@ using Plugin.Settings;
 using Realms;
 using Selnotor.BusinessLayer.Services.SyncTasks;
 using Selnotor.BusinessLayer.ViewModels;
+using Selnotor.BusinessLayer.ViewModels.NavigationModels;
 using Selnotor.Client.Android;
 using Selnotor.Client.Android.Fragments;
 using Selnotor.Client.Android.Views;
@@ -77,6 +78,9 @@ namespace Selnotor.Tests.Android
             await AppHost.Until(() => list.ChildCount == 2);
             list.GetChildAt(0).PerformClick();
             await Back(await Shown<AmendmentView>(), v => v.FindViewById<ViewGroup>(Resource.Id.amendmentNew).ChildCount == 1);
+            // An amendment that is no longer there shows a screen without messages.
+            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<AmendmentViewModel, GuidNavigation>(new GuidNavigation { Guid = Guid.NewGuid() });
+            await Back(await Shown<AmendmentView>(), v => v.FindViewById<ViewGroup>(Resource.Id.amendmentResponseList).ChildCount == 0);
 
             menu.PerformItemSelected(Resource.Id.nav_settings);
             var settings = await Fragment<PreferencesFragment>(drawer);

@@ -34,6 +34,8 @@ namespace Selnotor.Tests.BusinessLayer
             Assert.True(entry.Type.IsProductive);
 
             await service.Save(entry);
+            // An absence the day after takes none of the rapport's productive type.
+            Assert.Null((await service.CreateNew(monday.AddDays(1), false)).TimeEntry.Type);
 
             Assert.Equal(7.75m, entry.Duration);
             Assert.Equal(7.75m, (await service.GetById(entry.Id)).TimeEntry.Duration);

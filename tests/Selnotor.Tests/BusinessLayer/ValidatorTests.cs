@@ -27,6 +27,7 @@ namespace Selnotor.Tests.BusinessLayer
         [InlineData("Rapport", "archived costcenter", "RapportView_SubCostcenter_Archived")]
         [InlineData("Rapport", "archived subcostcenter", "RapportView_SubCostcenter_Archived")]
         [InlineData("Rapport", "foreign subcostcenter", "RapportView_SubCostcenter_Invalid")]
+        [InlineData("Rapport", "subcostcenter without costcenter", null)]
         [InlineData("Absence", "valid", null)]
         [InlineData("Absence", "type without id", "AbsenceView_Type_Empty_Error")]
         [InlineData("Absence", "costcenter", "EmptyValidator")]
@@ -66,6 +67,7 @@ namespace Selnotor.Tests.BusinessLayer
                 case "archived costcenter": costcenter.ArchivedOn = day; break;
                 case "archived subcostcenter": entry.SubCostcenter.ArchivedOn = day; break;
                 case "foreign subcostcenter": entry.SubCostcenter = new SubCostcenter { Id = Guid.NewGuid() }; break;
+                case "subcostcenter without costcenter": job.Company.Costcenters.Clear(); context.RefreshCostcenters(); entry.Costcenter = null; entry.SubCostcenter = subcostcenters[0]; break;
                 case "costcenter": entry.SubCostcenter = null; break;
                 case "subcostcenter": entry.Costcenter = null; entry.SubCostcenter = subcostcenters[0]; break;
             }

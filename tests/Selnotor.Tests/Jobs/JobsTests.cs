@@ -52,7 +52,8 @@ namespace Selnotor.Tests.Jobs
         public async Task NewRapport_IsValidatedSavedWithItsDurationAndUploaded()
         {
             await using var run = await PhoneRun.Calendar();
-            var screen = run.Do($"date {Day:yyyy-MM-dd}", "tap fab_add_rapport", "menu save");
+            // A cancelled date picker keeps the times.
+            var screen = run.Do($"date {Day:yyyy-MM-dd}", "tap fab_add_rapport", "tap date", "back", "menu save");
             Assert.Contains("job TextView \"Hausbau Nord GmbH\"", screen);
             Assert.Contains("from_time Button \"07:30\"", screen);
             Assert.Contains("to_time Button \"16:00\"", screen);
@@ -94,7 +95,8 @@ namespace Selnotor.Tests.Jobs
             Assert.DoesNotContain("costcenter", screen);
             Assert.Contains("dialog \"Absence not valid\" \"Choose a type.\"", screen);
             Assert.Contains("dialog \"Absence not valid\" \"The end must be after the start.\"", run.Do("back", "item type 1", "tap to_date", $"date {Day.AddDays(-1):yyyy-MM-dd}", "menu save"));
-            Assert.Contains("toast \"Absence saved\"", run.Do("back", "tap to_date", $"date {Day.AddDays(1):yyyy-MM-dd}", "menu save"));
+            // Cancelled date pickers keep the start and end.
+            Assert.Contains("toast \"Absence saved\"", run.Do("back", "tap from_date", "back", "tap to_date", "back", "tap to_date", $"date {Day.AddDays(1):yyyy-MM-dd}", "menu save"));
             await AppHost.Until(() => run.Server(u => u.TimeEntries.Any(e => e.TypeId == u.Tenant.TimeEntryTypes.Single(t => t.Description == "Urlaub").Id
                                                                              && e.StartTime.ToLocalTime() == Day.AddHours(7.5) && e.EndTime.ToLocalTime() == Day.AddDays(1).AddHours(16)
                                                                              && (e.CostcenterId ?? Guid.Empty) == Guid.Empty)));
@@ -115,6 +117,10 @@ namespace Selnotor.Tests.Jobs
             screen = run.Do($"date {Day:yyyy-MM-dd}", "item calendar_recycler_view 0", "tap remove_picture", "answer Yes", "menu save");
             Assert.Contains("toast \"Rapport saved\"", screen);
             await AppHost.Until(() => run.Server(u => u.TimeEntries.Any(e => e.Images.Count == 1 && u.Tenant.Files.Keys.Single() == e.Images[0].Id)));
+
+            // A picture taken and removed again is stored as deleted, so it stays deleted after a restart.
+            run.Do("tap fab_add_rapport", "tap fab_take_picture", "picture " + Picture(run.Folder, 800, 600), "tap remove_picture", "answer Yes", "back");
+            Assert.Empty(Directory.GetFiles(Path.Combine(run.Folder, "files"), "*.cacheLocked"));
         }
 
         /// <summary>A rapport on the server on Day, as the seeded ones.</summary>
