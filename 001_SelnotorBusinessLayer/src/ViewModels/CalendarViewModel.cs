@@ -30,6 +30,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         private readonly IUserService userService;
         private DateTime displayedDate;
         private IList<DateTime> holidays;
+        private int loadCount;
         private DateTime selectedDate;
         private List<TimeEntry> timeEntries;
         private MvxCommand<TimeEntryViewModel> timeEntriesForDaySelected;
@@ -151,7 +152,7 @@ namespace Selnotor.BusinessLayer.ViewModels
                 {
                     // The command is created lazily once; the flag guards against re-entry while a
                     // selection is being handled.
-                    this.timeEntriesForDaySelected = new MvxCommand<TimeEntryViewModel>(item => { SelectedItem(item.TimeEntry); }, item => this.timeEntriesForDaySelectedCanExecute);
+                    this.timeEntriesForDaySelected = new MvxCommand<TimeEntryViewModel>(async item => { await SelectedItem(item.TimeEntry); }, item => this.timeEntriesForDaySelectedCanExecute);
                     this.timeEntriesForDaySelectedCanExecute = true;
                 }
 
@@ -224,6 +225,8 @@ namespace Selnotor.BusinessLayer.ViewModels
             // Without a logged-in user nothing is loaded and the previous lists are kept.
             if (!this.userService.LoggedIn)
                 return;
+            // Only the load started last publishes its results.
+            var load = System.Threading.Interlocked.Increment(ref this.loadCount);
             if (DisplayedDate == default)
                 DisplayedDate = DateTime.Today;
             DateTime startDate;
@@ -251,12 +254,17 @@ namespace Selnotor.BusinessLayer.ViewModels
             }
 
             var entries = await this.timeEntriesService.Get(startDate, endDate);
+            if (load != this.loadCount)
+                return;
             // Entries are assigned before holidays are fetched, so a failing holiday lookup still
             // leaves the entries visible.
             this.TimeEntries = entries.Where(entry => !entry.Deleted).ToList();
             try
             {
-                this.Holidays = await this.jobsService.GetHolidaysForJobsInTimeframe(startDate, endDate);
+                var holidays = await this.jobsService.GetHolidaysForJobsInTimeframe(startDate, endDate);
+                if (load != this.loadCount)
+                    return;
+                this.Holidays = holidays;
             }
             catch (ArgumentNullException e)
             {
@@ -273,7 +281,7 @@ namespace Selnotor.BusinessLayer.ViewModels
             this.Log.LogInformation("Cleared TimeEntries Data.");
         }
 
-        private void SelectedItem(TimeEntry entry)
+        private async Task SelectedItem(TimeEntry entry)
         {
             Log.LogDebug(entry.Id.ToString());
             // Disables the command while navigating so a second tap cannot open another editor.
@@ -288,9 +296,9 @@ namespace Selnotor.BusinessLayer.ViewModels
                     return;
                 // Productive types open the work report editor, all others the absence editor.
                 if (entry.Type.IsProductive)
-                    this.navigationService.Navigate<RapportViewModel, TimeEntryNavigation>(new TimeEntryNavigation { Guid = entry.Id });
+                    await this.navigationService.Navigate<RapportViewModel, TimeEntryNavigation>(new TimeEntryNavigation { Guid = entry.Id });
                 else
-                    this.navigationService.Navigate<AbsenceViewModel, TimeEntryNavigation>(new TimeEntryNavigation { Guid = entry.Id });
+                    await this.navigationService.Navigate<AbsenceViewModel, TimeEntryNavigation>(new TimeEntryNavigation { Guid = entry.Id });
             }
             finally
             {

@@ -27,6 +27,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 		private readonly ITimeEntriesService timeEntriesService;
 		private readonly MvxSubscriptionToken timeEntryChangedActionToken;
 		private readonly object loadLock = new object();
+		private int loadCount;
 		private DateTime displayedDate;
 		private IList<DateTime> holidays;
 		private MvxCommand showAsPdfCmd;
@@ -134,6 +135,8 @@ namespace Selnotor.BusinessLayer.ViewModels
 		private async Task LoadData(bool hideProgressDlg = false)
 		{
 			Action closeDialog = null;
+			// Only the load started last publishes its results.
+			var load = System.Threading.Interlocked.Increment(ref loadCount);
 
 			if (!hideProgressDlg)
 			{
@@ -186,8 +189,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 					}
 				}
 
-				TargetHoursSum = TimeSpan.Zero;
-				ActualHoursSum = TimeSpan.Zero;
+				var _targetHoursSum = TimeSpan.Zero;
 
 				for (var day = startDate; day.Date <= endDate.Date; day = day.AddDays(1))
 				{
@@ -209,7 +211,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 					// enlarge the target sum.
 					if (day <= DateTime.Now)
 					{
-						TargetHoursSum = TargetHoursSum.Add(dialySumViewModel.TargetHours);
+						_targetHoursSum = _targetHoursSum.Add(dialySumViewModel.TargetHours);
 					}
 
 					if (_daysOfMonth.ContainsKey(day))
@@ -326,12 +328,19 @@ namespace Selnotor.BusinessLayer.ViewModels
 
 				// Actual hours also stop at now; the difference is actual minus target, so
 				// negative means hours below target.
-				ActualHoursSum = TimeSpan.FromHours(_daysOfMonth.Where(pair => pair.Value.Date <= DateTime.Now).Sum(pair => pair.Value.ActualHours.TotalHours));
-				DifferenceHoursSum = ActualHoursSum.Subtract(TargetHoursSum);
-				// Published together under a lock so the three collections always belong to the
-				// same load.
+				var _actualHoursSum = TimeSpan.FromHours(_daysOfMonth.Where(pair => pair.Value.Date <= DateTime.Now).Sum(pair => pair.Value.ActualHours.TotalHours));
+				// Published together under a lock so the collections and sums always belong to the
+				// same load; a load overtaken by a later one publishes nothing.
 				lock (loadLock)
 				{
+					if (load != loadCount)
+					{
+						return;
+					}
+
+					TargetHoursSum = _targetHoursSum;
+					ActualHoursSum = _actualHoursSum;
+					DifferenceHoursSum = ActualHoursSum.Subtract(TargetHoursSum);
 					TimeEntries = _timeEntries;
 					Holidays = _holidays;
 					DaysOfMonth = _daysOfMonth;
@@ -389,7 +398,15 @@ namespace Selnotor.BusinessLayer.ViewModels
 				{
 					await dialogService.ShowInformation("generate_pdf_error_title", "generate_pdf_error_text");
 				}
-			}).ContinueWith(task => closeProgress?.Invoke());
+			}).ContinueWith(task =>
+			{
+				closeProgress?.Invoke();
+				// A failed download or write is shown, not dropped silently.
+				if (task.IsFaulted)
+				{
+					dialogService.ShowInformation("generate_pdf_error_title", "generate_pdf_error_text");
+				}
+			});
 		}
 
 		public class SavedState
