@@ -106,13 +106,16 @@ namespace Selnotor.BusinessLayer.Services
 
         public async Task Run()
         {
-            if (SyncIsRunning)
+            lock (SyncRoot)
             {
-                this.log.LogInformation("already hard at work, leave me alone!");
-                return;
-            }
+                if (SyncIsRunning)
+                {
+                    this.log.LogInformation("already hard at work, leave me alone!");
+                    return;
+                }
 
-            SyncIsRunning = true;
+                SyncIsRunning = true;
+            }
 
             try
             {
@@ -153,8 +156,7 @@ namespace Selnotor.BusinessLayer.Services
         private const int RetryTimes = 1;
 
         /// <summary>
-        /// Static, so only one Run proceeds across all instances; the check and set are not under a
-        /// lock.
+        /// Static, so only one Run proceeds across all instances; checked and set under SyncRoot.
         /// </summary>
         private static bool SyncIsRunning;
 

@@ -46,6 +46,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
 
                     info.LastSynchronized = SyncTime;
                     info.LastModified     = SyncTime;
+                    repository.Write( info );
                 }
 
                 // Runs once per id, after each file is handled.
