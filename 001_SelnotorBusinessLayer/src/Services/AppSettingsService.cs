@@ -31,16 +31,16 @@ namespace Selnotor.BusinessLayer.Services
         
         /// <summary>
         /// Keys are compared case-sensitively; a later "add" entry with the same key overwrites the
-        /// earlier one.
+        /// earlier one. Concurrent, as loads on worker threads fill it while properties read it.
         /// </summary>
-        private readonly Dictionary<string, string> settings;
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> settings;
 
         private readonly ILogger log;
 
         public AppSettingsService(ILoggerFactory logProvider)
         {
             this.log = logProvider.CreateLogger<AppSettingsService>();
-            this.settings = new Dictionary<string, string>();
+            this.settings = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         }
 
         /// <exception cref="Exception"></exception>
@@ -264,7 +264,7 @@ namespace Selnotor.BusinessLayer.Services
                             if (this.settings.ContainsKey(key)) {
                                 this.settings[key] = value;
                             } else {
-                                this.settings.Add(key, value);
+                                this.settings[key] = value;
                             }
                         }
                     }

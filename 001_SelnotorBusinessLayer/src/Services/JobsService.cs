@@ -29,7 +29,7 @@ namespace Selnotor.BusinessLayer.Services
             // day's midnight; an open end date means still running. Throws if two jobs overlap
             // that day.
             return this.jobRepository.GetAll()
-                .SingleOrDefault(j => j.StartDate < date.AddDays(1) && (j.EndDate >= date.Date || !j.EndDate.HasValue));
+                .SingleOrDefault(j => j.StartDate < date.Date.AddDays(1) && (j.EndDate >= date.Date || !j.EndDate.HasValue));
         }
 
         public async Task<IEnumerable<Job>> Get(DateTime fromDate, DateTime toDate)
@@ -58,7 +58,7 @@ namespace Selnotor.BusinessLayer.Services
                         var date = holiday.ToDateTimeOfYear(i).Date;
                         // The upper bound is stretched to 23:59:59 so a holiday on the day of
                         // toDate counts even when toDate carries a time of day before midnight.
-                        if (date >= fromDate && date <= toDate.Add(new TimeSpan(23, 59, 59)))
+                        if (date >= fromDate && date <= toDate.Date.Add(new TimeSpan(23, 59, 59)))
                         {
                             returnList.Add(date);
                         }

@@ -117,7 +117,7 @@ namespace Selnotor.BusinessLayer.Services
         public async Task Login(string username, string password, string domain)
         {
             // An existing session is fully logged out first, which removes the stored account. The
-            // user placeholder below therefore takes the username from storage after that removal.
+            // user placeholder below takes the username of this login.
             if(LoggedIn)
             {
                 await Logout();
@@ -130,7 +130,7 @@ namespace Selnotor.BusinessLayer.Services
             UserAuthentication = authenticationResult as UserAuthentication;
             if(UserAuthentication != null)
             {
-                User = UserInformation.DefaultEmpty(secureAccountStorageService.Username, UserAuthentication.Server);
+                User = UserInformation.DefaultEmpty(UserAuthentication.Username, UserAuthentication.Server);
 
                 secureAccountStorageService.Save(UserAuthentication.RefreshToken, UserAuthentication.Username, domain);
 
@@ -163,7 +163,7 @@ namespace Selnotor.BusinessLayer.Services
             catch(Exception ex)
             {
                 // Not Critical...
-                log.LogError("Couldn't get User details.", ex);
+                log.LogError(ex, "Couldn't get User details.");
             }
         }
 

@@ -85,7 +85,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         /// Gets the last synchronized.
         /// </summary>
         /// <value>The last synchronized.</value>
-        public string LastSynchronized => this.TimeEntry.LastSynchronized.HasValue ? (this.TimeEntry.LastSynchronized.Value.AddMilliseconds(500)).ToString("o") : "not synced";
+        public string LastSynchronized => this.TimeEntry.LastSynchronized.HasValue ? this.TimeEntry.LastSynchronized.Value.ToString("o") : "not synced";
 
         /// <summary>
         /// Gets the start time.

@@ -29,7 +29,7 @@ namespace Selnotor.BusinessLayer.Services.Contexts
             selectedJob = timeEntry.Job;
             selectedCostcenter = timeEntry.Costcenter;
             SelectedSubCostcenter = timeEntry.SubCostcenter;
-            this.forDate = forDate;
+            this.forDate = forDate.Date;
 
             Mode = mode;
 
