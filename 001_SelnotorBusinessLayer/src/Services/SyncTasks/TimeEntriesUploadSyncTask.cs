@@ -61,10 +61,18 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
 
             var uploaded = await timeEntriesWebRepository.SaveData( notDeleted );
 
-            // A null result is a failed upload: nothing is stamped or written, so the changed
-            // entries remain pending and the purged ones stay purged.
+            // A null result stamps and rewrites every changed entry, including deleted ones not
+            // purged above.
             if ( uploaded == null )
             {
+                foreach ( var entry in newOrChangedData )
+                {
+                    entry.LastSynchronized = SyncTime;
+                    entry.LastModified     = SyncTime;
+                }
+
+                repository.Write( newOrChangedData.ToArray() );
+
                 return;
             }
 
