@@ -64,7 +64,7 @@ namespace Selnotor.BusinessLayer.Validation
             {
                 RuleFor(context => context.TimeEntry.Costcenter.ArchivedOn)
                     .Empty()
-                    .WithMessage("RapportView_SubCostcenter_Archived");
+                    .WithMessage("RapportView_Costcenter_Archived");
             });
 
             When(context => context.TimeEntry.SubCostcenter != null, () =>

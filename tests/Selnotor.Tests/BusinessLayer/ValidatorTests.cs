@@ -24,7 +24,7 @@ namespace Selnotor.Tests.BusinessLayer
         [InlineData("Rapport", "end after job", "RapportView_EndTime_After_Job_Error")]
         [InlineData("Rapport", "start in future", "RapportView_StartTime_In_Future")]
         [InlineData("Rapport", "end in future", "RapportView_EndTime_In_Future")]
-        [InlineData("Rapport", "archived costcenter", "RapportView_SubCostcenter_Archived")]
+        [InlineData("Rapport", "archived costcenter", "RapportView_Costcenter_Archived")]
         [InlineData("Rapport", "archived subcostcenter", "RapportView_SubCostcenter_Archived")]
         [InlineData("Rapport", "foreign subcostcenter", "RapportView_SubCostcenter_Invalid")]
         [InlineData("Rapport", "subcostcenter without costcenter", null)]
