@@ -27,6 +27,7 @@ namespace Selnotor.Client.Android.Views
         #endregion Options Menu
 
         private Clans.Fab.FloatingActionMenu floatingActionMenu;
+        private System.ComponentModel.PropertyChangedEventHandler validationErrorHandler;
 
         #region Event Handlers
 
@@ -59,16 +60,17 @@ namespace Selnotor.Client.Android.Views
             // TakePictureCmd
             if (requestCode == 0)
             {
-                // If any permission is denied, nothing happens. If all are granted, the command
-                // runs again with this activity, now with the permission it asked for.
-                if (grantResults.Any(w => w == Permission.Denied)) return;
+                // If the request was interrupted (no results) or any permission is denied, nothing
+                // happens. If all are granted, the command runs again with this activity, now with
+                // the permission it asked for.
+                if (grantResults.Length == 0 || grantResults.Any(w => w == Permission.Denied)) return;
 
                 ViewModel.TakePictureCmd.Execute(this);
             }
             // ChoosePictureCmd
             else if (requestCode == 1)
             {
-                if (grantResults.Any(w => w == Permission.Denied)) return;
+                if (grantResults.Length == 0 || grantResults.Any(w => w == Permission.Denied)) return;
 
                 ViewModel.ChoosePictureCmd.Execute(this);
             }
@@ -110,6 +112,17 @@ namespace Selnotor.Client.Android.Views
             floatingActionMenu?.Close(false);
 
             base.OnPause();
+        }
+
+        /// <summary>
+        /// The view model can outlive this activity, so its handler that shows dialogs here is removed.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            if (ViewModel != null)
+                ViewModel.PropertyChanged -= validationErrorHandler;
+
+            base.OnDestroy();
         }
         #endregion Event Handlers
 
@@ -207,7 +220,7 @@ namespace Selnotor.Client.Android.Views
             if (ViewModel == null)
                 return;
 
-            ViewModel.PropertyChanged += (sender, args) =>
+            ViewModel.PropertyChanged += validationErrorHandler = (sender, args) =>
             {
                 if (args.PropertyName == nameof(AbsenceViewModel.ValidationResult))
                     ShowValidationError();
@@ -227,14 +240,15 @@ namespace Selnotor.Client.Android.Views
             {
                 var builder = new AlertDialog.Builder(this, Resource.Style.AppAlertDialogTheme);
 
-                builder.SetIconAttribute(Resource.Drawable.trending_down);
+                builder.SetIcon(Resource.Drawable.trending_down);
                 builder.SetTitle(AndroidUtils.GetStringByName(this, "absence_validation_error_title"));
                 builder.SetMessage(AndroidUtils.GetStringByName(this,
                     ViewModel.ValidationResult.Errors.First().ErrorMessage));
 
-                var dialog = builder.Create();
-
+                AlertDialog dialog = null;
                 builder.SetPositiveButton(Resource.String.okay, (sender, args) => { dialog?.Dispose(); });
+
+                dialog = builder.Create();
 
                 dialog.Show();
             });

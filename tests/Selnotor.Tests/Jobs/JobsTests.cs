@@ -56,10 +56,10 @@ namespace Selnotor.Tests.Jobs
             Assert.Contains("job TextView \"Hausbau Nord GmbH\"", screen);
             Assert.Contains("from_time Button \"07:30\"", screen);
             Assert.Contains("to_time Button \"16:00\"", screen);
-            Assert.Contains("dialog \"Rapport not valid\" \"Choose a cost centre.\"", screen);
+            Assert.Contains("dialog \"Rapport not valid\" \"Choose a cost centre.\" [OK]", screen);
 
             var day = Day.AddDays(1);
-            screen = run.Do("back", "item costcenter 1", "item subcostcenter 2", "tap date", $"date {day:yyyy-MM-dd}", "tap from_time", "time 06:50",
+            screen = run.Do("answer OK", "item costcenter 1", "item subcostcenter 2", "tap date", $"date {day:yyyy-MM-dd}", "tap from_time", "time 06:50",
                             "tap to_time", "time 15:10", "type comment Decke betoniert", "menu save", $"date {day:yyyy-MM-dd}");
             Assert.Contains("toast \"Rapport saved\"", screen);
             run.Until(s => s.Contains("[0] Hausbau Nord GmbH (Arbeitszeit) | 06:45 | 15:15 | 07:45 | Baustelle Hafenstraße | Rohbau"));
@@ -92,8 +92,8 @@ namespace Selnotor.Tests.Jobs
             var screen = run.Do($"date {Day:yyyy-MM-dd}", "tap fab_add_absence", "menu save");
             Assert.Contains("*[0] Choose a type\n    [1] Urlaub\n    [2] Krankheit\n  comment".Replace("\n", Environment.NewLine), screen);
             Assert.DoesNotContain("costcenter", screen);
-            Assert.Contains("dialog \"Absence not valid\" \"Choose a type.\"", screen);
-            Assert.Contains("dialog \"Absence not valid\" \"The end must be after the start.\"", run.Do("back", "item type 1", "tap to_date", $"date {Day.AddDays(-1):yyyy-MM-dd}", "menu save"));
+            Assert.Contains("dialog \"Absence not valid\" \"Choose a type.\" [OK]", screen);
+            Assert.Contains("dialog \"Absence not valid\" \"The end must be after the start.\"", run.Do("answer OK", "item type 1", "tap to_date", $"date {Day.AddDays(-1):yyyy-MM-dd}", "menu save"));
             Assert.Contains("toast \"Absence saved\"", run.Do("back", "tap to_date", $"date {Day.AddDays(1):yyyy-MM-dd}", "menu save"));
             await AppHost.Until(() => run.Server(u => u.TimeEntries.Any(e => e.TypeId == u.Tenant.TimeEntryTypes.Single(t => t.Description == "Urlaub").Id
                                                                              && e.StartTime.ToLocalTime() == Day.AddHours(7.5) && e.EndTime.ToLocalTime() == Day.AddDays(1).AddHours(16)
