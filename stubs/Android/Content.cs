@@ -155,6 +155,7 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, Java.Lang.Object value) => Put(name, value);
         public string GetStringExtra(string name) => Extras.TryGetValue(name, out var value) ? value as string : null;
+        public void RemoveExtra(string name) => Extras.Remove(name);
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent SetType(string type) { Type = type; return this; }

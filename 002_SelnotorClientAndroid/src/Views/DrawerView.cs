@@ -48,9 +48,17 @@ namespace Selnotor.Client.Android.Views
         return;
       }
       
+      // The extra is taken once, so a later resume does not open the screen again.
+      intent.RemoveExtra("Amendment");
       var dispatcher = MvvmCross.Mvx.IoCProvider.Resolve<IMvxViewDispatcher>();
       var serializer = MvvmCross.Mvx.IoCProvider.Resolve<IMvxNavigationSerializer>();
       var request = serializer.Serializer.DeserializeObject<MvxViewModelRequest>(amendmentExtra);
+      // The app's notification asks only for the amendments; any other request is not shown.
+      if (request?.ViewModelType != typeof(AmendmentsViewModel))
+      {
+        return;
+      }
+
       dispatcher.ShowViewModel(request);
     }
 

@@ -72,6 +72,9 @@ namespace Selnotor.Tests.Jobs9
             screen = run.Until(s => s.Contains("[2] "));
             Assert.Contains("activity DrawerView \"Amendments\"", screen);
             Assert.DoesNotContain("notification 0", screen);
+
+            // The notification's request is taken once: coming back from a rapport keeps the calendar.
+            Assert.Contains($"activity DrawerView \"{DateTime.Today:Y}\"", run.Do("menu nav_calendar", "tap fab_add_rapport", "back"));
         }
 
         [Fact]
