@@ -149,6 +149,7 @@ namespace Selnotor.Client.Android.Services
         public void ShowProgressDialog(string message, Action<Action<double>, Action> progress)
         {
             ProgressDialog mDialog = null;
+            var closed = false;
             if (this.currentTopActivity?.Activity == null)
             {
                 progress.Invoke((d) =>
@@ -169,11 +170,13 @@ namespace Selnotor.Client.Android.Services
                 // report.
                 mDialog.Indeterminate = true;
                 mDialog.Max = 100;
-                mDialog.Show();
+                // A close that came before this ran keeps the dialog from showing.
+                if (!closed)
+                    mDialog.Show();
             });
 
             // The callbacks run at once, before the UI thread has created mDialog, so early
-            // reports or a close can find it null and do nothing.
+            // reports can find it null and do nothing; an early close marks the dialog closed.
             progress.Invoke((d) =>
             {
                 this.currentTopActivity.Activity?.RunOnUiThread(() =>
@@ -187,6 +190,7 @@ namespace Selnotor.Client.Android.Services
                 });
             }, () =>
             {
+                closed = true;
                 if (mDialog == null)
                 {
                     return;
@@ -194,12 +198,13 @@ namespace Selnotor.Client.Android.Services
 
                 if (this.currentTopActivity?.Activity == null)
                 {
-                    mDialog?.Hide();
+                    mDialog?.Dismiss();
+                    return;
                 }
 
                 this.currentTopActivity?.Activity.RunOnUiThread(() =>
                 {
-                    mDialog?.Hide();
+                    mDialog?.Dismiss();
                 });
             });
         }
