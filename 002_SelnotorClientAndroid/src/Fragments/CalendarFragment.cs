@@ -174,10 +174,14 @@ namespace Selnotor.Client.Android.Fragments
             // day in month or year view drills down into the week holding that day.
             calendarView.SelectedDatesChanged += (sender, args) =>
             {
-                // Selection mode is Single, so only the first added date matters; this assumes the
-                // change added at least one date, and First() throws if the event only removed
-                // dates.
-                Number time = args.P0.DatesAdded().First();
+                // Selection mode is Single, so only the first added date matters; a change that
+                // only removed dates leaves the view model's date as it is.
+                Number time = args.P0.DatesAdded().FirstOrDefault();
+                if (time == null)
+                {
+                    return;
+                }
+
                 DateTime dateTime = AndroidUtils.FromUnixTime(time.LongValue());
 
                 this.ViewModel.SelectedDate = dateTime;
@@ -390,7 +394,9 @@ namespace Selnotor.Client.Android.Fragments
             // The icon array is indexed from zero by day of month, so the 1st uses index 0 and the
             // 31st uses index 30; the array needs at least 31 entries. A missing entry returns 0.
             int todayDate = DateTime.Today.Day - 1;
-            return icons.GetResourceId(todayDate, 0);
+            var icon = icons.GetResourceId(todayDate, 0);
+            icons.Recycle();
+            return icon;
         }
 
         /// <summary>

@@ -110,11 +110,11 @@ namespace Selnotor.Client.Android.Services
 
         /// <summary>
         /// Meant to be called after the camera activity returns. It finishes only the most recent
-        /// capture and does nothing if that capture is already handled.
+        /// capture and does nothing if that capture is already handled or none was started.
         /// </summary>
         public void EndTakePicture()
         {
-            if (!this.mapGuidToImg.ContainsKey(this.lastImgUri))
+            if (this.lastImgUri == null || !this.mapGuidToImg.ContainsKey(this.lastImgUri))
                 return;
 
             Guid guid = this.mapGuidToImg[this.lastImgUri];

@@ -28,11 +28,16 @@ namespace Selnotor.Client.Shared.Services
         /// </summary>
         private static readonly string SettingsDomainDefault = "intern";
 
+        /// <summary>
+        /// The messenger holds its subscribers weakly, so the token is kept for the service's life.
+        /// </summary>
+        private readonly MvxSubscriptionToken resetClientToken;
+
         public SecureAccountStorageService(IMvxMessenger messenger)
         {
             // Only a reset whose reason is Logout clears the stored account. Any other reason
             // leaves it in place.
-            messenger.Subscribe<ResetClient>((msg) =>
+            resetClientToken = messenger.Subscribe<ResetClient>((msg) =>
             {
                 if (msg.Reason == ResetClientReason.Logout) Remove();
             });
