@@ -10,8 +10,8 @@ using Selnotor.DataModels.Services;
 namespace Selnotor.Client.Android.BackgroundWorker
 {
     /// <summary>
-    /// Runs one sync per intent on the IntentService worker, awaiting ISyncService.Run off that
-    /// thread.
+    /// Runs one sync per intent on the IntentService worker, which waits for ISyncService.Run, so
+    /// queued intents sync one after the other.
     /// </summary>
     [global::Android.Runtime.Preserve(AllMembers = true)]
     [Service(Label = "Selnotor Client Synchronization")]
@@ -22,10 +22,10 @@ namespace Selnotor.Client.Android.BackgroundWorker
         }
 
         /// <summary>
-        /// async void: the handler returns at the first await, so the service can finish before the
-        /// sync does, and "finished" is logged only after the sync ends.
+        /// Blocks the worker until the sync ends, so the service stops only after it and "finished"
+        /// is logged then.
         /// </summary>
-        protected override async void OnHandleIntent(Intent intent)
+        protected override void OnHandleIntent(Intent intent)
         {
             base.OnHandleIntent(intent);
 
@@ -36,7 +36,7 @@ namespace Selnotor.Client.Android.BackgroundWorker
             try
             {
                 var syncService = Mvx.IoCProvider.Resolve<ISyncService>();
-                await Task.Run(() => syncService.Run());
+                Task.Run(() => syncService.Run()).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {

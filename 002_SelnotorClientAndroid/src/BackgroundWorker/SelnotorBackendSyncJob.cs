@@ -31,11 +31,14 @@ namespace Selnotor.Client.Android.BackgroundWorker
 
                 var syncService = Mvx.IoCProvider.Resolve<ISyncService>();
                 // The sync runs off the main thread and the job is finished from the continuation,
-                // which runs on both success and failure.
+                // which runs on both success and failure; a failed sync is logged and rescheduled.
                 Task.Run(() => { return syncService.Run(); } ).ContinueWith(x =>
                 {
-                    log?.LogInformation("SelnotorBackendSyncJob finished");
-                    JobFinished(@params, false);
+                    if (x.IsFaulted)
+                        log?.LogError(x.Exception, "SelnotorBackendSyncJob exited with error ");
+                    else
+                        log?.LogInformation("SelnotorBackendSyncJob finished");
+                    JobFinished(@params, x.IsFaulted);
                 });
             }
             catch (Exception ex)

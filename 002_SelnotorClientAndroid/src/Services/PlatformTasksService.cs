@@ -151,9 +151,11 @@ namespace Selnotor.Client.Android.Services
                     return null;
                 }
 
-                // A single Read call is relied on to fill the whole buffer sized from the file
-                // length.
-                stream.Read(data, 0, data.Length);
+                // Reads until the buffer sized from the file length is full or the stream ends.
+                var read = 0;
+                int count;
+                while (read < data.Length && (count = stream.Read(data, read, data.Length - read)) > 0)
+                    read += count;
                 stream.Close();
             }
 
@@ -430,12 +432,12 @@ namespace Selnotor.Client.Android.Services
             {
                 // Find out if still running..
                 ActivityManager manager = Application.Context.GetSystemService(Context.ActivityService) as ActivityManager;
-                var backgroundServiceRunnerName = nameof(BackgroundWorkerServiceRunner);
+                var backgroundServiceRunnerName = Java.Lang.Class.FromType(typeof(BackgroundWorkerServiceRunner)).Name;
                 if (manager != null)
                 {
                     foreach (var service in manager.GetRunningServices(int.MaxValue))
                     {
-                        // Compares the short type name against the service's ClassName, which the
+                        // Compares the service's Java class name against its ClassName, which the
                         // platform reports as a fully qualified Java name.
                         if (backgroundServiceRunnerName.Equals(service.Service.ClassName))
                         {
