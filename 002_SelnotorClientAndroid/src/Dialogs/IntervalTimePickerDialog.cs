@@ -18,7 +18,7 @@ namespace Selnotor.Client.Android.Dialogs
     public sealed class IntervalTimePickerDialog : TimePickerDialog
     {
         #region Fields
-        private readonly int interval;
+        private int interval;
         private readonly EventHandler<TimeSetEventArgs> callBack;
         private TimePicker mTimePicker;
         #endregion
@@ -32,7 +32,7 @@ namespace Selnotor.Client.Android.Dialogs
         public IntervalTimePickerDialog(Context context,
             EventHandler<TimeSetEventArgs> callBack,
             int hourOfDay, int minute, bool is24HourView, int interval)
-            : base(context, null, hourOfDay, minute / interval, is24HourView)
+            : base(context, callBack, hourOfDay, minute / interval, is24HourView)
         {
             this.interval = interval;
             this.callBack = callBack;
@@ -42,7 +42,7 @@ namespace Selnotor.Client.Android.Dialogs
             [global::Android.Runtime.GeneratedEnum] int theme,
             EventHandler<TimeSetEventArgs> callBack,
             int hourOfDay, int minute, bool is24HourView, int interval)
-            : base(context, theme, null, hourOfDay, minute / interval, is24HourView)
+            : base(context, theme, callBack, hourOfDay, minute / interval, is24HourView)
         {
             this.interval = interval;
             this.callBack = callBack;
@@ -54,10 +54,16 @@ namespace Selnotor.Client.Android.Dialogs
 
         /// <summary>
         /// Like the constructor, stores the minute as a step index. mTimePicker is set only in
-        /// OnAttachedToWindow, so calling this earlier throws.
+        /// OnAttachedToWindow; without it the base dialog's picker takes the time.
         /// </summary>
         public override void UpdateTime(int hourOfDay, int minuteOfHour)
         {
+            if (mTimePicker == null)
+            {
+                base.UpdateTime(hourOfDay, minuteOfHour / interval);
+                return;
+            }
+
             if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 mTimePicker.Hour = hourOfDay;
@@ -71,11 +77,17 @@ namespace Selnotor.Client.Android.Dialogs
         }
 
         /// <summary>
-        /// The base callback is null, so the positive button reports here, mapping the index back:
-        /// index 3 times 15 gives 45.
+        /// The positive button reports here, mapping the index back: index 3 times 15 gives 45.
+        /// Without mTimePicker the base dialog reports its picker's time.
         /// </summary>
         public override void OnClick(IDialogInterface dialog, int which)
         {
+            if (mTimePicker == null)
+            {
+                base.OnClick(dialog, which);
+                return;
+            }
+
             switch (which)
             {
                 case (int)DialogButtonType.Negative:
@@ -94,6 +106,7 @@ namespace Selnotor.Client.Android.Dialogs
         public override void OnAttachedToWindow()
         {
             base.OnAttachedToWindow();
+            var limited = false;
             try
             {
                 Class classForid = Class.ForName("com.android.internal.R$id");
@@ -118,6 +131,7 @@ namespace Selnotor.Client.Android.Dialogs
                     mMinuteSpinnerNum.MinValue = 0;
                     mMinuteSpinnerNum.MaxValue = 60 / interval - 1;
                     mMinuteSpinnerNum.SetDisplayedValues(displayedValues.ToArray());
+                    limited = true;
                 }
                 else
                 {
@@ -126,6 +140,15 @@ namespace Selnotor.Client.Android.Dialogs
             }
             catch (System.Exception)
             {
+            }
+
+            // Without a limited minute wheel (clock mode, or internal ids that cannot be read) the
+            // picker keeps plain minutes, so its step index turns back into minutes.
+            if (!limited && interval != 1)
+            {
+                if (mTimePicker != null)
+                    mTimePicker.Minute *= interval;
+                interval = 1;
             }
         }
         #endregion

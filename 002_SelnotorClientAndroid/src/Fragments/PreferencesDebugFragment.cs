@@ -26,6 +26,7 @@ namespace Selnotor.Client.Android.Fragments
     public sealed class PreferencesDebugFragment : MvxPreferenceFragment<PreferencesDebugViewModel>
     {
         private MvxActivity MvxActivity => Activity as MvxActivity;
+        private MvxActionBarDrawerToggle drawerToggle;
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
@@ -47,7 +48,7 @@ namespace Selnotor.Client.Android.Fragments
                     MvxActivity.SupportActionBar.SetDisplayShowCustomEnabled(true);
                     // The toggle serves only as a drawer listener and indicator flag; navigation
                     // clicks are handled by the listener below.
-                    var drawerToggle = new MvxActionBarDrawerToggle(Activity, mDrawer, Resource.String.openDrawer, Resource.String.closeDrawer)
+                    drawerToggle = new MvxActionBarDrawerToggle(Activity, mDrawer, Resource.String.openDrawer, Resource.String.closeDrawer)
                     {
                         DrawerIndicatorEnabled = true
                     };
@@ -89,6 +90,15 @@ namespace Selnotor.Client.Android.Fragments
 
             var upload = FindPreference("pref_upload");
             upload.PreferenceClick += (sender, args) => { ViewModel.UploadDataToServer(); };
+        }
+
+        /// <summary>
+        /// The drawer outlives this view, so the toggle added to it in OnViewCreated is removed.
+        /// </summary>
+        public override void OnDestroyView()
+        {
+            Activity.FindViewById<DrawerLayout>(Resource.Id.drawer_layout)?.RemoveDrawerListener(drawerToggle);
+            base.OnDestroyView();
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace Selnotor.Client.Android.Fragments
     public sealed class PreferencesFragment : MvxPreferenceFragment<PreferencesViewModel>, View.IOnClickListener
     {
         private MvxActivity MvxActivity => Activity as MvxActivity;
+        private MvxActionBarDrawerToggle drawerToggle;
 
         public void OnClick(View v)
         {
@@ -46,7 +47,7 @@ namespace Selnotor.Client.Android.Fragments
                     MvxActivity.SupportActionBar.SetDisplayShowTitleEnabled(true);
                     // Casting Activity to DrawerView assumes this fragment is only shown inside
                     // that activity; any other host throws InvalidCastException.
-                    var drawerToggle = new MvxActionBarDrawerToggle(Activity, ((DrawerView)Activity).DrawerLayout,
+                    drawerToggle = new MvxActionBarDrawerToggle(Activity, ((DrawerView)Activity).DrawerLayout,
                         Resource.String.openDrawer, Resource.String.closeDrawer);
 
                     // Closes the soft keyboard whenever the drawer opens so it does not cover the
@@ -71,6 +72,15 @@ namespace Selnotor.Client.Android.Fragments
             var debugBtn = FindPreference("pref_debug_btn");
             debugBtn.PreferenceClick += (sender, args) => { ViewModel.DebugCmd.Execute(null); };
             debugBtn.Visible = false;
+        }
+
+        /// <summary>
+        /// The drawer outlives this view, so the toggle added to it in OnViewCreated is removed.
+        /// </summary>
+        public override void OnDestroyView()
+        {
+            ((DrawerView)Activity).DrawerLayout.RemoveDrawerListener(drawerToggle);
+            base.OnDestroyView();
         }
 
         public override void OnCreatePreferences(Bundle p0, string p1)

@@ -12,6 +12,9 @@ namespace Selnotor.Client.Android.MvxAddons.ValueConverters
     {
         protected override string Convert(FileInformation fileInformation, Type targetType, object parameter, CultureInfo culture)
         {
+            if (fileInformation == null)
+                return null;
+
             var directoryPath = Application.Context.ApplicationContext.FilesDir.AbsolutePath;
             // Attachments are stored as "<Id>.<extension>" in FilesDir. If several match, the
             // first returned is used, and the order is not defined. With no match the result is

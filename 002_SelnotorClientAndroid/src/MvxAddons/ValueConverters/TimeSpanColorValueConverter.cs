@@ -28,9 +28,9 @@ namespace Selnotor.Client.Android.MvxAddons.ValueConverters
         protected override Color Convert(TimeSpan value, Type targetType, object parameter, CultureInfo culture)
         {
             // Any span under one minute in magnitude is neutral, for example 45 seconds or -30
-            // seconds. Whole days with zero hours and minutes, such as exactly 2 days, still get a
-            // colour, because TotalDays is not under 1.
-            if (value == TimeSpan.Zero || (value.Hours == 0 && value.Minutes == 0 && value.TotalDays < 1))
+            // seconds. Whole days with zero hours and minutes, such as exactly 2 or minus 2 days,
+            // still get a colour, because their length in days is not under 1.
+            if (value == TimeSpan.Zero || (value.Hours == 0 && value.Minutes == 0 && value.Duration().TotalDays < 1))
                 return new Color(ContextCompat.GetColor(Application.Context, Resource.Color.neutral));
 
             // Only the parameter "c" tells negative from positive. Without it, even negative spans

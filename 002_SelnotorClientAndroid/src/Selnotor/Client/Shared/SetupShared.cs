@@ -43,9 +43,13 @@ namespace Selnotor.Client.Shared
                 await appSettingsService.LoadSettings("AppSettings");
             });
 
-            // The continuation runs whether the load completed or faulted. The result of Wait is
-            // not checked.
-            task.ContinueWith(task1 => { Logger.Info("Settings loaded"); }).Wait(TimeSpan.FromSeconds(20));
+            // The continuation runs whether the load completed or faulted and logs which. The
+            // result of Wait is not checked.
+            task.ContinueWith(task1 =>
+            {
+                if (task1.IsFaulted) Logger.Error(task1.Exception, "Settings could not be loaded");
+                else Logger.Info("Settings loaded");
+            }).Wait(TimeSpan.FromSeconds(20));
         }
 
         public static void SetupNLogCache()
