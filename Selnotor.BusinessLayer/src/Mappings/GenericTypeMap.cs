@@ -34,7 +34,7 @@ namespace Selnotor.BusinessLayer.Mappings
             mapper.CreateMap<DateTimeOffset?, DateTime?>()
                 .ConvertUsing(offset =>  offset == null ? null : (DateTime?) offset.Value.UtcDateTime);
             mapper.CreateMap<DateTime?, DateTimeOffset?>()
-                .ConvertUsing<DateTimeToDateTimeOffsetTypeConverter2>();
+                .ConvertUsing<NullableDateTimeToDateTimeOffsetTypeConverter>();
 
 
             // The integer is a count of seconds: 90 becomes 00:01:30.
@@ -71,7 +71,7 @@ namespace Selnotor.BusinessLayer.Mappings
             // The nullable forms exist only for cost centers and sub cost centers, whose
             // references may be empty.
             mapper.CreateMap<Costcenter, Guid?>()
-                .ConvertUsing<RepositoryTypeToGuidConverterBase2<Costcenter>>();
+                .ConvertUsing<RepositoryTypeToNullableGuidConverterBase<Costcenter>>();
 
             mapper.CreateMap<Job, Guid>()
                 .ConvertUsing<RepositoryTypeToGuidConverterBase<Job>>();
@@ -80,7 +80,7 @@ namespace Selnotor.BusinessLayer.Mappings
                 .ConvertUsing<RepositoryTypeToGuidConverterBase<SubCostcenter>>();
 
             mapper.CreateMap<SubCostcenter, Guid?>()
-                .ConvertUsing<RepositoryTypeToGuidConverterBase2<SubCostcenter>>();
+                .ConvertUsing<RepositoryTypeToNullableGuidConverterBase<SubCostcenter>>();
 
             mapper.CreateMap<TimeEntry, Guid>()
                 .ConvertUsing<RepositoryTypeToGuidConverterBase<TimeEntry>>();
@@ -114,7 +114,7 @@ namespace Selnotor.BusinessLayer.Mappings
 
             // A null Guid yields a null cost center rather than a lookup.
             mapper.CreateMap<Guid?, Costcenter>()
-                .ConvertUsing(new GuidToRepositoryTypeConverterBase2<Costcenter>());
+                .ConvertUsing(new NullableGuidToRepositoryTypeConverterBase<Costcenter>());
 
             mapper.CreateMap<Guid, Job>()
                 .ConvertUsing(new GuidToRepositoryTypeConverterBase<Job>());
@@ -123,7 +123,7 @@ namespace Selnotor.BusinessLayer.Mappings
                 .ConvertUsing(new GuidToRepositoryTypeConverterBase<SubCostcenter>());
 
             mapper.CreateMap<Guid?, SubCostcenter>()
-                .ConvertUsing(new GuidToRepositoryTypeConverterBase2<SubCostcenter>());
+                .ConvertUsing(new NullableGuidToRepositoryTypeConverterBase<SubCostcenter>());
 
             mapper.CreateMap<Guid, TimeEntry>()
                 .ConvertUsing(new GuidToRepositoryTypeConverterBase<TimeEntry>());

@@ -19,7 +19,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         /// The default DateTime here means no day was selected, and the time properties then show
         /// plain clock times.
         /// </summary>
-        private readonly DateTime go;
+        private readonly DateTime selectedDate;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TimeEntryViewModel" /> class.
@@ -31,7 +31,7 @@ namespace Selnotor.BusinessLayer.ViewModels
         {
             this.TimeEntry = entry;
             // Leaves the selected date at its default, switching off the per-day labels below.
-            this.go = new DateTime();
+            this.selectedDate = new DateTime();
         }
 
         /// <summary>
@@ -46,14 +46,14 @@ namespace Selnotor.BusinessLayer.ViewModels
         public TimeEntryViewModel(TimeEntry entry, DateTime selectedDate)
         {
             this.TimeEntry = entry;
-            this.go = selectedDate;
+            this.selectedDate = selectedDate;
         }
 
         /// <summary>
         /// Gets the selected date.
         /// </summary>
         /// <value>The selected date.</value>
-        public DateTime SelectedDate => this.go;
+        public DateTime SelectedDate => this.selectedDate;
 
         /// <summary>
         /// Gets the time entry.

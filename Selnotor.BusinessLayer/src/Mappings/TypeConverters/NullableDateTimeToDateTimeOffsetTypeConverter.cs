@@ -6,7 +6,7 @@ namespace Selnotor.BusinessLayer.Mappings.TypeConverters
     /// <summary>
     /// Nullable form of the DateTime converter; a null date stays null.
     /// </summary>
-    public sealed class DateTimeToDateTimeOffsetTypeConverter2 : ITypeConverter<DateTime?, DateTimeOffset?>
+    public sealed class NullableDateTimeToDateTimeOffsetTypeConverter : ITypeConverter<DateTime?, DateTimeOffset?>
     {
         public DateTimeOffset? Convert(DateTime? source, DateTimeOffset? destination, ResolutionContext context)
         {

@@ -7,7 +7,7 @@ namespace Selnotor.BusinessLayer.Mappings.TypeConverters
     /// <summary>
     /// Nullable-identifier form of the Guid-to-record lookup.
     /// </summary>
-    public sealed class GuidToRepositoryTypeConverterBase2<TDestination> : RepositoryTypeConverter<Guid?, TDestination>
+    public sealed class NullableGuidToRepositoryTypeConverterBase<TDestination> : RepositoryTypeConverter<Guid?, TDestination>
         where TDestination : ModelBase
     {
         protected override TDestination ConvertInternal(Guid? source, TDestination destination,

@@ -14,7 +14,7 @@ namespace Selnotor.BusinessLayer.Mappings.TypeConverters
         }
     }
 
-    public sealed class RepositoryTypeToGuidConverterBase2<TSource>
+    public sealed class RepositoryTypeToNullableGuidConverterBase<TSource>
         : ITypeConverter<TSource, Guid?> where TSource : ModelBase
     {
         /// <summary>
