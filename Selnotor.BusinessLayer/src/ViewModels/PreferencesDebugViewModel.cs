@@ -25,8 +25,8 @@ namespace Selnotor.BusinessLayer.ViewModels
 
 		public void CopyCacheDb()
 		{
-			var platformTasksService = Mvx.IoCProvider.Resolve<IDatabaseService>();
-			platformTasksService.CopyCurrentUserDatabaseToExternalStorage();
+			var databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
+			databaseService.CopyCurrentUserDatabaseToExternalStorage();
 		}
 
 		public void CopyCacheFiles()
@@ -40,8 +40,8 @@ namespace Selnotor.BusinessLayer.ViewModels
 		/// </summary>
 		public void DeleteCacheDb()
 		{
-			var platformTasksService = Mvx.IoCProvider.Resolve<IDatabaseService>();
-			platformTasksService.RemoveCurrentUserDatabase();
+			var databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
+			databaseService.RemoveCurrentUserDatabase();
 		}
 	}
 }
