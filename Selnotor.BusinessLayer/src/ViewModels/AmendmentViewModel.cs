@@ -201,24 +201,24 @@ namespace Selnotor.BusinessLayer.ViewModels
         /// </summary>
         private TimeEntry ConstructSuggested(Amendment obj)
         {
-            var original = new TimeEntry();
-            mapper.Map(obj.TimeEntry, original);
+            var suggested = new TimeEntry();
+            mapper.Map(obj.TimeEntry, suggested);
 
-            original.Costcenter = obj.Costcenter;
-            original.SubCostcenter = obj.SubCostcenter;
-            original.StartTime = obj.StartTime;
-            original.EndTime = obj.EndTime;
-            original.Type = obj.TimeEntryType;
-            original.UseOptionalBreaks = obj.UseOptionalBreaks;
+            suggested.Costcenter = obj.Costcenter;
+            suggested.SubCostcenter = obj.SubCostcenter;
+            suggested.StartTime = obj.StartTime;
+            suggested.EndTime = obj.EndTime;
+            suggested.Type = obj.TimeEntryType;
+            suggested.UseOptionalBreaks = obj.UseOptionalBreaks;
             // Job always comes from the original entry, because an amendment carries no job of its
             // own.
-            original.Job = obj.TimeEntry.Job;
+            suggested.Job = obj.TimeEntry.Job;
 
             // The duration must be recomputed after the times and break settings change. Otherwise
             // it keeps the original entry's value.
-            original.UpdateDuration();
+            suggested.UpdateDuration();
 
-            return original;
+            return suggested;
         }
 
         private async Task Accept()
