@@ -72,7 +72,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 			}
 		}
 
-		public Dictionary<DateTime, DialySumViewModel> DaysOfMonth { get; private set; }
+		public Dictionary<DateTime, DailySumViewModel> DaysOfMonth { get; private set; }
 		public TimeSpan ActualHoursSum { get; private set; }
 		public TimeSpan TargetHoursSum { get; private set; }
 		public TimeSpan DifferenceHoursSum { get; private set; }
@@ -145,7 +145,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 
 			var _timeEntries = new List<TimeEntry>();
 			IList<DateTime> _holidays = new List<DateTime>();
-			var _daysOfMonth = new Dictionary<DateTime, DialySumViewModel>(32);
+			var _daysOfMonth = new Dictionary<DateTime, DailySumViewModel>(32);
 
 			try
 			{
@@ -200,7 +200,7 @@ namespace Selnotor.BusinessLayer.ViewModels
 					var job = jobs.Find(j => j.StartDate <= localDate &&
 											 j.VirtualEndDate >= localDate);
 
-					var dialySumViewModel = new DialySumViewModel(day, holiday)
+					var dailySumViewModel = new DailySumViewModel(day, holiday)
 					{
 						TargetHours = job != null
 							? TimeSpan.FromHours(holiday ? 0 : workingTimes[job][day.DayOfWeek])
@@ -211,16 +211,16 @@ namespace Selnotor.BusinessLayer.ViewModels
 					// enlarge the target sum.
 					if (day <= DateTime.Now)
 					{
-						_targetHoursSum = _targetHoursSum.Add(dialySumViewModel.TargetHours);
+						_targetHoursSum = _targetHoursSum.Add(dailySumViewModel.TargetHours);
 					}
 
 					if (_daysOfMonth.ContainsKey(day))
 					{
-						_daysOfMonth[day] = dialySumViewModel;
+						_daysOfMonth[day] = dailySumViewModel;
 					}
 					else
 					{
-						_daysOfMonth.Add(day, dialySumViewModel);
+						_daysOfMonth.Add(day, dailySumViewModel);
 					}
 				}
 

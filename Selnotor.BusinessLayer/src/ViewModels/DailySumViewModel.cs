@@ -6,9 +6,9 @@ using Selnotor.Shared.Core.Extensions;
 
 namespace Selnotor.BusinessLayer.ViewModels
 {
-    public sealed class DialySumViewModel : MvxViewModel
+    public sealed class DailySumViewModel : MvxViewModel
     {
-        public DialySumViewModel(DateTime date, bool isHoliday)
+        public DailySumViewModel(DateTime date, bool isHoliday)
         {
             Date = date.Date;
             IsHoliday = isHoliday;
