@@ -30,9 +30,7 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
 				timeEntryType.LastModified = SyncTime;
 			}
 
-            // The cast assumes the registered repository also implements IUnsyncedRepository; a
-            // different registration throws InvalidCastException.
-            var timeEntryTypesRepository = (IUnsyncedRepository<TimeEntryType>)Mvx.IoCProvider.Resolve<IRepository<TimeEntryType>>();
+            var timeEntryTypesRepository = Mvx.IoCProvider.Resolve<IRepository<TimeEntryType>>();
 			timeEntryTypesRepository.Write(backendTimeEntryTypes);
 		}
 	}
