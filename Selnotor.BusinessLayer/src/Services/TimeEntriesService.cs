@@ -125,8 +125,7 @@ namespace Selnotor.BusinessLayer.Services
                 LastSynchronized = default(DateTime?)
             };
 
-            ICreateOrEditTimeEntryContext result = new CreateOrEditTimeEntryContext(forTime, newEntry, types, CreateOrEditTimeEntryContextMode.Create);
-            return result;
+            return new CreateOrEditTimeEntryContext(forTime, newEntry, types, CreateOrEditTimeEntryContextMode.Create);
         }
 
         /// <summary>
@@ -203,9 +202,7 @@ namespace Selnotor.BusinessLayer.Services
             var filter = Mvx.IoCProvider.Resolve<IFilterTimeEntry>();
             filter.FromDate = fromDate;
             filter.ToDate = toDate;
-            var result = timeEntryRepository.Get(filter);
-
-            return result;
+            return timeEntryRepository.Get(filter);
         }
 
         public async Task<ICreateOrEditTimeEntryContext> GetById(Guid id)
