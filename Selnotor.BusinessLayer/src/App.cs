@@ -61,7 +61,7 @@ namespace Selnotor.BusinessLayer
 
             // Every creatable type in this assembly whose name ends in "Service" is registered as
             // a lazy singleton under each interface it implements.
-            RegisterAllThanEndWith("Service", searchAssemblies);
+            RegisterAllThatEndWith("Service", searchAssemblies);
 
             InitializeJson();
 
@@ -144,7 +144,7 @@ namespace Selnotor.BusinessLayer
             return list;
         }
 
-        private void RegisterAllThanEndWith(string endswith, IEnumerable<Assembly> searchAssemblies)
+        private void RegisterAllThatEndWith(string endswith, IEnumerable<Assembly> searchAssemblies)
         {
             foreach(var assembly in searchAssemblies)
             {
