@@ -302,10 +302,10 @@ namespace Selnotor.BusinessLayer
                         {
                             // Example: with SyncAtLeastEveryMinutes = 60 at 12:00 UTC, the
                             // threshold is 11:00, so a sync at 10:59 is stale.
-                            DateTime lastSyncOlderThanToday =
+                            DateTime syncThreshold =
                                 DateTime.UtcNow.AddMinutes(
                                     -settings.SyncAtLeastEveryMinutes);
-                            if (lastSync < lastSyncOlderThanToday)
+                            if (lastSync < syncThreshold)
                             {
                                 if (userService.LoggedInAuthenticated)
                                 {
@@ -332,10 +332,10 @@ namespace Selnotor.BusinessLayer
                 }
                 else if (state == UserState.LoggedInAndAuthenticated)
                 {
-                    DateTime lastSyncOlderThanToday =
+                    DateTime syncThreshold =
                         DateTime.UtcNow.AddMinutes(
                             -settings.SyncAgainOnlyAfterMinutes);
-                    if (lastSync < lastSyncOlderThanToday)
+                    if (lastSync < syncThreshold)
                     {
                         lastSync = DateTime.UtcNow;
                         // Blocks the thread raising the event for 5 seconds before syncing.
