@@ -55,14 +55,14 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
         /// </summary>
         public static void DownloadFromServer()
         {
-            var schedueler   = Mvx.IoCProvider.Resolve<ISyncService>();
+            var scheduler    = Mvx.IoCProvider.Resolve<ISyncService>();
             var companySync  = Mvx.IoCProvider.IoCConstruct<CompaniesSyncTask>();
             var jobSync      = Mvx.IoCProvider.IoCConstruct<JobsSyncTask>();
             var typeSync     = Mvx.IoCProvider.IoCConstruct<TimeEntryTypesSyncTask>();
             var timesSync    = Mvx.IoCProvider.IoCConstruct<TimeEntriesSyncTask>();
             var amendmentSync = Mvx.IoCProvider.IoCConstruct<AmendmentsSyncTask>();
 
-            schedueler.AddTask( companySync, jobSync, typeSync, timesSync, amendmentSync );
+            scheduler.AddTask( companySync, jobSync, typeSync, timesSync, amendmentSync );
         }
 
         /// <summary>
@@ -70,13 +70,13 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
         /// </summary>
         public static void UploadToServer()
         {
-            var schedueler     = Mvx.IoCProvider.Resolve<ISyncService>();
+            var scheduler      = Mvx.IoCProvider.Resolve<ISyncService>();
             var timesUpload    = Mvx.IoCProvider.IoCConstruct<TimeEntriesUploadSyncTask>();
             var amendmentUpload = Mvx.IoCProvider.IoCConstruct<AmendmentUploadSyncTask>();
             var fileUpload     = Mvx.IoCProvider.IoCConstruct<FileUploadSyncTask>();
             var fileDelete     = Mvx.IoCProvider.IoCConstruct<FileUploadDeleteSyncTask>();
 
-            schedueler.AddTask( timesUpload, amendmentUpload, fileUpload, fileDelete );
+            scheduler.AddTask( timesUpload, amendmentUpload, fileUpload, fileDelete );
         }
 
         /// <summary>
@@ -84,11 +84,11 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
         /// </summary>
         public static void AmendmentSync()
         {
-            var schedueler     = Mvx.IoCProvider.Resolve<ISyncService>();
+            var scheduler      = Mvx.IoCProvider.Resolve<ISyncService>();
             var amendmentSync  = Mvx.IoCProvider.IoCConstruct<AmendmentsSyncTask>();
             var amendmentUpload = Mvx.IoCProvider.IoCConstruct<AmendmentUploadSyncTask>();
 
-            schedueler.AddTask( amendmentSync, amendmentUpload );
+            scheduler.AddTask( amendmentSync, amendmentUpload );
         }
     }
 }
