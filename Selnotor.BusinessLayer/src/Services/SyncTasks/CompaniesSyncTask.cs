@@ -28,10 +28,10 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
             {
                 // GetAllObjects walks the nested objects too, so child records get the same sync
                 // stamp as their company.
-                foreach ( var loopback in company.GetAllObjects() )
+                foreach ( var model in company.GetAllObjects() )
                 {
-                    loopback.LastSynchronized = SyncTime;
-                    loopback.LastModified     = SyncTime;
+                    model.LastSynchronized = SyncTime;
+                    model.LastModified     = SyncTime;
                 }
             }
 

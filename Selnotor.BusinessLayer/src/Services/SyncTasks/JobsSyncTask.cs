@@ -26,10 +26,10 @@ namespace Selnotor.BusinessLayer.Services.SyncTasks
             foreach ( var job in webData )
             {
                 // Nested objects share the same sync stamp as their job.
-                foreach ( var loopback in job.GetAllObjects() )
+                foreach ( var model in job.GetAllObjects() )
                 {
-                    loopback.LastSynchronized = SyncTime;
-                    loopback.LastModified     = SyncTime;
+                    model.LastSynchronized = SyncTime;
+                    model.LastModified     = SyncTime;
                 }
             }
 
