@@ -31,7 +31,7 @@ namespace Selnotor.BusinessLayer.Services
             => amendmentsRepository.GetAll().ToList();
 
         /// <summary>
-        /// "Open" means status Requested. A fresh filter is resolved for each call.
+        /// "Open" means status AmendmentStatus.Open. A fresh filter is resolved for each call.
         /// </summary>
         public async Task<List<Amendment>> GetOpen()
         {

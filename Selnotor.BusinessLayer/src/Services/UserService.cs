@@ -53,7 +53,7 @@ namespace Selnotor.BusinessLayer.Services
 
         /// <summary>
         /// With a usable refresh token, the stored user is restored without contacting the server,
-        /// and the state is reported as authentication expired. LoggedIn becomes true, but
+        /// and the state is reported as LoggedIn. LoggedIn becomes true, but
         /// LoggedInAuthenticated stays false until ReAuthenticateWithServer succeeds.
         /// </summary>
         public bool TryLogin()
@@ -192,7 +192,7 @@ namespace Selnotor.BusinessLayer.Services
 
         /// <summary>
         /// Repeated identical states are suppressed, so subscribers see only transitions. ClearData
-        /// resets this, which allows LoggedOff to fire again after a new login.
+        /// resets this, which allows LoggedOut to fire again after a new login.
         /// </summary>
         private void OnStateChanged(UserState state)
         {
