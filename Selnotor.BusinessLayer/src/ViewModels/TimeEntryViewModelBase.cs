@@ -487,11 +487,11 @@ namespace Selnotor.BusinessLayer.ViewModels
                         Action closeProgress = null;
                         this.platformDialogService.ShowProgressDialog("timeentry_deletingdata", (aProgress, aClose) => { closeProgress = aClose; });
 
-                        var s = this.TimeEntryContext.TimeEntry.Images.SingleOrDefault(information => information.Id == id);
+                        var image = this.TimeEntryContext.TimeEntry.Images.SingleOrDefault(information => information.Id == id);
 
-                        if (s != null)
+                        if (image != null)
                         {
-                            this.TimeEntryContext.TimeEntry.Images.Remove(s);
+                            this.TimeEntryContext.TimeEntry.Images.Remove(image);
                         }
 
                         // The stored image is deleted by id even when the entry holds no matching
@@ -505,11 +505,11 @@ namespace Selnotor.BusinessLayer.ViewModels
                     break;
                 case PlatformOS.Windows:
                 {
-                    var s = this.TimeEntryContext.TimeEntry.Images.SingleOrDefault(information => information.Id == id);
+                    var image = this.TimeEntryContext.TimeEntry.Images.SingleOrDefault(information => information.Id == id);
 
-                    if (s != null)
+                    if (image != null)
                     {
-                        this.TimeEntryContext.TimeEntry.Images.Remove(s);
+                        this.TimeEntryContext.TimeEntry.Images.Remove(image);
                     }
 
                     await imageService.Delete(id);
