@@ -48,7 +48,7 @@ namespace Selnotor.Client.Android.BackgroundWorker
                     var setup = MvxAndroidSetupSingleton.EnsureSingletonAvailable(ApplicationContext);
                     setup.EnsureInitialized();
 
-                    var client = Mvx.IoCProvider.Resolve<IPlatformCloundMessenger>();
+                    var client = Mvx.IoCProvider.Resolve<IPlatformCloudMessenger>();
                     client.DeliverMessage(message.From, notificationData);
                 });
             }

@@ -18,7 +18,7 @@ using Application = Android.App.Application;
 
 namespace Selnotor.Client.Android.Services
 {
-    public sealed class PlatformCloudMessageService : IPlatformCloudMessageService, IPlatformCloundMessenger
+    public sealed class PlatformCloudMessageService : IPlatformCloudMessageService, IPlatformCloudMessenger
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private static readonly Object Locker = new Object();

@@ -6,7 +6,7 @@ namespace Selnotor.Client.Android.Services
     /// <summary>
     /// Implementations receive the sender and the parsed payload of each incoming push message.
     /// </summary>
-    internal interface IPlatformCloundMessenger {
+    internal interface IPlatformCloudMessenger {
         void DeliverMessage(string from, FcmSelnotorData data);
     }
 }
