@@ -193,10 +193,10 @@ namespace Selnotor.Client.Android
                         public const int simpleitem_timeentry_calendar_with_costcenter_layout = 0x7f0c0016;
                         public const int simpleitem_timeentry_calendar_without_costcenter_layout = 0x7f0c0017;
                         public const int splash_screen = 0x7f0c0018;
-                        public const int TimeEntryOverviewAbsenceItemView = 0x7f0c006e; // 2131492974, the raw id in Views/AmendmentView.cs
-                        public const int TimeEntryOverviewTimeEntryItemView = 0x7f0c006d; // 2131492973, the raw id in Views/AmendmentView.cs
-                        public const int TimeEntryOverviewTimeEntryItemViewCostcenter = 0x7f0c0070; // 2131492976, the raw id in Views/AmendmentView.cs
-                        public const int TimeEntryOverviewTimeEntryItemViewCostcenterSubconstcenter = 0x7f0c006f; // 2131492975, the raw id in Views/AmendmentView.cs
+                        public const int TimeEntryOverviewAbsenceItemView = 0x7f0c006e;
+                        public const int TimeEntryOverviewTimeEntryItemView = 0x7f0c006d;
+                        public const int TimeEntryOverviewTimeEntryItemViewCostcenter = 0x7f0c0070;
+                        public const int TimeEntryOverviewTimeEntryItemViewCostcenterSubconstcenter = 0x7f0c006f;
                         
                         static Layout()
                         {

@@ -104,19 +104,19 @@ namespace Selnotor.Client.Android.Views
       switch (ViewModel.SuggestedTimeEntryVM.ViewType())
       {
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithoutCostcenter:
-          amendmentNew.ItemTemplateId = 2131492973;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemView;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithCostcenter:
-          amendmentNew.ItemTemplateId = 2131492976;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemViewCostcenter;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithCostcenterAndSubconstcenter:
-          amendmentNew.ItemTemplateId = 2131492975;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemViewCostcenterSubconstcenter;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.Absence:
-          amendmentNew.ItemTemplateId = 2131492974;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewAbsenceItemView;
           break;
         default:
-          amendmentNew.ItemTemplateId = 2131492973;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemView;
           break;
       }
     }
