@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Selnotor.Client.Android.Utils;
+using Selnotor.Client.Android.Helpers;
 using Selnotor.DataModels.Services;
 using Xamarin.Essentials;
 using ImageFormat = Selnotor.DataModels.Services.ImageFormat;
@@ -75,7 +76,7 @@ namespace Selnotor.Client.Android.Services
                     {
                         Manifest.Permission.Camera,
                         Manifest.Permission.WriteExternalStorage
-                    }, 0);
+                    }, (int)PermissionRequestCode.StartTakePicture);
 
                     return;
                 }
@@ -104,7 +105,7 @@ namespace Selnotor.Client.Android.Services
 
             if (this.currentTopActivity?.Activity != null)
             {
-                this.currentTopActivity.Activity.StartActivityForResult(camIntent, 0);
+                this.currentTopActivity.Activity.StartActivityForResult(camIntent, (int)ActivityRequestCode.StartTakePicture);
             }
         }
 
@@ -165,7 +166,7 @@ namespace Selnotor.Client.Android.Services
                 this.currentTopActivity.Activity.RequestPermissions(new string[]
                 {
                     Manifest.Permission.WriteExternalStorage
-                }, 1);
+                }, (int)PermissionRequestCode.StartChoosePicture);
 
                 return;
             }

@@ -8,6 +8,7 @@ using MvvmCross.Platforms.Android.Views;
 using System;
 using System.Linq;
 using Selnotor.BusinessLayer.ViewModels;
+using Selnotor.Client.Android.Helpers;
 using Selnotor.Client.Android.Utils;
 using Xamarin.Essentials;
 using MvvmCross;
@@ -56,7 +57,7 @@ namespace Selnotor.Client.Android.Views
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
-            if (requestCode == 0)
+            if (requestCode == (int)PermissionRequestCode.StartTakePicture)
             {
                 // If the request was interrupted (no results) or any permission is denied, nothing
                 // happens. If all are granted, the command runs again with this activity, now with
@@ -65,7 +66,7 @@ namespace Selnotor.Client.Android.Views
 
                 ViewModel.TakePictureCmd.Execute(this);
             }
-            else if (requestCode == 1)
+            else if (requestCode == (int)PermissionRequestCode.StartChoosePicture)
             {
                 if (grantResults.Length == 0 || grantResults.Any(w => w == Permission.Denied)) return;
 
@@ -81,7 +82,7 @@ namespace Selnotor.Client.Android.Views
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == 0)
+            if (requestCode == (int)ActivityRequestCode.StartTakePicture)
             {
                 if (resultCode != Result.Ok) return;
 
