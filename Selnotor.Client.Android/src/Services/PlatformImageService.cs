@@ -64,7 +64,7 @@ namespace Selnotor.Client.Android.Services
                 return;
             }
 
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (Application.Context.CheckSelfPermission(Manifest.Permission.Camera) == global::Android.Content.PM.Permission.Denied ||
                     Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
@@ -161,7 +161,7 @@ namespace Selnotor.Client.Android.Services
 
         public void StartChoosePicture(Guid guid, Action<byte[], ImageFormat> result)
         {
-            if ((int)Build.VERSION.SdkInt >= 23 && global::Android.App.Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M && global::Android.App.Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
             {
                 this.currentTopActivity.Activity.RequestPermissions(new string[]
                 {
