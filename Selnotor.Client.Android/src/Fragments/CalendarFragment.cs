@@ -36,7 +36,7 @@ namespace Selnotor.Client.Android.Fragments
         private View rootView;
 
         private string vmPropertyNameDisplayDate;
-        private string vmPropertyNameSelecteDate;
+        private string vmPropertyNameSelectedDate;
         private string vmPropertyNameViewMode;
 
 
@@ -48,7 +48,7 @@ namespace Selnotor.Client.Android.Fragments
         {
             base.OnViewModelSet();
 
-            vmPropertyNameSelecteDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.SelectedDate);
+            vmPropertyNameSelectedDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.SelectedDate);
             vmPropertyNameDisplayDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.DisplayedDate);
             vmPropertyNameViewMode = ViewModel.GetPropertyNameFromExpression(() => ViewModel.ViewMode);
 
@@ -64,7 +64,7 @@ namespace Selnotor.Client.Android.Fragments
                     return;
                 }
 
-                if (args.PropertyName == vmPropertyNameSelecteDate)
+                if (args.PropertyName == vmPropertyNameSelectedDate)
                 {
                     // The calendar works in Unix milliseconds in UTC, so local DateTime values are
                     // converted to universal time before conversion.

@@ -270,7 +270,7 @@ namespace Selnotor.Client.Android.Services
         /// Blocks a pool thread on an AutoResetEvent until the UI-thread dialog closes. Back or an
         /// outside touch leaves the answer as Canceled.
         /// </summary>
-        public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancele)
+        public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancel)
         {
             var result = await Task.Run(() =>
             {
@@ -305,7 +305,7 @@ namespace Selnotor.Client.Android.Services
                         builder.SetPositiveButton(Resource.String.actionType_ok, (sender, args) => result = PlatformDialogAnswer.Ok);
                     }
 
-                    if (cancele)
+                    if (cancel)
                     {
                         builder.SetNeutralButton(Resource.String.actionType_cancel, (sender, args) => result = PlatformDialogAnswer.Canceled);
                     }

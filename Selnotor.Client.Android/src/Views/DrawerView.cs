@@ -34,7 +34,7 @@ namespace Selnotor.Client.Android.Views
   public partial class DrawerView : MvxActivity<DrawerViewModel>
   {
     public DrawerLayout DrawerLayout { get; set; }
-    private global::Android.Widget.TextView amandmentCountTextView;
+    private global::Android.Widget.TextView amendmentCountTextView;
     private IMenuItem lastMenuItem;
     private NavigationView navigationView;
     private MvxSubscriptionToken onResetClientToken;
@@ -176,9 +176,9 @@ namespace Selnotor.Client.Android.Views
       if (navigationView != null)
       {
         var menuItem = navigationView.Menu.FindItem(Resource.Id.nav_amendment);
-        amandmentCountTextView = (TextView)menuItem.ActionView;
+        amendmentCountTextView = (TextView)menuItem.ActionView;
 
-        amandmentCountTextView.Gravity = GravityFlags.CenterVertical;
+        amendmentCountTextView.Gravity = GravityFlags.CenterVertical;
         navigationView.NavigationItemSelected += (sender, e) =>
         {
           if (lastMenuItem != null)
@@ -210,17 +210,17 @@ namespace Selnotor.Client.Android.Views
       {
         var colorInt = AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.bgr_tertiary_textfield);
         badgeCount = "0";
-        amandmentCountTextView.SetTypeface(null, TypefaceStyle.Normal);
-        amandmentCountTextView.SetTextColor(new Color(colorInt));
+        amendmentCountTextView.SetTypeface(null, TypefaceStyle.Normal);
+        amendmentCountTextView.SetTextColor(new Color(colorInt));
       }
       else
       {
         var colorInt = AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.singular_primaryDark);
-        amandmentCountTextView.SetTypeface(null, TypefaceStyle.Bold);
-        amandmentCountTextView.SetTextColor(new Color(colorInt));
+        amendmentCountTextView.SetTypeface(null, TypefaceStyle.Bold);
+        amendmentCountTextView.SetTextColor(new Color(colorInt));
       }
 
-      amandmentCountTextView.Text = badgeCount;
+      amendmentCountTextView.Text = badgeCount;
     }
 
     private void SelectDrawerItem(IMenuItem menuItem)
