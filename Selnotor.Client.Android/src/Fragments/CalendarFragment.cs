@@ -561,14 +561,14 @@ namespace Selnotor.Client.Android.Fragments
 
         protected void ApplyActionBarTint(IMenu menu, int menuId)
         {
-            IMenuItem archiveMenu = menu.FindItem(menuId);
-            var drawabe = archiveMenu?.Icon;
+            IMenuItem item = menu.FindItem(menuId);
+            var drawable = item?.Icon;
 
             // Both items are checked because either can be null when the menu lacks the id or the
             // item has no icon.
-            if (drawabe != null && archiveMenu != null)
+            if (drawable != null && item != null)
             {
-                archiveMenu.SetIcon(AndroidUtils.ApplyActionBarTint(this.Context, archiveMenu.Icon));
+                item.SetIcon(AndroidUtils.ApplyActionBarTint(this.Context, item.Icon));
             }
         }
     }

@@ -82,8 +82,8 @@ namespace Selnotor.Client.Android.Fragments
             var dbDel = FindPreference("pref_deletedb");
             dbDel.PreferenceClick += (sender, args) => { ViewModel.DeleteCacheDb(); };
 
-            var fdel = FindPreference("pref_copyfiles");
-            fdel.PreferenceClick += (sender, args) => { ViewModel.CopyCacheFiles(); };
+            var files = FindPreference("pref_copyfiles");
+            files.PreferenceClick += (sender, args) => { ViewModel.CopyCacheFiles(); };
 
             var download = FindPreference("pref_download");
             download.PreferenceClick += (sender, args) => { ViewModel.DownloadDataFromServer(); };

@@ -53,11 +53,11 @@ namespace Selnotor.Client.Android.Services
 
                 var intent = new Intent(Intent.ActionView);
 
-                var apkURI = FileProvider.GetUriForFile(Application.Context, auth, file);
+                var fileUri = FileProvider.GetUriForFile(Application.Context, auth, file);
 
                 // The viewer app can read the content URI only through this temporary grant.
                 intent.AddFlags(ActivityFlags.GrantReadUriPermission);
-                intent.SetDataAndType(apkURI, "application/pdf");
+                intent.SetDataAndType(fileUri, "application/pdf");
                 top.Activity.StartActivity(intent);
             }
         }

@@ -148,9 +148,9 @@ namespace Selnotor.Client.Android.Views
 
     protected override void OnDestroy()
     {
-      var settingsHelperService = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.IPlatformTasksService>();
+      var platformTasksService = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.IPlatformTasksService>();
 
-      settingsHelperService.StartBackgroundService();
+      platformTasksService.StartBackgroundService();
 
       base.OnDestroy();
     }
@@ -249,8 +249,8 @@ namespace Selnotor.Client.Android.Views
           ViewModel.ShowCalendar();
           break;
       }
-      var settingsHelperService = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.IPlatformTasksService>();
-      settingsHelperService.HideSoftKeyboard();
+      var platformTasksService = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.IPlatformTasksService>();
+      platformTasksService.HideSoftKeyboard();
     }
 
     private void UpdateNavMenu()
