@@ -146,9 +146,7 @@ namespace Selnotor.Client.Android
 
     protected override IMvxViewsContainer InitializeViewLookup(IDictionary<Type, Type> viewModelViewLookup, IMvxIoCProvider iocProvider)
     {
-      var framework = base.InitializeViewLookup(viewModelViewLookup, iocProvider);
-
-      return framework;
+      return base.InitializeViewLookup(viewModelViewLookup, iocProvider);
     }
   }
 }

@@ -49,8 +49,7 @@ namespace Selnotor.Client.Android.Fragments
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            var id = item.ItemId;
-            // Every item is handled by the base implementation; id is never read.
+            // Every item is handled by the base implementation.
             return base.OnOptionsItemSelected(item);
         }
     }

@@ -511,7 +511,7 @@ namespace Selnotor.Client.Android.Fragments
                 }
                 else
                 {
-                    ((Views.DrawerView)Activity).DrawerLayout.OpenDrawer((int)AndroidX.Core.View.GravityCompat.Start);
+                    ((Views.DrawerView)Activity).DrawerLayout.OpenDrawer(AndroidX.Core.View.GravityCompat.Start);
                 }
             }));
 

@@ -26,10 +26,9 @@ namespace Selnotor.Client.Android.Helpers
         /// <returns></returns>
         public static ComponentName GetComponentNameForJob<T>(this Context context) where T : JobService
         {
-            System.Type t = typeof(T);
             // T must be a registered Java subclass of JobService, or the component cannot be
             // resolved.
-            Class jsClass = Class.FromType(t);
+            Class jsClass = Class.FromType(typeof(T));
             return new ComponentName(context, jsClass);
         }
     }

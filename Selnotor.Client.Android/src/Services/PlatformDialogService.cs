@@ -272,7 +272,7 @@ namespace Selnotor.Client.Android.Services
         /// </summary>
         public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancel)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var waiter = new AutoResetEvent(false);
 
@@ -329,8 +329,6 @@ namespace Selnotor.Client.Android.Services
 
                 return result;
             });
-
-            return result;
         }
 
         /// <summary>

@@ -278,7 +278,7 @@ namespace Selnotor.Client.Android.Services
                         builder.SetImportantWhileForeground(true);
                     }
 
-                    var result = scheduler.Schedule(builder.Build());
+                    scheduler.Schedule(builder.Build());
                 }
                 else
                 {
