@@ -28,8 +28,8 @@ namespace Selnotor.Client.Android.Views
       SetTitle(GetString(Resource.String.Amendment));
       amendmentOld = FindViewById<MvxRecyclerView>(Resource.Id.amendmentOld);
       amendmentNew = FindViewById<MvxRecyclerView>(Resource.Id.amendmentNew);
-      var send = FindViewById<MvxRecyclerView>(Resource.Id.amendmentResponseList);
-      send.Adapter.ItemTemplateSelector = new AmendmentMessageTemplateSelector();
+      var responseList = FindViewById<MvxRecyclerView>(Resource.Id.amendmentResponseList);
+      responseList.Adapter.ItemTemplateSelector = new AmendmentMessageTemplateSelector();
       HookupToolbar(Resource.Id.toolbare);
     }
 
