@@ -36,7 +36,7 @@ namespace Selnotor.Client.Android.Fragments
         private View rootView;
 
         private string vmPropertyNameDisplayDate;
-        private string vmPropertyNameSelecteDate;
+        private string vmPropertyNameSelectedDate;
         private string vmPropertyNameViewMode;
 
 
@@ -48,7 +48,7 @@ namespace Selnotor.Client.Android.Fragments
         {
             base.OnViewModelSet();
 
-            vmPropertyNameSelecteDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.SelectedDate);
+            vmPropertyNameSelectedDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.SelectedDate);
             vmPropertyNameDisplayDate = ViewModel.GetPropertyNameFromExpression(() => ViewModel.DisplayedDate);
             vmPropertyNameViewMode = ViewModel.GetPropertyNameFromExpression(() => ViewModel.ViewMode);
 
@@ -64,7 +64,7 @@ namespace Selnotor.Client.Android.Fragments
                     return;
                 }
 
-                if (args.PropertyName == vmPropertyNameSelecteDate)
+                if (args.PropertyName == vmPropertyNameSelectedDate)
                 {
                     // The calendar works in Unix milliseconds in UTC, so local DateTime values are
                     // converted to universal time before conversion.
@@ -511,7 +511,7 @@ namespace Selnotor.Client.Android.Fragments
                 }
                 else
                 {
-                    ((Views.DrawerView)Activity).DrawerLayout.OpenDrawer((int)AndroidX.Core.View.GravityCompat.Start);
+                    ((Views.DrawerView)Activity).DrawerLayout.OpenDrawer(AndroidX.Core.View.GravityCompat.Start);
                 }
             }));
 
@@ -561,14 +561,14 @@ namespace Selnotor.Client.Android.Fragments
 
         protected void ApplyActionBarTint(IMenu menu, int menuId)
         {
-            IMenuItem archiveMenu = menu.FindItem(menuId);
-            var drawabe = archiveMenu?.Icon;
+            IMenuItem item = menu.FindItem(menuId);
+            var drawable = item?.Icon;
 
             // Both items are checked because either can be null when the menu lacks the id or the
             // item has no icon.
-            if (drawabe != null && archiveMenu != null)
+            if (drawable != null && item != null)
             {
-                archiveMenu.SetIcon(AndroidUtils.ApplyActionBarTint(this.Context, archiveMenu.Icon));
+                item.SetIcon(AndroidUtils.ApplyActionBarTint(this.Context, item.Icon));
             }
         }
     }

@@ -270,9 +270,9 @@ namespace Selnotor.Client.Android.Services
         /// Blocks a pool thread on an AutoResetEvent until the UI-thread dialog closes. Back or an
         /// outside touch leaves the answer as Canceled.
         /// </summary>
-        public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancele)
+        public async Task<PlatformDialogAnswer> ShowQuestion(string title, string question, bool yesNo, bool cancel)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var waiter = new AutoResetEvent(false);
 
@@ -305,7 +305,7 @@ namespace Selnotor.Client.Android.Services
                         builder.SetPositiveButton(Resource.String.actionType_ok, (sender, args) => result = PlatformDialogAnswer.Ok);
                     }
 
-                    if (cancele)
+                    if (cancel)
                     {
                         builder.SetNeutralButton(Resource.String.actionType_cancel, (sender, args) => result = PlatformDialogAnswer.Canceled);
                     }
@@ -329,8 +329,6 @@ namespace Selnotor.Client.Android.Services
 
                 return result;
             });
-
-            return result;
         }
 
         /// <summary>

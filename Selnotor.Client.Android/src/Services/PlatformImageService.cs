@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Selnotor.Client.Android.Utils;
+using Selnotor.Client.Android.Helpers;
 using Selnotor.DataModels.Services;
 using Xamarin.Essentials;
 using ImageFormat = Selnotor.DataModels.Services.ImageFormat;
@@ -63,7 +64,7 @@ namespace Selnotor.Client.Android.Services
                 return;
             }
 
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (Application.Context.CheckSelfPermission(Manifest.Permission.Camera) == global::Android.Content.PM.Permission.Denied ||
                     Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
@@ -75,7 +76,7 @@ namespace Selnotor.Client.Android.Services
                     {
                         Manifest.Permission.Camera,
                         Manifest.Permission.WriteExternalStorage
-                    }, 0);
+                    }, (int)PermissionRequestCode.StartTakePicture);
 
                     return;
                 }
@@ -104,7 +105,7 @@ namespace Selnotor.Client.Android.Services
 
             if (this.currentTopActivity?.Activity != null)
             {
-                this.currentTopActivity.Activity.StartActivityForResult(camIntent, 0);
+                this.currentTopActivity.Activity.StartActivityForResult(camIntent, (int)ActivityRequestCode.StartTakePicture);
             }
         }
 
@@ -160,12 +161,12 @@ namespace Selnotor.Client.Android.Services
 
         public void StartChoosePicture(Guid guid, Action<byte[], ImageFormat> result)
         {
-            if ((int)Build.VERSION.SdkInt >= 23 && global::Android.App.Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M && global::Android.App.Application.Context.CheckSelfPermission(Manifest.Permission.WriteExternalStorage) == global::Android.Content.PM.Permission.Denied)
             {
                 this.currentTopActivity.Activity.RequestPermissions(new string[]
                 {
                     Manifest.Permission.WriteExternalStorage
-                }, 1);
+                }, (int)PermissionRequestCode.StartChoosePicture);
 
                 return;
             }

@@ -28,8 +28,8 @@ namespace Selnotor.Client.Android.Views
       SetTitle(GetString(Resource.String.Amendment));
       amendmentOld = FindViewById<MvxRecyclerView>(Resource.Id.amendmentOld);
       amendmentNew = FindViewById<MvxRecyclerView>(Resource.Id.amendmentNew);
-      var send = FindViewById<MvxRecyclerView>(Resource.Id.amendmentResponseList);
-      send.Adapter.ItemTemplateSelector = new AmendmentMessageTemplateSelector();
+      var responseList = FindViewById<MvxRecyclerView>(Resource.Id.amendmentResponseList);
+      responseList.Adapter.ItemTemplateSelector = new AmendmentMessageTemplateSelector();
       HookupToolbar(Resource.Id.toolbare);
     }
 
@@ -104,19 +104,19 @@ namespace Selnotor.Client.Android.Views
       switch (ViewModel.SuggestedTimeEntryVM.ViewType())
       {
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithoutCostcenter:
-          amendmentNew.ItemTemplateId = 2131492973;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemView;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithCostcenter:
-          amendmentNew.ItemTemplateId = 2131492976;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemViewCostcenter;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.TimeEntryWithCostcenterAndSubconstcenter:
-          amendmentNew.ItemTemplateId = 2131492975;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemViewCostcenterSubconstcenter;
           break;
         case TimeEntryViewModelExtension.TimeEntryViewViewType.Absence:
-          amendmentNew.ItemTemplateId = 2131492974;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewAbsenceItemView;
           break;
         default:
-          amendmentNew.ItemTemplateId = 2131492973;
+          amendmentNew.ItemTemplateId = Resource.Layout.TimeEntryOverviewTimeEntryItemView;
           break;
       }
     }
