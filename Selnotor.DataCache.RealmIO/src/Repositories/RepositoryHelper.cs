@@ -198,7 +198,7 @@ namespace Selnotor.DataCache.RealmIO.Repositories
 
             // ToList snapshots the items to unlink so the list is not changed while being
             // enumerated. Ids are compared as strings because the cache stores Guid.ToString().
-            foreach (TCacheModel dbElement in dbElements.Where(model => elements.All(model1 => model1.Id.ToString() != model.Id)).ToList())
+            foreach (TCacheModel dbElement in dbElements.Where(model => elements.All(element => element.Id.ToString() != model.Id)).ToList())
             {
                 dbElements.Remove(dbElement);
             }
