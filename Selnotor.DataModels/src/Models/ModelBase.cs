@@ -33,7 +33,7 @@ namespace Selnotor.DataModels.Models
 
         public override bool Equals(object obj)
         {
-            if (obj == (object)null) return false;
+            if (obj == null) return false;
             if (ReferenceEquals(this, obj)) return true;
             // Requires the exact same type, so entities of different types that share an Id never
             // compare equal.

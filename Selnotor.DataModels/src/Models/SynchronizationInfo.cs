@@ -19,7 +19,7 @@ namespace Selnotor.DataModels.Models
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj == (object)null) return false;
+            if (obj == null) return false;
             if (ReferenceEquals(this, obj)) return true;
             if (obj.GetType() != GetType()) return false;
 
