@@ -188,7 +188,7 @@ namespace Selnotor.Client.Android.Services
         /// Check if a file exists.
         /// </summary>
         /// <param name="filename">File name to use to check file's existance.</param>
-        public bool FileExits(string filename)
+        public bool FileExists(string filename)
         {
             var context = Application.Context;
 

@@ -13,7 +13,7 @@ namespace Selnotor.DataModels.Services
         void SaveFile(String filename, Byte[] data);
         Byte[] LoadFile(String filename);
         void RenameFile(String oldfilename, String newfilename);
-        bool FileExits(String filename);
+        bool FileExists(String filename);
         String[] Files();
         void DeleteFile(String filename);
         void HideSoftKeyboard();
