@@ -1,6 +1,6 @@
 namespace Selnotor.Shared.Core.Extensions
 {
-	public static class StringExtenssions
+	public static class StringExtensions
 	{
 		public static string TruncateWithEllipsis(this string value, int maxLength, string ellipsis = "…")
 		{
