@@ -25,11 +25,11 @@ namespace Selnotor.Shared.Core.Extensions
 			{
 				// The remainder comes from the rounded seconds; with an interval of 15, 37 s gives
 				// remainder 7, which is rounded down to 30 s.
-				var reminder = seconds % intervalSizeInSeconds;
-				if (reminder != 0)
+				var remainder = seconds % intervalSizeInSeconds;
+				if (remainder != 0)
 				{
-					seconds -= reminder;
-					if (reminder > intervalSizeInSeconds / 2)
+					seconds -= remainder;
+					if (remainder > intervalSizeInSeconds / 2)
 					{
 						seconds += intervalSizeInSeconds;
 					}
@@ -59,13 +59,13 @@ namespace Selnotor.Shared.Core.Extensions
 
 			if (intervalSizeInMinutes > 1)
 			{
-				var reminder = minutes % intervalSizeInMinutes;
-				if (reminder != 0)
+				var remainder = minutes % intervalSizeInMinutes;
+				if (remainder != 0)
 				{
-					minutes -= reminder;
+					minutes -= remainder;
 					// With 15-minute steps, 08 min gives remainder 8 > 7 and becomes 15; 07 min
 					// becomes 00.
-					if (reminder > intervalSizeInMinutes / 2)
+					if (remainder > intervalSizeInMinutes / 2)
 					{
 						minutes += intervalSizeInMinutes;
 					}
