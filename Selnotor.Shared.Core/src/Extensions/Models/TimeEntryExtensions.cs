@@ -22,10 +22,10 @@ namespace Selnotor.Shared.Core.Extensions.Models
 			var (productiveDuration, nonProductiveDuration) = timeEntry.Duration<TWorkingTime, TClockInOut, THoliday>(workingTimeModel, holidays, isProductive, specificDate);
 			// Converts to hours, not minutes, rounded up at the fourth decimal; 20 minutes gives
 			// 0.3334.
-			var productiveDurationMinutes = Math.Ceiling((decimal)productiveDuration.TotalHours * 10000) / 10000;
-			var nonProductiveDurationMinutes = Math.Ceiling((decimal)nonProductiveDuration.TotalHours * 10000) / 10000;
+			var productiveDurationHours = Math.Ceiling((decimal)productiveDuration.TotalHours * 10000) / 10000;
+			var nonProductiveDurationHours = Math.Ceiling((decimal)nonProductiveDuration.TotalHours * 10000) / 10000;
 
-			return new Tuple<decimal, decimal>(productiveDurationMinutes, nonProductiveDurationMinutes);
+			return new Tuple<decimal, decimal>(productiveDurationHours, nonProductiveDurationHours);
 		}
 
 		public static Tuple<TimeSpan, TimeSpan> Duration<TWorkingTime, TClockInOut, THoliday>(
@@ -169,10 +169,10 @@ namespace Selnotor.Shared.Core.Extensions.Models
 			where THoliday : IEnumerable<IHoliday>
 		{
 			var (productiveDuration, nonProductiveDuration) = timeEntry.DebitDuration<TWorkingTime, TClockInOut, THoliday>(workingTimeModel, holidays, specificDate);
-			var productiveDurationMinutes = Math.Ceiling((decimal)productiveDuration.TotalHours * 10000) / 10000;
-			var nonProductiveDurationMinutes = Math.Ceiling((decimal)nonProductiveDuration.TotalHours * 10000) / 10000;
+			var productiveDurationHours = Math.Ceiling((decimal)productiveDuration.TotalHours * 10000) / 10000;
+			var nonProductiveDurationHours = Math.Ceiling((decimal)nonProductiveDuration.TotalHours * 10000) / 10000;
 
-			return new Tuple<decimal, decimal>(productiveDurationMinutes, nonProductiveDurationMinutes);
+			return new Tuple<decimal, decimal>(productiveDurationHours, nonProductiveDurationHours);
 		}
 
 		public static Tuple<TimeSpan, TimeSpan> DebitDuration<TWorkingTime, TClockInOut, THoliday>(
