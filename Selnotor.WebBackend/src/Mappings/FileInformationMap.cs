@@ -1,6 +1,6 @@
 using AutoMapper;
 using Selnotor.DataModels;
-using Mapper = Selnotor.DataModels.Models;
+using Models = Selnotor.DataModels.Models;
 using Wrapper = Selnotor.Shared.Contracts.API.Messages;
 
 namespace Selnotor.WebBackend.Mappings
@@ -15,7 +15,7 @@ namespace Selnotor.WebBackend.Mappings
         {
             // MemberList.Source validates every source member, so local-only sync fields must be
             // excluded here or configuration validation fails.
-            mapper.CreateMap<Mapper.FileInformation, Wrapper.FileInformation>(MemberList.Source)
+            mapper.CreateMap<Models.FileInformation, Wrapper.FileInformation>(MemberList.Source)
                 .ForSourceMember(information =>
                     information.Deleted, opt => opt.DoNotValidate())
                 .ForSourceMember(information =>
@@ -25,7 +25,7 @@ namespace Selnotor.WebBackend.Mappings
 
             // A freshly received file is never marked deleted, and its modified stamp is five
             // years back, so the record is older than its sync stamp.
-            mapper.CreateMap<Wrapper.FileInformation, Mapper.FileInformation>(MemberList.Destination)
+            mapper.CreateMap<Wrapper.FileInformation, Models.FileInformation>(MemberList.Destination)
                 .ForMember(information => information.Deleted,
                     opt => opt.MapFrom(src => false))
                 .ForMember(cache => cache.LastModified, opt => opt

@@ -1,7 +1,7 @@
 using System;
 using AutoMapper;
 using Selnotor.DataModels;
-using Mapper = Selnotor.DataModels.Models;
+using Models = Selnotor.DataModels.Models;
 using Wrapper = Selnotor.Shared.Contracts.API.Messages;
 
 namespace Selnotor.WebBackend.Mappings
@@ -11,7 +11,7 @@ namespace Selnotor.WebBackend.Mappings
         public void CreateMap(IProfileExpression mapper)
         {
             // Inbound entries get the backdated modified stamp and a current sync stamp.
-            mapper.CreateMap<Wrapper.TimeEntry, Mapper.TimeEntry>(MemberList.Source)
+            mapper.CreateMap<Wrapper.TimeEntry, Models.TimeEntry>(MemberList.Source)
                 .ForMember(cache => cache.LastModified, opt => opt
                     .MapFrom(src => DateTime.UtcNow.AddYears(-5)))
                 .ForMember(cache => cache.LastSynchronized, opt => opt
@@ -19,7 +19,7 @@ namespace Selnotor.WebBackend.Mappings
 
             // Outbound mapping checks only server message members, so local sync fields are
             // dropped.
-            mapper.CreateMap<Mapper.TimeEntry, Wrapper.TimeEntry>(MemberList.Destination);
+            mapper.CreateMap<Models.TimeEntry, Wrapper.TimeEntry>(MemberList.Destination);
         }
     }
 }

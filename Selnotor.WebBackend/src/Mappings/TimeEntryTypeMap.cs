@@ -1,7 +1,7 @@
 using System;
 using AutoMapper;
 using Selnotor.DataModels;
-using Mapper = Selnotor.DataModels.Models;
+using Models = Selnotor.DataModels.Models;
 using Wrapper = Selnotor.Shared.Contracts.API.Messages;
 
 namespace Selnotor.WebBackend.Mappings
@@ -12,7 +12,7 @@ namespace Selnotor.WebBackend.Mappings
         {
             // Entry types only come from the server, so only the inbound map with sync stamps
             // exists.
-            mapper.CreateMap<Wrapper.TimeEntryType, Mapper.TimeEntryType>(MemberList.Source)
+            mapper.CreateMap<Wrapper.TimeEntryType, Models.TimeEntryType>(MemberList.Source)
                 .ForMember(cache => cache.LastModified, opt => opt
                     .MapFrom(src => DateTime.UtcNow.AddYears(-5)))
                 .ForMember(cache => cache.LastSynchronized, opt => opt

@@ -1,7 +1,7 @@
 using System;
 using AutoMapper;
 using Selnotor.DataModels;
-using Mapper = Selnotor.DataModels.Models;
+using Models = Selnotor.DataModels.Models;
 using Wrapper = Selnotor.Shared.Contracts.API.Messages;
 
 namespace Selnotor.WebBackend.Mappings
@@ -11,14 +11,14 @@ namespace Selnotor.WebBackend.Mappings
         public void CreateMap(IProfileExpression mapper)
         {
             // Inbound user info is stamped like other synced records.
-            mapper.CreateMap<Wrapper.UserInfo, Mapper.UserInfo>(MemberList.Source)
+            mapper.CreateMap<Wrapper.UserInfo, Models.UserInfo>(MemberList.Source)
                 .ForMember(cache => cache.LastModified, opt => opt
                     .MapFrom(src => DateTime.UtcNow.AddYears(-5)))
                 .ForMember(cache => cache.LastSynchronized, opt => opt
                     .MapFrom(src => DateTime.UtcNow));
 
             // Outbound map validates destination members only, leaving sync fields unmapped.
-            mapper.CreateMap<Mapper.UserInfo, Wrapper.UserInfo>(MemberList.Destination);
+            mapper.CreateMap<Models.UserInfo, Wrapper.UserInfo>(MemberList.Destination);
         }
     }
 }

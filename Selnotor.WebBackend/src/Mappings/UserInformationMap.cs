@@ -1,6 +1,6 @@
 using AutoMapper;
 using Selnotor.DataModels;
-using Mapper = Selnotor.DataModels.Models;
+using Models = Selnotor.DataModels.Models;
 using Wrapper = Selnotor.Shared.Contracts.API.Messages;
 
 namespace Selnotor.WebBackend.Mappings
@@ -14,8 +14,8 @@ namespace Selnotor.WebBackend.Mappings
         public void CreateMap(IProfileExpression mapper)
         {
             // Source validation requires every server member to have a match in the local model.
-            mapper.CreateMap<Wrapper.UserInformation, Mapper.UserInformation>(MemberList.Source);
-            mapper.CreateMap<Mapper.UserInformation, Wrapper.UserInformation>(MemberList.Destination);
+            mapper.CreateMap<Wrapper.UserInformation, Models.UserInformation>(MemberList.Source);
+            mapper.CreateMap<Models.UserInformation, Wrapper.UserInformation>(MemberList.Destination);
         }
     }
 }
