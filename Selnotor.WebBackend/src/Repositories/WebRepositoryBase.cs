@@ -65,8 +65,8 @@ namespace Selnotor.WebBackend.Repositories
             // array.
             if (postData.Any())
             {
-                var data2 = Mapper.Map<List<TWebData>>(postData);
-                var request = CreatePostRequest(new ResponseList<TWebData>(data2));
+                var webData = Mapper.Map<List<TWebData>>(postData);
+                var request = CreatePostRequest(new ResponseList<TWebData>(webData));
                 var result = await CommunicationService.Execute<ResponseList<TWebData>>(request, true);
                 if (result?.Data != null)
                 {
@@ -76,8 +76,8 @@ namespace Selnotor.WebBackend.Repositories
 
             if (putData.Any())
             {
-                var data2 = Mapper.Map<List<TWebData>>(putData);
-                var request = CreatePutRequest(new ResponseList<TWebData>(data2));
+                var webData = Mapper.Map<List<TWebData>>(putData);
+                var request = CreatePutRequest(new ResponseList<TWebData>(webData));
                 var result = await CommunicationService.Execute<ResponseList<TWebData>>(request, true);
                 if (result?.Data != null)
                 {
