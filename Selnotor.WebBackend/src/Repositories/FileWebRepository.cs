@@ -23,8 +23,7 @@ namespace Selnotor.WebBackend.Repositories
         {
             //save it
             var request = RequestHelper.CreateMultiPartRequest("file", Method.POST, fileInformation, data);
-            var result = await communicationService.Execute<FileInformation>(request, true);
-            return result;
+            return await communicationService.Execute<FileInformation>(request, true);
         }
 
         /// <summary>
@@ -35,17 +34,14 @@ namespace Selnotor.WebBackend.Repositories
         {
             //save it
             var request = RequestHelper.CreateMultiPartRequest("file", Method.POST, id, data);
-            var result = await communicationService.Execute<FileInformation>(request, true);
-            return result;
+            return await communicationService.Execute<FileInformation>(request, true);
         }
 
         public async Task<byte[]> Retrieve(Guid id)
         {
             var request = RequestHelper.CreateRequest($"file/{id}/data", Method.GET);
             // ExecuteData returns the raw response bytes without deserialization.
-            var fileData = await communicationService.ExecuteData(request, true);
-
-            return fileData;
+            return await communicationService.ExecuteData(request, true);
         }
 
         public async Task Delete(Guid id)
