@@ -128,7 +128,7 @@ namespace Selnotor.Client.Android
         notificationHub.Initialize();
         notificationHub.RefreshDeviceRegistration();
 
-        notificationHub.MessageRecieved += (sender, message) =>
+        notificationHub.MessageReceived += (sender, message) =>
         {
           var service = MvvmCross.Mvx.IoCProvider.Resolve<Selnotor.DataModels.Services.ISyncService>();
           var syncTask = MvvmCross.Mvx.IoCProvider.IoCConstruct<AmendmentsSyncTask>();

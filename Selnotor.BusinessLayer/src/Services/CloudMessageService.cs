@@ -31,7 +31,7 @@ namespace Selnotor.BusinessLayer.Services
         public bool Available { get; private set; }
         public string AccessToken { get; private set; }
 
-        public event EventHandler<CloudMessage> MessageRecieved;
+        public event EventHandler<CloudMessage> MessageReceived;
 
         /// <summary>
         /// Event handlers are attached only when the platform requirements are met; calling this
@@ -57,8 +57,8 @@ namespace Selnotor.BusinessLayer.Services
                 AccessToken = s;
             };
 
-            this.cloudMessageService.MessageRecieved += (sender, message) => {
-                OnMessageRecieved(message);
+            this.cloudMessageService.MessageReceived += (sender, message) => {
+                OnMessageReceived(message);
             };
 
             return Available;
@@ -97,8 +97,8 @@ namespace Selnotor.BusinessLayer.Services
             this.deviceWebRepository.UnregisterDevice(this.informationService.DeviceId);
         }
         
-        private void OnMessageRecieved(CloudMessage e) {
-            MessageRecieved?.Invoke(this, e);
+        private void OnMessageReceived(CloudMessage e) {
+            MessageReceived?.Invoke(this, e);
         }
     }
 }

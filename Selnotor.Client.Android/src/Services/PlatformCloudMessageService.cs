@@ -23,7 +23,7 @@ namespace Selnotor.Client.Android.Services
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private static readonly Object Locker = new Object();
 
-        public event EventHandler<CloudMessage> MessageRecieved;
+        public event EventHandler<CloudMessage> MessageReceived;
         public event EventHandler<String> TokenRefreshed;
 
         private readonly IAppSettingsService appSettings;
@@ -139,7 +139,7 @@ namespace Selnotor.Client.Android.Services
                 message.Body = data.Body;
             }
 
-            OnMessageRecieved(message);
+            OnMessageReceived(message);
         }
 
         /// <summary>
@@ -155,9 +155,9 @@ namespace Selnotor.Client.Android.Services
             Logger.Debug("Successful registration of ID " + registrationId);
         }
 
-        private void OnMessageRecieved(CloudMessage e)
+        private void OnMessageReceived(CloudMessage e)
         {
-            MessageRecieved?.Invoke(this, e);
+            MessageReceived?.Invoke(this, e);
         }
 
         private void OnTokenRefreshed(string e)

@@ -7,7 +7,7 @@ namespace Selnotor.DataModels.Services
         /// <summary>
         /// Raised for each push message received.
         /// </summary>
-        event EventHandler<CloudMessage> MessageRecieved;
+        event EventHandler<CloudMessage> MessageReceived;
 
         bool Initialize();
         void RefreshDeviceRegistration();

@@ -4,7 +4,7 @@ namespace Selnotor.DataModels.Services
 {
     public interface IPlatformCloudMessageService
     {
-        event EventHandler<CloudMessage> MessageRecieved;
+        event EventHandler<CloudMessage> MessageReceived;
 
         event EventHandler<string> TokenRefreshed;
 
